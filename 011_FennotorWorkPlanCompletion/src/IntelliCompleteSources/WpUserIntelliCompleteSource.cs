@@ -1,0 +1,39 @@
+using Dapper;
+using Fennotor.WorkPlan.Common.Extensions;
+using Fennotor.WorkPlan.Controls;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
+{
+    /// <summary>
+    /// Suggests work-plan users by user number or name; no active filter is applied.
+    /// </summary>
+    public class WpUserIntelliCompleteSource : CachingIntelliCompleteSource
+    {
+        private readonly IConnectionFactory connectionFactory;
+
+        public WpUserIntelliCompleteSource(IConnectionFactory connectionFactory)
+        {
+            this.connectionFactory = connectionFactory;
+        }
+
+        protected override IEnumerable<IntelliCompleteItem> DoQuery(string key, int maxResults, IntelliCompleteContext context)
+        {
+            using (var connection = connectionFactory.OpenConnection())
+            {
+                // TryParse leaves id at 0 on non-numeric input, so user number 0 matches exactly.
+                var id = -1; int.TryParse(key, out id);
+                var searchText = string.Format(@"%{0}%", key);
+                var sql = @"
+SELECT TOP (@MaxResults)
+       UserNumber AS [Key],
+       Name AS Description
+FROM t.WorkPlan.users
+WHERE (UserNumber = @Key OR CAST(UserNumber AS VARCHAR(MAX)) LIKE @SearchText OR Name LIKE @SearchText);";
+
+                return connection.Query<IntelliCompleteItem>(sql, new { MaxResults = maxResults, Key = id, SearchText = searchText }).ToList();
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fennotor.WorkPlan.Data.NameSources
+{
+    /// <summary>
+    /// Name source bound to one dimension type.
+    /// </summary>
+    public interface IDimensionNameSource : INameSource
+    {
+        int DimType { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fennotor.WorkPlan.Recurrence.Interfaces
+{
+    public interface ISimpleRecurrencePatternSource
+    {
+        SimpleRecurrencePattern GetSimpleRecurrencePattern();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fennotor.WorkPlan.Startup
+{
+    public interface IWorkPlanStartupInfoProvider
+    {
+        WorkPlanStartupInfo GetStartupInfo();
+    }
+}

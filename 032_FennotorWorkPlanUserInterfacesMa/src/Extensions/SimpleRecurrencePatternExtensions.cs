@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using Fennotor.Common.Utils;
+using Fennotor.WorkPlan.Common.Extensions;
+using Fennotor.WorkPlan.Recurrence;
+
+namespace Fennotor.WorkPlan.UserInterfaces.Main.Extensions
+{
+    public static class SimpleRecurrencePatternExtensions
+    {
+        #region Methods
+
+        /// <summary>
+        /// Builds display text for a recurrence pattern by filling placeholder tokens into a
+        /// template. A template supplied for the pattern's frequency overrides the built-in English
+        /// text.
+        /// </summary>
+        public static string GetRecurrenceDescription(this SimpleRecurrencePattern pattern, IDictionary<SimpleRecurrenceFrequency, string> templates = null)
+        {
+            // Every token is computed even if the chosen template doesn't use it, so every call
+            // needs valid Month and Day values.
+            var replacer = new Replacer();
+            replacer.Expressions.Add(new ReplaceText("%INTERVAL%", Convert.ToString(pattern.Interval)));
+            replacer.Expressions.Add(new ReplaceText("%DAY%",      Convert.ToString(pattern.Day)));
+            // Only the month name is used, so the year and day are fixed filler. Month 0 falls
+            // back to December, because the DateTime constructor throws for month 0.
+            replacer.Expressions.Add(new ReplaceText("%MONTH%",    string.Format("{0:MMMM}", new DateTime(1993, pattern.Month == 0 ? 12 : pattern.Month, 24))));
+            replacer.Expressions.Add(new ReplaceText("%WEEKDAY%",  pattern.WeekDay.GetName().ToLower()));
+            replacer.Expressions.Add(new ReplaceText("%WEEKDAYS%", pattern.WeekDays.GetTextString().ToLower()));
+            replacer.Expressions.Add(new ReplaceText("%NUMBER%",   Convert.ToString(pattern.Number)));
+            // Day 0 falls back to 24, which is valid in every month. A Day above the month's
+            // length, such as 31 with month 4, still makes DateTime throw.
+            replacer.Expressions.Add(new ReplaceText("%DATEOFYEAR%",    string.Format("{0:dd MMMM}", new DateTime(1993, pattern.Month == 0 ? 12 : pattern.Month, pattern.Day == 0 ? 24 : pattern.Day))));
+
+            var template = "";
+            if (templates != null && templates.ContainsKey(pattern.Frequency))
+            {
+                template = templates[pattern.Frequency];
+            }
+            else
+            {
+                switch (pattern.Frequency)
+                {
+                    case SimpleRecurrenceFrequency.Daily: 
+                        template = "Every %INTERVAL% days";
+                        break;
+
+                    case SimpleRecurrenceFrequency.Workday:
+                        template = "Every workday";
+                        break;
+
+                    case SimpleRecurrenceFrequency.WeeklyByDays:
+                        template = "Every %INTERVAL% week on %WEEKDAYS%";
+                        break;
+
+                    case SimpleRecurrenceFrequency.MonthlyByDay:
+                        template = "The %DAY%. day of every %INTERVAL% month";
+                        break;
+
+                    case SimpleRecurrenceFrequency.MonthlyByWeekDay:
+                        template = "The %NUMBER%. %WEEKDAY% of every %INTERVAL% month";
+                        break;
+
+                    case SimpleRecurrenceFrequency.YearlyByDate:
+                        template = "The %DATEOFYEAR% of every %INTERVAL% years";
+                        break;
+
+                    case SimpleRecurrenceFrequency.YearlyByWeekDay:
+                        template = "The %NUMBER%. %WEEKDAY% of %MONTH% every %INTERVAL% years";
+                        break;
+
+                    // Any frequency without its own case reads as "Never".
+                    default: 
+                        template = "Never";
+                        break;
+                }
+            }
+
+            return replacer.ReplaceString(template);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,15 @@
+namespace Fennotor.WorkPlan.UserInterfaces.Main.Interfaces
+{
+	using System;
+	using View;
+
+	/// <summary>
+	/// Opens root views and reports when the last one unloads.
+	/// </summary>
+	public interface IRootViewManager
+	{
+		void OpenWorkPlan(GroupMode groupMode, int groupRef);
+		void OpenWorkAssignment();
+		event EventHandler LastRootViewUnloaded;
+	}
+}

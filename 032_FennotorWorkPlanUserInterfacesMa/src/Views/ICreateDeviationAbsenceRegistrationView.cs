@@ -1,0 +1,13 @@
+using System;
+using Fennotor.WorkPlan.UI.Interfaces;
+
+namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
+{
+    /// <summary>
+    /// Returns the dialog result.
+    /// </summary>
+    public interface ICreateDeviationAbsenceRegistrationView : IView
+    {
+        bool ShowView(int employeeRef, DateTime fromDate, DateTime toDate);
+    }
+}

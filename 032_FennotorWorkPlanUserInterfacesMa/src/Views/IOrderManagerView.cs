@@ -1,0 +1,12 @@
+using Fennotor.WorkPlan.UI.Interfaces;
+
+namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
+{
+    /// <summary>
+    /// Returns the dialog result.
+    /// </summary>
+    public interface IOrderManagerView : IView
+    {
+        bool ShowView();
+    }
+}

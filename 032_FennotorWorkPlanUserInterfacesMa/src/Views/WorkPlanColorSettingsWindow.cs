@@ -1,0 +1,34 @@
+using System.Windows;
+
+namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
+{
+  using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
+  using Xceed.Wpf.DataGrid;
+
+  public partial class WorkPlanColorSettingsWindow : Window, IEmployeeColorSettingsView  {
+        private WorkPlanColorSettingsViewModel viewModel;
+
+        public WorkPlanColorSettingsWindow(WorkPlanColorSettingsViewModel viewModel) {
+            this.viewModel = viewModel;
+            // Set before DataContext and InitializeComponent, so the OK button binds to the
+            // command on first load.
+            this.viewModel.ConfirmCommand = new Fennotor.Common.Utils.WPF.DelegateCommand(Confirm, null);
+            DataContext = this.viewModel;
+
+            InitializeComponent();
+        }
+
+        private void Confirm(object o)
+        {
+            this.viewModel.Save();
+            // Saves first, then closes without setting DialogResult.
+            this.Close();
+        }
+
+        public bool ShowView()
+        {
+            // A close without a DialogResult makes this return false, even after OK has saved.
+            return ShowDialog() ?? false;
+        }
+    }
+}
