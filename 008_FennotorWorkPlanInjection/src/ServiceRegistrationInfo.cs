@@ -21,7 +21,7 @@ namespace Fennotor.WorkPlan.Injection
         /// Arguments are stored without null or compatibility checks between interface and
         /// implementation.
         /// </summary>
-        public ServiceRegistrationInfo(Type iface, Type implementation, ServiceRegistrationLifetime lifetime)
+        public ServiceRegistrationInfo(Type iface, Type implementation, ServiceRegistrationLifetime lifetime = ServiceRegistrationLifetime.Transient)
         {
             this.Interface = iface;
             this.Implementation = implementation;

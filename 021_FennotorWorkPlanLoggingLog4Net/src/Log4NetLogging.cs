@@ -35,7 +35,7 @@ namespace Fennotor.WorkPlan.Logging.Log4Net
                     return Level.Fatal;
                 case LogLevel.Error:
                     return Level.Error;
-                case LogLevel.Warn:
+                case LogLevel.Warning:
                     return Level.Warn;
                 case LogLevel.Info:
                     return Level.Info;

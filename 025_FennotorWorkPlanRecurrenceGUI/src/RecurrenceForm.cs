@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
+using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Recurrence;
 using Fennotor.WorkPlan.Recurrence.Utils;
 using Fennotor.WorkPlan.RecurrenceGUI.Interfaces;
@@ -42,6 +43,9 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
         protected Dictionary<int, string> WeekDayNames;
 
         private readonly IStringProvider strings;
+        // A pattern set before Load, applied at the end of Load once the combo boxes have their items.
+        private SimpleRecurrencePattern pendingPattern;
+        private bool loaded;
 
         /// <summary>
         /// Set this before the form loads. If it implements IRecurrenceFormCustomControl, it gets
@@ -177,6 +181,9 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
             }
             cbMonthlyDay.DataSource = monthDays;
 
+            loaded = true;
+            if (pendingPattern != null) SetSimpleRecurrencePattern(pendingPattern);
+
             (CustomControl as IRecurrenceFormCustomControl)?.Initialize();
         }
 
@@ -229,12 +236,16 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
         }
 
         public void SetSimpleRecurrencePattern(SimpleRecurrencePattern srp) {
+            if (!loaded) {
+                pendingPattern = srp;
+                return;
+            }
             switch(srp.Frequency) {
-                case SimpleRecurrenceFrequency.Daily:
+                case SimpleRecurrenceFrequency.DailyInterval:
                     rbDailyInterval.Checked = true;
                     numDailyInterval.Value = srp.Interval;
                     break;
-                case SimpleRecurrenceFrequency.DailyEveryWeekday:
+                case SimpleRecurrenceFrequency.DailyEveryWorkDay:
                     rbDailyEveryWorkDay.Checked = true;
                     break;
                 case SimpleRecurrenceFrequency.Weekly:
@@ -248,31 +259,34 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
                     chkSaturday.Checked = srp.WeekDays.Contains(DayOfWeek.Saturday);
                     chkSunday.Checked = srp.WeekDays.Contains(DayOfWeek.Sunday);
                     break;
-                case SimpleRecurrenceFrequency.Monthly:
+                case SimpleRecurrenceFrequency.MonthlyDay:
                     rbMonthly.Checked = true;
                     numMonthlyInterval.Value = srp.Interval;
                     cbMonthlyDay.SelectedValue = srp.Day;
                     break;
-                case SimpleRecurrenceFrequency.MonthlyByWeekDay:
+                case SimpleRecurrenceFrequency.MonthlyWeekDay:
                     // The outer radio button picks the tab and the inner one the variant.
                     // GetSimpleRecurrencePattern reads both, so both must be set.
                     rbMonthly.Checked = true;
                     rbMonthlyWeekDay.Checked = true;
-                    cbMonthlyWeekDay.SelectedValue = (int)srp.WeekDay;
+                    numMonthlyInterval.Value = srp.Interval;
+                    cbMonthlyWeekDay.SelectedValue = srp.WeekDay.ToNumber();
                     numMonthlyWeekdayNo.Value = srp.Number;
                     break;
-                case SimpleRecurrenceFrequency.Yearly:
+                case SimpleRecurrenceFrequency.YearlyDate:
                     rbYearly.Checked = true;
                     rbYearlyDay.Checked = true;
+                    numYearlyInterval.Value = srp.Interval;
                     // 1984 is a leap year, so 29 February can be shown. Only month and day are
                     // read back from this picker.
                     dtpYearlyDay.Value = new DateTime(1984, srp.Month, srp.Day);
                     break;
-                case SimpleRecurrenceFrequency.YearlyByWeekDay:
+                case SimpleRecurrenceFrequency.YearlyWeekDayNoOfMonth:
                     rbYearly.Checked = true;
                     rbYearlyWeekDay.Checked = true;
+                    numYearlyInterval.Value = srp.Interval;
                     cbYearlyWeekdayMonth.SelectedValue = srp.Month;
-                    cbYearlyWeekDay.SelectedValue = (int)srp.WeekDay;
+                    cbYearlyWeekDay.SelectedValue = srp.WeekDay.ToNumber();
                     numYearlyWeekdayNo.Value = srp.Number;
                     break;
             }
@@ -297,10 +311,10 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
             // Finn ut hvilken type forekomst det er
             if (rbDaily.Checked) {
                 if (rbDailyInterval.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.Daily;
+                    srp.Frequency = SimpleRecurrenceFrequency.DailyInterval;
                     srp.Interval = (int)numDailyInterval.Value;
                 } else if (rbDailyEveryWorkDay.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.DailyEveryWeekday;
+                    srp.Frequency = SimpleRecurrenceFrequency.DailyEveryWorkDay;
                 }
             } else if (rbWeekly.Checked) {
                 srp.Frequency = SimpleRecurrenceFrequency.Weekly;
@@ -319,21 +333,21 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
                 // The interval is read before the variant because both monthly variants use it.
                 srp.Interval = (int)numMonthlyInterval.Value;
                 if (rbMonthlyDay.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.Monthly;
+                    srp.Frequency = SimpleRecurrenceFrequency.MonthlyDay;
                     srp.Day = (int)cbMonthlyDay.SelectedValue;
                 } else if (rbMonthlyWeekDay.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.MonthlyByWeekDay;
+                    srp.Frequency = SimpleRecurrenceFrequency.MonthlyWeekDay;
                     srp.WeekDay = DayOfWeekU.FromNumber((int)cbMonthlyWeekDay.SelectedValue);
                     srp.Number = (int)numMonthlyWeekdayNo.Value;
                 }
             } else if (rbYearly.Checked) {
                 srp.Interval = (int)numYearlyInterval.Value;
                 if (rbYearlyDay.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.Yearly;
+                    srp.Frequency = SimpleRecurrenceFrequency.YearlyDate;
                     srp.Month = dtpYearlyDay.Value.Month;
                     srp.Day = dtpYearlyDay.Value.Day;
                 } else if (rbYearlyWeekDay.Checked) {
-                    srp.Frequency = SimpleRecurrenceFrequency.YearlyByWeekDay;
+                    srp.Frequency = SimpleRecurrenceFrequency.YearlyWeekDayNoOfMonth;
                     srp.Month = (int)cbYearlyWeekdayMonth.SelectedValue;
                     srp.WeekDay = DayOfWeekU.FromNumber((int)cbYearlyWeekDay.SelectedValue);
                     srp.Number = (int)numYearlyWeekdayNo.Value;
@@ -358,16 +372,16 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
             // a year, 730 two years and 7300 twenty years. Any other frequency falls to the
             // longest span.
             switch(srp.Frequency) {
-                case SimpleRecurrenceFrequency.Daily:
-                case SimpleRecurrenceFrequency.DailyEveryWeekday:
+                case SimpleRecurrenceFrequency.DailyInterval:
+                case SimpleRecurrenceFrequency.DailyEveryWorkDay:
                     ts = TimeSpan.FromDays(62); break;
                 case SimpleRecurrenceFrequency.Weekly:
                     ts = TimeSpan.FromDays(186); break;
-                case SimpleRecurrenceFrequency.Monthly:
-                case SimpleRecurrenceFrequency.MonthlyByWeekDay:
+                case SimpleRecurrenceFrequency.MonthlyDay:
+                case SimpleRecurrenceFrequency.MonthlyWeekDay:
                     ts = TimeSpan.FromDays(730); break;
-                case SimpleRecurrenceFrequency.Yearly:
-                case SimpleRecurrenceFrequency.YearlyByWeekDay:
+                case SimpleRecurrenceFrequency.YearlyDate:
+                case SimpleRecurrenceFrequency.YearlyWeekDayNoOfMonth:
                 default:
                     ts = TimeSpan.FromDays(7300); break;
             }

@@ -1,8 +1,12 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Fennotor.Common.Utils.ObjectExtensions;
+using Fennotor.Connections.USInterop;
+using Fennotor.Connections.UserConnectionsInterop;
 using Fennotor.Interop.UniV3.UserConnections;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -69,6 +73,116 @@ namespace DalraLio
         /// </summary>
         private DateTime DateFromReal;
         private DateTime DateToReal;
+        #endregion
+
+        #region Report
+        // The source queries take @1-@2 the dates and @3-@10 the employee, order, project (Dim1)
+        // and department (Dim2) ranges in pairs; @11 is Dimension3 (0 = any).
+        private static readonly string HoursSql = "SELECT wp.OrderRef AS Ordre, DATEPART(ISO_WEEK, r.Date) AS Uke, CONVERT(varchar(10), r.Date, 104) AS Dato, wp.Type, wp.Description AS Beskrivelse, wp.EmployeeRef AS Ansatt, wp.HourActivityRef AS Timeart, "
+            + string.Concat(Enumerable.Range(1, 10).Select(i => $"wp.Dim{i}, (SELECT Navn FROM y..Dimensjon WHERE DimType = {i} AND DimTall = wp.Dim{i}) AS Dim{i}Name, "))
+            + "DATENAME(WEEKDAY, r.Date) AS Ukedag, r.Amount AS Antall, CONVERT(varchar(5), r.FromTime, 108) AS Fra, CONVERT(varchar(5), r.ToTime, 108) AS Til, YEAR(r.Date) AS Ar, MONTH(r.Date) AS Maned, wp.OrderRef, wp.HourActivityRef "
+            + "FROM t.[WorkPlan].[Rows] AS r JOIN t.[WorkPlan].[WorkPlans] AS wp ON wp.Id = r.WorkPlanRef "
+            + "WHERE r.Date BETWEEN @1 AND @2 AND wp.EmployeeRef BETWEEN @3 AND @4 AND wp.OrderRef BETWEEN @5 AND @6 AND wp.Dim1 BETWEEN @7 AND @8 AND wp.Dim2 BETWEEN @9 AND @10 AND (@11 = 0 OR wp.Dim3 = @11) "
+            + "ORDER BY r.Date;";
+
+        /// <summary>
+        /// One row per budget period (detail) of the orders in range that overlaps the dates.
+        /// </summary>
+        private const string BudgetJoinSql = " FROM t.[WorkPlan].[OrderBudgetDetails] AS obd JOIN t.[WorkPlan].[OrderBudgets] AS ob ON ob.Id = obd.OrderBudgetId "
+            + "LEFT JOIN t.[WorkPlan].[OrderBudgetTypes] AS obt ON obt.Id = ob.BudgetTypeId JOIN c..ORDRE AS o ON o.Ordrenr = ob.OrderRef";
+        private const string BudgetWhereSql = " WHERE obd.StartDate <= @2 AND obd.EndDate >= @1 AND ob.OrderRef BETWEEN @5 AND @6 AND ISNULL(o.dim1, 0) BETWEEN @7 AND @8 "
+            + "AND ISNULL(o.dim2, 0) BETWEEN @9 AND @10 AND (@11 = 0 OR o.dim3 = @11) ORDER BY ob.OrderRef, obd.StartDate;";
+
+        private const string BudgetSql = "SELECT o.dim1 AS ProsjektNo, ob.OrderRef AS OrderNo, o.dim3 AS AnsvarligNr, (SELECT Navn FROM y..Dimensjon WHERE DimType = 3 AND DimTall = o.dim3) AS AnsvarligNavn, "
+            + "obd.Amount, ob.BudgetTypeId AS BudgetTypeRef, obt.Name AS BudgetTypeName, YEAR(obd.StartDate) AS BudgetYear, MONTH(obd.StartDate) AS BudgetMonth, DATEPART(ISO_WEEK, obd.StartDate) AS BudgetWeek, "
+            + "DATEDIFF(DAY, obd.StartDate, obd.EndDate) AS DatoDifferanse, CONVERT(varchar(10), obd.StartDate, 104) AS FromDate, CONVERT(varchar(10), obd.EndDate, 104) AS ToDate"
+            + BudgetJoinSql + BudgetWhereSql;
+
+        /// <summary>
+        /// The period's budget is its amount prorated by days to the part inside the dates. Its use
+        /// is the plan hours of the order in that part whose hour activity counts on the budget
+        /// type, matched as the hour rows' budget lookup does.
+        /// </summary>
+        private const string Budget2Sql = "SELECT ob.OrderRef AS OrdreNr, o.Kundenr AS KundeNr, o.Kommentarer AS Ordrekommentar, o.dim1 AS ProsjektNr, o.dim2 AS AvdelingsNr, o.dim3 AS AnsvarligNr, "
+            + "ob.BudgetTypeId AS BudsjettypeNr, obt.Name AS BudsjettypeNavn, ob.StartDate AS BudsjettStart, ob.EndDate AS BudsjettSlutt, "
+            + "(SELECT SUM(obd1.Amount) FROM t.[WorkPlan].[OrderBudgetDetails] AS obd1 WHERE obd1.OrderBudgetId = ob.Id) AS BudsjettRamme, "
+            + "obd.Amount AS PeriodisertAntall, obd.StartDate AS PeriodeStart, obd.EndDate AS PeriodeSlutt, p.Budget AS BudsjettiPeriode, p.Used AS ForbrukiPeriode, "
+            + "CASE WHEN p.Used > p.Budget THEN p.Used - p.Budget ELSE 0 END AS TimerUtenforBudsjett, p.Budget - p.Used AS DB"
+            + BudgetJoinSql
+            + " CROSS APPLY (SELECT CASE WHEN obd.StartDate > @1 THEN obd.StartDate ELSE @1 END AS Fra, CASE WHEN obd.EndDate < @2 THEN obd.EndDate ELSE @2 END AS Til) AS d"
+            + " CROSS APPLY (SELECT obd.Amount * (DATEDIFF(DAY, d.Fra, d.Til) + 1) / (DATEDIFF(DAY, obd.StartDate, obd.EndDate) + 1) AS Budget, "
+            + "ISNULL((SELECT SUM(r.Amount) FROM t.[WorkPlan].[Rows] AS r JOIN t.[WorkPlan].[WorkPlans] AS wp ON wp.Id = r.WorkPlanRef WHERE wp.OrderRef = ob.OrderRef AND r.Date BETWEEN d.Fra AND d.Til "
+            + "AND wp.HourActivityRef IN (SELECT ActivityID FROM t..Activities WHERE BudgetType = ob.BudgetTypeId)), 0) AS Used) AS p"
+            + BudgetWhereSql;
+
+        /// <summary>
+        /// Parameters by position: 0 the workbook path, 1-8 employee, order, project and department
+        /// from-to, 9-10 the dates and 11 Dimension3. The rows go onto the workbook's first three
+        /// sheets, and Excel is left open for the user. As in OverviewPerWeek the workbook is the
+        /// result, so the record set stays empty and false is returned.
+        /// </summary>
+        protected override bool _OpenRS()
+        {
+            XlsDocPath = Parameters[0];
+            EmployeeFrom = Parameters[1];
+            EmployeeTo = Parameters[2];
+            OrderFrom = Parameters[3];
+            OrderTo = Parameters[4];
+            ProjectFrom = Parameters[5];
+            ProjectTo = Parameters[6];
+            DepartmentFrom = Parameters[7];
+            DepartmentTo = Parameters[8];
+            DateFrom = Parameters[9].To<DateTime>();
+            DateTo = Parameters[10].To<DateTime>();
+            Dimension3 = Parameters[11];
+            DateFromReal = DateFrom;
+            DateToReal = DateTo;
+
+            // An empty bound leaves that end of the range open.
+            var args = new object[] { DateFrom, DateTo, EmployeeFrom.TryTo(0), EmployeeTo.TryTo(int.MaxValue), OrderFrom.TryTo(0), OrderTo.TryTo(int.MaxValue),
+                ProjectFrom.TryTo(0), ProjectTo.TryTo(int.MaxValue), DepartmentFrom.TryTo(0), DepartmentTo.TryTo(int.MaxValue), Dimension3.TryTo(0) };
+
+            Connection = new USUniConnectionInfo(US).CreateUniClientConnection();
+            try
+            {
+                DataTable hours = Connection.ExecuteDataTable(HoursSql, args);
+                DataTable budgets = Connection.ExecuteDataTable(BudgetSql, args);
+                DataTable budgets2 = Connection.ExecuteDataTable(Budget2Sql, args);
+
+                // The hour arrays get the spare row CleanWrongDates reads and the 28 columns
+                // AddHeader2 copies.
+                DataArray = new object[hours.Rows.Count + 2, conf_WorkPlanDataArrCol + 1];
+                DataArray2 = new object[hours.Rows.Count + 2, conf_WorkPlanDataArrCol + 1];
+                DataArrayBudget = new object[budgets.Rows.Count + 1, conf_WorkBudgetDataArrCol];
+                DataArrayBudget2 = new object[budgets2.Rows.Count + 1, conf_WorkBudget2DataArrCol];
+
+                AddHeader2();
+                FillDataArrayFromDataTable(hours);
+                FillBudgetDataArrayFromDataTable(budgets);
+                FillBudget2DataArrayFromDataTable(budgets2);
+            }
+            finally
+            {
+                ((IInstanceConnection)Connection).Close();
+            }
+
+            App = (Excel.Application) Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            try
+            {
+                WB = App.Workbooks.Open(XlsDocPath);
+                WS = (Excel.Worksheet) WB.Worksheets[1];
+                WS2 = (Excel.Worksheet) WB.Worksheets[2];
+                WS3 = (Excel.Worksheet) WB.Worksheets[3];
+                PasteDataToXls();
+            }
+            finally
+            {
+                App.Visible = true;
+                Marshal.FinalReleaseComObject(App);
+            }
+
+            return false;
+        }
         #endregion
 
         #region helpers

@@ -483,8 +483,8 @@ namespace DalraLio
                         var Amount = ((WeekViewRow.WeekViewDay) r[col]).Amount;
                         Cell.Value = Amount;
 
-                        // Days of time registrations with status 1 are marked yellow.
-                        if (Type == WorkPlanRegType.TimeRegistration && ((WeekViewRow.WeekViewDay) r[col]).Status == 1) {
+                        // Deviation days (rule rows with status 1) are marked yellow.
+                        if (Type == WorkPlanRegType.Rule && ((WeekViewRow.WeekViewDay) r[col]).Status == 1) {
                             Cell.Interior.Color = Color.Yellow;
                         }
                     } else if (col.ColumnName == "PerWeek") {

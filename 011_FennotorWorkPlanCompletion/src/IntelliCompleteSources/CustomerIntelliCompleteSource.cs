@@ -22,9 +22,7 @@ namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
         {
             using (var connection = connectionFactory.OpenConnection())
             {
-                // A non-numeric key leaves id at 0, so the exact-number match looks for account 0;
-                // the LIKE clauses still match on text.
-                var id = -1; int.TryParse(key, out id);
+                var id = int.TryParse(key, out var parsed) ? parsed : -1;
                 var searchText = string.Format(@"%{0}%", key);
                 var sql = @"
 SELECT TOP (@MaxResults)

@@ -30,9 +30,7 @@ namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
         {
             using (var connection = connectionFactory.OpenConnection())
             {
-                // TryParse sets id to 0 on failure, so text input also matches a dimension
-                // numbered 0 exactly.
-                var id = -1; int.TryParse(key, out id);
+                var id = int.TryParse(key, out var parsed) ? parsed : -1;
                 var searchText = string.Format(@"%{0}%", key);
                 var sql = @"
 SELECT TOP (@MaxResults)

@@ -22,8 +22,7 @@ namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
         {
             using (var connection = connectionFactory.OpenConnection())
             {
-                // TryParse sets id to 0 when the key is not a number.
-                var id = -1; int.TryParse(key, out id);
+                var id = int.TryParse(key, out var parsed) ? parsed : -1;
                 var searchText = string.Format(@"%{0}%", key);
                 var sql = @"
 SELECT TOP (@MaxResults)

@@ -22,8 +22,7 @@ namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
         {
             using (var connection = connectionFactory.OpenConnection())
             {
-                // TryParse leaves id at 0 on non-numeric input, so activity 0 matches exactly.
-                var id = -1; int.TryParse(key, out id);
+                var id = int.TryParse(key, out var parsed) ? parsed : -1;
                 var searchText = string.Format(@"%{0}%", key);
                 var conditions = new List<string>();
 

@@ -32,8 +32,7 @@ namespace Fennotor.WorkPlan.Completion.IntelliCompleteSources
         {
             using (var connection = connectionFactory.OpenConnection())
             {
-                // A non-numeric key leaves id at 0, so order 0 matches exactly.
-                var id = -1; int.TryParse(key, out id);
+                var id = int.TryParse(key, out var parsed) ? parsed : -1;
                 var searchText = string.Format(@"%{0}%", key);
                 var conditions = new List<string>();
                 // Stays 0 when the seller filter is off; the parameter is still sent but unused by

@@ -1,4 +1,4 @@
-using CsvSubstituteEnquirySender;
+using static Fennotor.WorkPlan.SubstituteCandidate.Senders.CsvSubstituteEnquirySender;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,19 +23,17 @@ namespace Fennotor.WorkPlan.SubstituteCandidate.Senders
         /// <param name="e"></param>
         private void BrowseFolderButton_Click(object sender, RoutedEventArgs e)
         {
-            // vm is null when the DataContext is not a ConfigurationPageViewModel; setting
+            // vm is null when the DataContext is not a ConfigurationPageViewModel; reading
             // ExportPath then throws, and the catch shows that message.
             ConfigurationPageViewModel vm = DataContext as ConfigurationPageViewModel;
             try
             {
-                String result = "";
+                String result = vm.ExportPath;
                 System.Windows.Forms.FolderBrowserDialog fbd = new System.Windows.Forms.FolderBrowserDialog();
                 if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     result = fbd.SelectedPath;
                 }
-                // If the dialog is cancelled, result stays empty, so ExportPath is cleared instead
-                // of keeping the previous folder.
                 vm.ExportPath = result;
             }
             catch (Exception exc)

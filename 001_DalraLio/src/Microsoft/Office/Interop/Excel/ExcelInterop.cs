@@ -55,23 +55,103 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Exposed as the indexer named "Range", so worksheet["A1"] or worksheet["A1", "B2"]
-        /// returns a range; Cell2 is optional.
+        /// The Range property, so get_Range("A1") or get_Range(cell1, cell2) returns a range;
+        /// Cell2 is optional.
         /// </summary>
         [DispId(197)]
-        [IndexerName("Range")]
-        Range this[[MarshalAs(UnmanagedType.Struct), In] object Cell1, [Optional, MarshalAs(UnmanagedType.Struct), In] object Cell2]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Range get_Range([MarshalAs(UnmanagedType.Struct), In] object Cell1, [Optional, MarshalAs(UnmanagedType.Struct), In] object Cell2);
+
+    }
+
+    [ComImport]
+    [Guid("000208D8-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Worksheet : _Worksheet
+    {
+    }
+
+    [ComImport]
+    [Guid("000208D5-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Application
+    {
+        [DispId(572)]
+        Workbooks Workbooks
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
-            [DispId(197)]
+            [DispId(572)]
             [return: MarshalAs(UnmanagedType.Interface)]
             get;
         }
 
+        [DispId(316)]
+        XlCalculation Calculation
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(316)]
+            get;
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(316)]
+            [param: In]
+            set;
+        }
+
+        [DispId(558)]
+        bool Visible
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(558)]
+            get;
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(558)]
+            [param: In]
+            set;
+        }
+    }
+
+    [ComImport]
+    [Guid("000208DA-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Workbook
+    {
+        [DispId(494)]
+        Sheets Worksheets
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(494)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+
+    [ComImport]
+    [Guid("000208D7-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Sheets : System.Collections.IEnumerable
+    {
+        [DispId(181)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.IDispatch)]
+        object Add([Optional, MarshalAs(UnmanagedType.Struct), In] object Before, [Optional, MarshalAs(UnmanagedType.Struct), In] object After, [Optional, MarshalAs(UnmanagedType.Struct), In] object Count, [Optional, MarshalAs(UnmanagedType.Struct), In] object Type);
+
+        /// <summary>
+        /// A sheet by its one-based number or its name.
+        /// </summary>
+        [DispId(0)]
+        [IndexerName("_Default")]
+        object this[[MarshalAs(UnmanagedType.Struct), In] object Index]
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [DispId(0)]
+            [return: MarshalAs(UnmanagedType.IDispatch)]
+            get;
+        }
     }
 
     /// <summary>
-    /// Only Add is declared; the Template argument may be left out to get a default new workbook.
+    /// Add and Open only; Add's Template argument may be left out to get a default new workbook.
     /// </summary>
     [ComImport]
     [Guid("000208DB-0000-0000-C000-000000000046")]
@@ -84,6 +164,11 @@ namespace Microsoft.Office.Interop.Excel
         [return: MarshalAs(UnmanagedType.Interface)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         Workbook Add([Optional, MarshalAs(UnmanagedType.Struct), In] object Template);
+
+        [DispId(1923)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        Workbook Open([MarshalAs(UnmanagedType.BStr), In] string Filename);
 
     }
 
@@ -115,11 +200,12 @@ namespace Microsoft.Office.Interop.Excel
         object Clear();
 
         /// <summary>
-        /// Default member with DispId 0; row and column indices are relative to this range.
+        /// Default member with DispId 0; row and column indices are relative to this range. The
+        /// cell comes back late-bound, as embedded interop types give it.
         /// </summary>
         [DispId(0)]
         [IndexerName("_Default")]
-        object this[[Optional, MarshalAs(UnmanagedType.Struct), In] object RowIndex, [Optional, MarshalAs(UnmanagedType.Struct), In] object ColumnIndex]
+        dynamic this[[Optional, MarshalAs(UnmanagedType.Struct), In] object RowIndex, [Optional, MarshalAs(UnmanagedType.Struct), In] object ColumnIndex]
         {
             [return: MarshalAs(UnmanagedType.Struct)]
             [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
@@ -170,6 +256,23 @@ namespace Microsoft.Office.Interop.Excel
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         [DispId(6)]
         void set_Value([Optional, MarshalAs(UnmanagedType.Struct), In] object RangeValueDataType, [Optional, MarshalAs(UnmanagedType.Struct), In] object p1);
+
+        /// <summary>
+        /// Value without its optional argument; an object[,] fills a range of the same shape.
+        /// </summary>
+        [DispId(6)]
+        object Value
+        {
+            [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+            [DispId(6)]
+            [return: MarshalAs(UnmanagedType.Struct)]
+            get;
+            [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+            [DispId(6)]
+            [param: In]
+            [param: MarshalAs(UnmanagedType.Struct)]
+            set;
+        }
 
     }
 

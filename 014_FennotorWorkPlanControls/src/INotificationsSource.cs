@@ -1,0 +1,9 @@
+using System;
+
+namespace Fennotor.WorkPlan.Controls
+{
+    public interface INotificationsSource
+    {
+        event EventHandler<NotificationEventArgs> NotificationReceived;
+    }
+}

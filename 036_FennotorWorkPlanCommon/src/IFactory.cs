@@ -1,0 +1,7 @@
+namespace Fennotor.WorkPlan
+{
+    public interface IFactory<T>
+    {
+        T Create();
+    }
+}

@@ -1,0 +1,16 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Fennotor.WorkPlan.Data.EFModels.WorkPlan
+{
+    [Table("PayrollRows", Schema = "WorkPlan")]
+    public class WorkPlanPayrollRow
+    {
+        public virtual int Id { get; set; }
+        public virtual int WorkPlanRef { get; set; }
+        [ForeignKey("WorkPlanRef")]
+        public virtual WorkPlan WorkPlan { get; set; }
+        public virtual int PayrollRef { get; set; }
+        public virtual decimal Amount { get; set; }
+        public virtual decimal Rate { get; set; }
+    }
+}

@@ -1,0 +1,264 @@
+// Stands in for the Telerik UI for WPF schedule view: the control, its view definitions, appointments,
+// resources, grouping and style selection.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls.ScheduleView;
+
+namespace Telerik.Windows.Controls
+{
+    public class RadScheduleView : Control
+    {
+        public static readonly DependencyProperty AppointmentsSourceProperty = DependencyProperty.Register(
+            "AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty ResourceTypesSourceProperty = DependencyProperty.Register(
+            "ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty GroupDescriptionsSourceProperty = DependencyProperty.Register(
+            "GroupDescriptionsSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty CurrentDateProperty = DependencyProperty.Register(
+            "CurrentDate", typeof(DateTime), typeof(RadScheduleView),
+            new FrameworkPropertyMetadata(DateTime.Today, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnRangePropertyChanged));
+
+        public static readonly DependencyProperty ActiveViewDefinitionIndexProperty = DependencyProperty.Register(
+            "ActiveViewDefinitionIndex", typeof(int), typeof(RadScheduleView), new FrameworkPropertyMetadata(0, OnRangePropertyChanged));
+
+        public event EventHandler VisibleRangeChanged;
+        public event EventHandler<AppointmentCreatingEventArgs> AppointmentCreating;
+        public event EventHandler<AppointmentDeletingEventArgs> AppointmentDeleting;
+        public event EventHandler<AppointmentEditingEventArgs> AppointmentEditing;
+
+        public ObservableCollection<ViewDefinitionBase> ViewDefinitions { get; } = new ObservableCollection<ViewDefinitionBase>();
+
+        public StyleSelector AppointmentStyleSelector { get; set; }
+
+        public IEnumerable AppointmentsSource
+        {
+            get { return (IEnumerable)GetValue(AppointmentsSourceProperty); }
+            set { SetValue(AppointmentsSourceProperty, value); }
+        }
+
+        public IEnumerable ResourceTypesSource
+        {
+            get { return (IEnumerable)GetValue(ResourceTypesSourceProperty); }
+            set { SetValue(ResourceTypesSourceProperty, value); }
+        }
+
+        public IEnumerable GroupDescriptionsSource
+        {
+            get { return (IEnumerable)GetValue(GroupDescriptionsSourceProperty); }
+            set { SetValue(GroupDescriptionsSourceProperty, value); }
+        }
+
+        public DateTime CurrentDate
+        {
+            get { return (DateTime)GetValue(CurrentDateProperty); }
+            set { SetValue(CurrentDateProperty, value); }
+        }
+
+        public int ActiveViewDefinitionIndex
+        {
+            get { return (int)GetValue(ActiveViewDefinitionIndexProperty); }
+            set { SetValue(ActiveViewDefinitionIndexProperty, value); }
+        }
+
+        /// <summary>
+        /// The days the active view definition shows around the current date; one day without definitions.
+        /// </summary>
+        public DateSpan VisibleRange
+        {
+            get
+            {
+                var index = ActiveViewDefinitionIndex;
+                var definition = index >= 0 && index < ViewDefinitions.Count ? ViewDefinitions[index] : new DayViewDefinition();
+                var start = definition.GetVisibleStart(CurrentDate.Date);
+                return new DateSpan(start, start.AddDays(definition.VisibleDays));
+            }
+        }
+
+        private static void OnRangePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (RadScheduleView)d;
+            view.VisibleRangeChanged?.Invoke(view, EventArgs.Empty);
+        }
+    }
+
+    public class DayViewDefinition : ViewDefinitionBase
+    {
+    }
+
+    public class WeekViewDefinition : ViewDefinitionBase
+    {
+        public WeekViewDefinition()
+        {
+            VisibleDays = 7;
+        }
+
+        protected internal override DateTime GetVisibleStart(DateTime date)
+        {
+            var firstDay = CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            return date.AddDays(-(((int)date.DayOfWeek - (int)firstDay + 7) % 7));
+        }
+    }
+
+    public class MonthViewDefinition : ViewDefinitionBase
+    {
+        public MonthViewDefinition()
+        {
+            VisibleDays = 42;
+            Orientation = Orientation.Horizontal;
+        }
+
+        protected internal override DateTime GetVisibleStart(DateTime date) => new DateTime(date.Year, date.Month, 1);
+    }
+
+    public class TimelineViewDefinition : ViewDefinitionBase
+    {
+        public TimelineViewDefinition()
+        {
+            VisibleDays = 7;
+            Orientation = Orientation.Horizontal;
+        }
+    }
+
+    /// <summary>
+    /// Picks the horizontal or the vertical style after the orientation of the active view definition.
+    /// </summary>
+    public class OrientedAppointmentItemStyleSelector : StyleSelector
+    {
+        public Style HorizontalStyle { get; set; }
+        public Style VerticalStyle { get; set; }
+
+        public virtual Style SelectStyle(object item, DependencyObject container, ViewDefinitionBase activeViewDefinition) =>
+            activeViewDefinition?.Orientation == Orientation.Horizontal ? HorizontalStyle : VerticalStyle;
+    }
+
+    /// <summary>
+    /// Groups appointments by their resource of the named resource type.
+    /// </summary>
+    public class ResourceGroupDescription : GroupDescription
+    {
+        public string ResourceType { get; set; }
+
+        public override object GroupNameFromItem(object item, int level, CultureInfo culture) =>
+            (item as Appointment)?.Resources.FirstOrDefault(r => r.ResourceType == ResourceType)?.ResourceName;
+    }
+
+    public class AppointmentCreatingEventArgs : CancelEventArgs
+    {
+    }
+
+    public class AppointmentDeletingEventArgs : CancelEventArgs
+    {
+    }
+
+    public class AppointmentEditingEventArgs : CancelEventArgs
+    {
+    }
+}
+
+namespace Telerik.Windows.Controls.ScheduleView
+{
+    public abstract class ViewDefinitionBase : DependencyObject
+    {
+        public TimeSpan DayStartTime { get; set; } = TimeSpan.Zero;
+        public TimeSpan DayEndTime { get; set; } = TimeSpan.FromDays(1);
+        public int VisibleDays { get; set; } = 1;
+        public Orientation Orientation { get; set; } = Orientation.Vertical;
+
+        protected internal virtual DateTime GetVisibleStart(DateTime date) => date;
+    }
+
+    public class DateSpan
+    {
+        public DateSpan(DateTime start, DateTime end)
+        {
+            Start = start;
+            End = end;
+        }
+
+        public DateTime Start { get; }
+        public DateTime End { get; }
+    }
+
+    public class AppointmentItem : ContentControl
+    {
+    }
+
+    public interface IAppointment
+    {
+        DateTime Start { get; set; }
+        DateTime End { get; set; }
+        string Subject { get; set; }
+    }
+
+    public class Appointment : IAppointment
+    {
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public IList<IResource> Resources { get; } = new List<IResource>();
+    }
+
+    public interface IResource
+    {
+        string ResourceName { get; }
+        string ResourceType { get; }
+    }
+
+    public class Resource : IResource
+    {
+        public Resource(string resourceName)
+        {
+            ResourceName = resourceName;
+        }
+
+        public string ResourceName { get; }
+        public string ResourceType { get; internal set; }
+    }
+
+    public interface IResourceType
+    {
+        string Name { get; }
+    }
+
+    /// <summary>
+    /// A resource added to the type takes the type's name.
+    /// </summary>
+    public class ResourceType : IResourceType
+    {
+        public ResourceType(string name)
+        {
+            Name = name;
+            Resources = new ResourceCollection(name);
+        }
+
+        public string Name { get; }
+        public ResourceCollection Resources { get; }
+    }
+
+    public class ResourceCollection : Collection<Resource>
+    {
+        private readonly string resourceType;
+
+        internal ResourceCollection(string resourceType)
+        {
+            this.resourceType = resourceType;
+        }
+
+        protected override void InsertItem(int index, Resource item)
+        {
+            item.ResourceType = resourceType;
+            base.InsertItem(index, item);
+        }
+    }
+}
