@@ -35,7 +35,7 @@ namespace Fennotor.WorkPlan.Data
                     {
                         // A missing employee row or a NULL Dim2 gives 0, which leaves the
                         // department unrestricted.
-                        Dim2 = (int?)connectionFactory.ExecuteScalar("SELECT Dim2 FROM tl_Employee WHERE EmployeeNumber = @1;", userEmployeeRef) ?? 0;
+                        Dim2 = (int?)connectionFactory.ExecuteScalar("SELECT Dim2 FROM tl_Employee WHERE EmployeeNumber = @0;", userEmployeeRef) ?? 0;
                     }
                 }
             }

@@ -1,9 +1,5 @@
 using Fennotor.Connections.Extensions;
-using Fennotor.Models;
-using Fennotor.Modules;
-using Fennotor.Security;
 using Fennotor.WorkPlan.Common.Extensions;
-using Fennotor.WorkPlan.Modules.BaseModule;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -38,9 +38,9 @@ namespace Fennotor.WorkPlan.Data.Main.Services
             // other type falls through to the exception.
             switch (workPlan.Type)
             {
-                case (int)WorkPlanRegType.RULE:
+                case (int)WorkPlanRegType.Rule:
                     return new RuleWorkPlanCopier(workPlan, workPlanDb, settings);
-                case (int)WorkPlanRegType.SINGLE:
+                case (int)WorkPlanRegType.Single:
                     return new SingleWorkPlanCopier(workPlan, workPlanDb, settings);
             }
 
@@ -134,7 +134,7 @@ namespace Fennotor.WorkPlan.Data.Main.Services
             public override void CopyDetails(EFModels.WorkPlan.WorkPlan newWorkPlan, EFModels.WorkPlan.WorkPlan workPlan)
             {
                 // Guards against a copier being built for the wrong plan type.
-                if (workPlan.Type != (int)WorkPlanRegType.RULE)
+                if (workPlan.Type != (int)WorkPlanRegType.Rule)
                 {
                     throw new Exception($"{nameof(RuleWorkPlanCopier)} cannot copy this type of workplan! (Type = {workPlan.Type})");
                 }
@@ -182,7 +182,7 @@ namespace Fennotor.WorkPlan.Data.Main.Services
 
             public override void CopyDetails(EFModels.WorkPlan.WorkPlan newWorkPlan, EFModels.WorkPlan.WorkPlan workPlan)
             {
-                if (workPlan.Type != (int)WorkPlanRegType.SINGLE)
+                if (workPlan.Type != (int)WorkPlanRegType.Single)
                 {
                     throw new Exception($"{nameof(SingleWorkPlanCopier)} cannot copy this type of workplan! (Type = {workPlan.Type})");
                 }

@@ -1,7 +1,7 @@
 namespace Fennotor.WorkPlan.Data.Main.UserActions
 {
     /// <summary>
-    /// Audit entry for a deleted absence; note the text says "avvik", not "fravær".
+    /// Audit entry for a deleted absence.
     /// </summary>
     public class DeleteAbsenceUserAction : IUserAction
     {
@@ -12,6 +12,6 @@ namespace Fennotor.WorkPlan.Data.Main.UserActions
             this.absenceRowId = absenceRowId;
         }
 
-        public string Description => $"Slettet avvik med rad-ID {absenceRowId}.";
+        public string Description => $"Slettet fravær med rad-ID {absenceRowId}.";
     }
 }

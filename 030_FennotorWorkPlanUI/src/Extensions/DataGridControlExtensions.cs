@@ -6,7 +6,7 @@ namespace Fennotor.WorkPlan.UI.Extensions
 	public static class DataGridControlExtensions
 	{
 		/// <summary>
-		/// Flag mask handed to SaveUserSettings to select which grid settings are captured.
+		/// Flag mask handed to SaveUserSettings and LoadUserSettings to select which grid settings are kept.
 		/// </summary>
 		private const UserSettings SettingsToSave = (UserSettings)0x111111;
 
@@ -16,6 +16,11 @@ namespace Fennotor.WorkPlan.UI.Extensions
 			var settings = new SettingsRepository();
 			dataGridControl.SaveUserSettings(settings, SettingsToSave);
 			return settings;
+		}
+
+		public static void LoadUserSettings(this DataGridControl dataGridControl, SettingsRepository settings)
+		{
+			dataGridControl.LoadUserSettings(settings, SettingsToSave);
 		}
 	}
 }

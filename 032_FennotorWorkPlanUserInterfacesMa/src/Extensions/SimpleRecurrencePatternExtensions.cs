@@ -41,31 +41,31 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Extensions
             {
                 switch (pattern.Frequency)
                 {
-                    case SimpleRecurrenceFrequency.Daily: 
+                    case SimpleRecurrenceFrequency.DailyInterval: 
                         template = "Every %INTERVAL% days";
                         break;
 
-                    case SimpleRecurrenceFrequency.Workday:
+                    case SimpleRecurrenceFrequency.DailyEveryWorkDay:
                         template = "Every workday";
                         break;
 
-                    case SimpleRecurrenceFrequency.WeeklyByDays:
+                    case SimpleRecurrenceFrequency.Weekly:
                         template = "Every %INTERVAL% week on %WEEKDAYS%";
                         break;
 
-                    case SimpleRecurrenceFrequency.MonthlyByDay:
+                    case SimpleRecurrenceFrequency.MonthlyDay:
                         template = "The %DAY%. day of every %INTERVAL% month";
                         break;
 
-                    case SimpleRecurrenceFrequency.MonthlyByWeekDay:
+                    case SimpleRecurrenceFrequency.MonthlyWeekDay:
                         template = "The %NUMBER%. %WEEKDAY% of every %INTERVAL% month";
                         break;
 
-                    case SimpleRecurrenceFrequency.YearlyByDate:
+                    case SimpleRecurrenceFrequency.YearlyDate:
                         template = "The %DATEOFYEAR% of every %INTERVAL% years";
                         break;
 
-                    case SimpleRecurrenceFrequency.YearlyByWeekDay:
+                    case SimpleRecurrenceFrequency.YearlyWeekDayNoOfMonth:
                         template = "The %NUMBER%. %WEEKDAY% of %MONTH% every %INTERVAL% years";
                         break;
 

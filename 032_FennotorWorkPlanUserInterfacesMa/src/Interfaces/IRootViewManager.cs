@@ -1,7 +1,6 @@
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Interfaces
 {
 	using System;
-	using View;
 
 	/// <summary>
 	/// Opens root views and reports when the last one unloads.

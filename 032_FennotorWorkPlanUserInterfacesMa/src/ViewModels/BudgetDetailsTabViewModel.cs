@@ -6,7 +6,8 @@ using JetBrains.Annotations;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
-using Fennotor.WorkPlan.Resources;
+using System.Data.Entity;
+using Fennotor.WorkPlan.UserInterfaces.Main.Selection.Filters;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
@@ -66,6 +67,58 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
         public void Save()
         {
+        }
+
+        /// <summary>
+        /// The budgets of the orders of the plans shown in the selected week (in order mode, of the
+        /// selected order). The detail columns show the budget period holding the selected date and
+        /// the hours of the order's rows counted against it.
+        /// </summary>
+        public void Refresh()
+        {
+            var date = selection.ActiveSelection.Date.Date;
+            using (var db = workPlanDbSource.CreateWorkPlanDb())
+            {
+                db.Open();
+                var orders = db.UniT.WorkPlans.Where(selection.ForGroup()).Where(selection.ActiveInWeek()).Select(wp => wp.OrderRef).Distinct().ToList();
+                if (selection.GroupMode == GroupMode.Order)
+                    orders.Add(selection.ActiveSelection.GroupRef);
+                var budgets = db.UniT.OrderBudgets.Include(b => b.Details).Where(b => orders.Contains(b.OrderRef)).OrderBy(b => b.OrderRef).ToList();
+
+                BudgetRows = new ObservableCollection<BudgetViewRow>(budgets.Select(budget =>
+                {
+                    var row = new BudgetViewRow
+                    {
+                        Id = budget.Id,
+                        OrderRef = budget.OrderRef,
+                        BudgetType = budget.BudgetTypeId,
+                        BudgetStartDate = budget.StartDate,
+                        BudgetEndDate = budget.EndDate,
+                        DetailRows = new ObservableCollection<BudgetDetailViewRow>(budget.Details.OrderBy(d => d.StartDate).Select(d => new BudgetDetailViewRow
+                        {
+                            Id = d.Id,
+                            StartDate = d.StartDate,
+                            EndDate = d.EndDate,
+                            Amount = d.Amount
+                        }))
+                    };
+
+                    var detail = budget.Details.FirstOrDefault(d => d.StartDate <= date && date <= d.EndDate);
+                    if (detail != null)
+                    {
+                        row.DetailStartDate = detail.StartDate;
+                        row.DetailEndDate = detail.EndDate;
+                        row.DetailAmount = detail.Amount;
+                        row.DetailUsedAmount = (from wpr in db.UniT.WorkPlanRows
+                                                join ha in db.UniT.HourActivity on wpr.WorkPlan.HourActivityRef equals ha.ActivityID
+                                                where wpr.WorkPlan.OrderRef == budget.OrderRef && ha.BudgetType == budget.BudgetTypeId
+                                                      && wpr.Date >= detail.StartDate && wpr.Date <= detail.EndDate
+                                                select (decimal?)wpr.Amount).Sum() ?? 0;
+                    }
+
+                    return row;
+                }));
+            }
         }
         #endregion
 

@@ -5,7 +5,8 @@ using JetBrains.Annotations;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
-using Fennotor.WorkPlan.Resources;
+using System.Linq;
+using Fennotor.WorkPlan.UserInterfaces.Main.Selection.Filters;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
@@ -81,6 +82,37 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
         public void Save()
         {
+        }
+
+        /// <summary>
+        /// The logged changes of the plans shown in the selected week, newest first.
+        /// </summary>
+        public void Refresh()
+        {
+            using (var db = workPlanDbSource.CreateWorkPlanDb())
+            {
+                db.Open();
+                var plans = db.UniT.WorkPlans.Where(selection.ForGroup()).Where(selection.ActiveInWeek());
+                var changes = (from log in db.UniT.WorkPlanChangeLogs
+                               join wp in plans on log.WorkPlanRef equals wp.Id
+                               orderby log.Date descending, log.Id descending
+                               select new { log, wp.OrderRef, wp.EmployeeRef, wp.Description }).ToList();
+                Rows = new ObservableCollection<ChangeLogRow>(changes.Select(c => new ChangeLogRow
+                {
+                    Id = c.log.Id,
+                    Date = c.log.Date,
+                    WorkPlanId = c.log.WorkPlanRef,
+                    OrderRef = c.OrderRef,
+                    EmployeeRef = c.EmployeeRef,
+                    WorkPlanDescription = c.Description,
+                    UserId = c.log.UserId,
+                    TableName = c.log.TableName,
+                    ColumnName = c.log.ColumnName,
+                    RowId = c.log.RowId,
+                    OldValue = c.log.OldValue,
+                    NewValue = c.log.NewValue
+                }));
+            }
         }
         #endregion
 

@@ -320,7 +320,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             // A weekly pattern is split into one rule per weekday, all on the same work plan. For
             // example, Monday, Wednesday and Friday give three rules, each with a single-day
             // pattern.
-            if (recurrencePattern.Frequency == Frequency.Weekly)
+            if (recurrencePattern.Frequency == SimpleRecurrenceFrequency.Weekly)
             {
                 // One clone is reused for every weekday. Its WeekDays list is cleared and refilled
                 // on each pass, so the caller's pattern is never modified.

@@ -151,10 +151,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             this.selection.SelectionChanged += selection_SelectionChanged;
             this.refreshRequester.RefreshRequested += refreshRequester_RefreshRequested;
 
-            // The employee header template replaces the default presenter only in ByEmployee mode.
+            // The employee header template replaces the default presenter only in Employee mode.
             // The mode is fixed for the lifetime of this window, because changing it opens a new
             // window.
-            if (this.selection.GroupMode == GroupMode.ByEmployee)
+            if (this.selection.GroupMode == GroupMode.Employee)
             {
                 RefSelectorPresenter.ContentTemplate = this.Resources["EmployeeSearchHeaderTemplate"] as DataTemplate;
             }
@@ -622,8 +622,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
             // Only the dimension matching the current group mode carries the selected reference;
             // the other is passed as 0.
-            var orderRef = groupMode == GroupMode.ByOrder ? selectedGroupRef : 0;
-            var employeeRef = groupMode == GroupMode.ByEmployee ? selectedGroupRef : 0;
+            var orderRef = groupMode == GroupMode.Order ? selectedGroupRef : 0;
+            var employeeRef = groupMode == GroupMode.Employee ? selectedGroupRef : 0;
 
             // The plan is refreshed only when the dialog reports that something changed.
             if (view.ShowView(orderRef, employeeRef))

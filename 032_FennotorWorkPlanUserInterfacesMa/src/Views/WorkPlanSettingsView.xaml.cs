@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
-using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels.WorkPlanSettingsViewModel;
+using static Fennotor.WorkPlan.UserInterfaces.Main.ViewModels.WorkPlanSettingsViewModel;
 using Xceed.Wpf.DataGrid;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Views

@@ -51,7 +51,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Services.Search
             // instance's lifetime.
             switch (this.selection.GroupMode)
             {
-                case GroupMode.ByOrder:
+                case GroupMode.Order:
                     // Search reads the columns back by the aliases ID and Name, and ID must be an
                     // int column.
                     sql = "SELECT o.Ordrenr AS ID, o.Kommentarer AS Name, o.Fritekst AS Fritekst FROM c..ORDRE AS o";
@@ -72,7 +72,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Services.Search
                         new CriteriaDefinition { Name = "OrderClosed", DataField = "ISNULL(o.ms_avsluttet,0)", DefaultValue = "0" },
                     };
                     break;
-                case GroupMode.ByEmployee:
+                case GroupMode.Employee:
                     // The LEFT JOINs keep employees that have no name row or no details row; a
                     // missing EmpStatus is treated as 0.
                     sql = "SELECT tle.EmployeeNumber AS ID, cn.Name AS Name FROM c..tl_Employee AS tle LEFT JOIN c..c_Name AS cn ON cn.ID = tle.NameID LEFT JOIN y..LN_EmployeeDetails lned ON lned.EmpNo=tle.EmployeeNumber";
@@ -181,18 +181,18 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Services.Search
                 // criteria the user gave.
                 if (userLocks.Dim2 > 0)
                 {
-                    if (selection.GroupMode == GroupMode.ByOrder)
+                    if (selection.GroupMode == GroupMode.Order)
                     {
                         whereList.Add("o.Dim2 = " + userLocks.Dim2.ToString());
                     }
-                    else if (selection.GroupMode == GroupMode.ByEmployee)
+                    else if (selection.GroupMode == GroupMode.Employee)
                     {
                         whereList.Add("tle.Dim2 = " + userLocks.Dim2.ToString());
                     }
                 }
                 // For non-admins searching orders with the setting on, only orders whose seller is
                 // linked to an accessible user are returned.
-                if (!uniAccessInfo.IsAdmin && selection.GroupMode == GroupMode.ByOrder &&
+                if (!uniAccessInfo.IsAdmin && selection.GroupMode == GroupMode.Order &&
                     settings.GetBool("workplan.require_order_seller_link"))
                 {
                     var accessibleUserIds = accessProvider.GetAccessibleUserIds().ToList();

@@ -1,0 +1,6 @@
+namespace Fennotor.WorkPlan.Data.NameSources
+{
+    public interface IEmployeeNameSource : INameSource
+    {
+    }
+}

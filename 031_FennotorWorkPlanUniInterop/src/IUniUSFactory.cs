@@ -1,0 +1,7 @@
+namespace Fennotor.WorkPlan.UniInterop
+{
+    public interface IUniUSFactory
+    {
+        object CreateUniUS();
+    }
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Fennotor.WorkPlan.Data;
+using Fennotor.WorkPlan.Data.Exceptions;
+using Fennotor.WorkPlan.Data.NameSources;
+using Fennotor.WorkPlan.Data.Services;
+using Fennotor.WorkPlan.Injection;
+using Xunit;
+
+namespace Fennotor.WorkPlan.Tests
+{
+    /// <summary>
+    /// A database for tests: records each statement with its parameter values and answers it
+    /// through Answer (a list answers as rows). Like SQL Server, it refuses an @N with no parameter.
+    /// </summary>
+    internal class FakeDb : IConnectionFactory
+    {
+        public List<(string Sql, object[] Args)> Statements = new List<(string, object[])>();
+        public Func<string, object[], object> Answer = (sql, args) => null;
+
+        public DbConnection CreateConnection() => new Connection(this);
+
+        private object Run(DbCommand command)
+        {
+            foreach (Match m in Regex.Matches(command.CommandText, @"@\d+"))
+                if (!command.Parameters.Contains(m.Value))
+                    throw new InvalidOperationException("Must declare the scalar variable " + m.Value);
+            var args = command.Parameters.Cast<DbParameter>().Select(p => p.Value == DBNull.Value ? null : p.Value).ToArray();
+            Statements.Add((command.CommandText, args));
+            return Answer(command.CommandText, args);
+        }
+
+        private class Connection : DbConnection
+        {
+            private readonly FakeDb db;
+            private ConnectionState state;
+            public Connection(FakeDb db) { this.db = db; }
+            public override string ConnectionString { get; set; } = "Data Source=dbhost;Initial Catalog=master";
+            public override string Database => "master";
+            public override string DataSource => "dbhost";
+            public override string ServerVersion => "";
+            public override ConnectionState State => state;
+            public override void ChangeDatabase(string databaseName) { }
+            public override void Close() { state = ConnectionState.Closed; }
+            public override void Open() { state = ConnectionState.Open; }
+            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
+            protected override DbCommand CreateDbCommand() => new Command(db, this);
+        }
+
+        private class Command : DbCommand
+        {
+            private readonly FakeDb db;
+            private readonly DbConnection connection;
+            private readonly SqlParameterCollection parameters = new SqlCommand().Parameters;
+            public Command(FakeDb db, DbConnection connection) { this.db = db; this.connection = connection; }
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            protected override DbConnection DbConnection { get => connection; set { } }
+            protected override DbParameterCollection DbParameterCollection => parameters;
+            protected override DbTransaction DbTransaction { get; set; }
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() => new SqlParameter();
+
+            public override object ExecuteScalar()
+            {
+                Assert.Equal(ConnectionState.Open, connection.State);
+                return db.Run(this);
+            }
+
+            public override int ExecuteNonQuery() => Convert.ToInt32(ExecuteScalar() ?? 0);
+
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+            {
+                var table = new DataTable();
+                table.Columns.Add("Value", typeof(object));
+                foreach (var value in (System.Collections.IEnumerable)ExecuteScalar())
+                    table.Rows.Add(value);
+                return table.CreateDataReader();
+            }
+        }
+    }
+
+    internal class FakeSettings : Dictionary<string, string>, ISettingsRepository
+    {
+        public string Get(string name) { string value; return TryGetValue(name, out value) ? value : null; }
+        public void Set(string name, string value) { this[name] = value; }
+    }
+
+    internal class FakeLogin : IUniLoginInfo
+    {
+        public int UserId { get; set; } = 5;
+        public int ClientNo { get; set; } = 12;
+        public int ClientYear { get; set; } = 2024;
+        public string UserName { get; set; }
+    }
+
+    internal class FakeAccess : IUniAccessInfo
+    {
+        public bool IsAdmin { get; set; }
+        public bool HasTimeregAllMenusAccess { get; set; }
+        public bool HasBudgetAccess { get; set; }
+        public int EmployeeRef { get; set; }
+        public bool IsEmployeeLocked { get; set; }
+    }
+
+    public class DataTests
+    {
+        [Fact]
+        public void NameSource_LooksUpEachKeyOnceAndKeepsTheName()
+        {
+            var db = new FakeDb { Answer = (sql, args) => "Order " + args[0] };
+            var source = new OrderNameSource(db);
+
+            Assert.Equal("Order 5", source.GetName(5));
+            Assert.Equal("Order 5", source.GetName(5));
+            Assert.Equal("Order 6", source.GetName(6));
+            Assert.Equal(2, db.Statements.Count);
+        }
+
+        [Fact]
+        public void WorkPlanTypeNames_AreFixedLabels()
+        {
+            var source = new WorkPlanTypeNameSource();
+
+            Assert.Equal("Regel", source.GetName((int)WorkPlanRegType.Rule));
+            Assert.Equal("Fravær", source.GetName((int)WorkPlanRegType.Absence));
+            Assert.Equal("Ukjent", source.GetName((int)WorkPlanRegType.None));
+        }
+
+        [Fact]
+        public void Registrator_MapsEachNameSourceInterfaceToItsClass_ButNotTheDimensionSource()
+        {
+            ServiceRegistrator.Initialize();
+            var registrations = ServiceImplementations.GetRegistrations();
+
+            Assert.Equal(10, registrations.Count(r => typeof(INameSource).IsAssignableFrom(r.Interface)));
+            Assert.Contains(registrations, r => r.Interface == typeof(IOrderNameSource) && r.Implementation == typeof(OrderNameSource));
+            Assert.Contains(registrations, r => r.Interface == typeof(IRecordLockService) && r.Implementation == typeof(RecordLockService));
+            Assert.DoesNotContain(registrations, r => r.Implementation == typeof(DimensionNameSource));
+        }
+
+        [Fact]
+        public void UserLocks_LockedEmployeeIsHeldToThemselvesAndTheirDepartment()
+        {
+            var db = new FakeDb { Answer = (sql, args) => 7 };
+            var settings = new FakeSettings { { "workplan.lock_employee_to_department", "true" } };
+
+            var locks = new UserLocks(db, new FakeLogin(), new FakeAccess { EmployeeRef = 42, IsEmployeeLocked = true }, settings);
+
+            Assert.Equal((42, 7), (locks.Employee, locks.Dim2));
+            Assert.Equal(new object[] { 42 }, db.Statements.Single().Args);
+        }
+
+        [Fact]
+        public void UserLocks_AdminIsNeverRestricted()
+        {
+            var db = new FakeDb { Answer = (sql, args) => 7 };
+            var settings = new FakeSettings { { "workplan.lock_employee_to_department", "true" } };
+
+            var locks = new UserLocks(db, new FakeLogin(), new FakeAccess { IsAdmin = true, EmployeeRef = 42, IsEmployeeLocked = true }, settings);
+
+            Assert.Equal((0, 0), (locks.Employee, locks.Dim2));
+            Assert.Empty(db.Statements);
+        }
+
+        [Fact]
+        public void RecordLock_OnALockedRowThrows()
+        {
+            var service = new RecordLockService(new FakeDb(), new FakeLogin());
+
+            var e = Assert.Throws<RecordLockException>(() => service.AcquireLock("Rows", 3, TimeSpan.FromMinutes(1)));
+            Assert.Equal(("Rows", 3), (e.TableName, e.RowId));
+        }
+
+        [Fact]
+        public void RecordLock_RenewsAndReleasesItsOwnLock()
+        {
+            var db = new FakeDb { Answer = (sql, args) => sql.Contains("INSERT") ? 9 : 1 };
+
+            var held = new RecordLockService(db, new FakeLogin()).AcquireLock("Rows", 3, TimeSpan.FromMinutes(1));
+            Assert.True(held.Renew());
+            held.Dispose();
+
+            Assert.Equal(new object[] { "Rows", 3, 5 }, db.Statements[0].Args.Take(3));
+            Assert.Equal(9, db.Statements[1].Args[0]);
+            Assert.Contains("DELETE", db.Statements[2].Sql);
+            Assert.Equal(new object[] { 9 }, db.Statements[2].Args);
+        }
+    }
+}
