@@ -1,3 +1,4 @@
+using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.EFModels;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Main;
@@ -79,7 +80,7 @@ WHERE Number = @0;", connectionInfo.ClientNo);
 
                 // Ids are materialized with ToList first, so the loop does not enumerate the query
                 // while saving, and the count for progress is known up front.
-                var workPlanIds = workPlanDB.UniT.WorkPlans.Where(wp => wp.Type == (int)WorkPlanType.TimeRegSheet).Select(wp => wp.Id).ToList();
+                var workPlanIds = workPlanDB.UniT.WorkPlans.Where(wp => wp.Type == (int)WorkPlanRegType.Rule).Select(wp => wp.Id).ToList();
 
                 var stopWatch = Stopwatch.StartNew();
                 var count = 0;

@@ -43,6 +43,8 @@ namespace Fennotor.WorkPlan.Data.EFModels
         public DbSet<OrderBudget> OrderBudgets { get; set; }
         public DbSet<OrderBudgetDetail> OrderBudgetDetails { get; set; }
         public DbSet<OrderBudgetDetailAdjustment> OrderBudgetDetailAdjustments { get; set; }
+        public DbSet<OrderBudgetTemplate> OrderBudgetTemplates { get; set; }
+        public DbSet<OrderBudgetTemplateDetail> OrderBudgetTemplateDetails { get; set; }
         public DbSet<Import_WorkPlan> Import_WorkPlans { get; set; }
         public DbSet<Import_WorkPlanRow> Import_WorkPlanRows { get; set; }
     }

@@ -62,7 +62,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                     .Where(row => row.Date >= weekStart && row.Date <= weekEnd && employees.Contains(row.WorkPlan.EmployeeRef)
                                   && row.WorkPlan.Type != (int)WorkPlanRegType.Absence)
                     .GroupBy(row => row.WorkPlan.EmployeeRef)
-                    .ToDictionary(byEmployee => byEmployee.Key, byEmployee => byEmployee.Sum(row => row.Amount));
+                    .Select(byEmployee => new { EmployeeRef = byEmployee.Key, Hours = byEmployee.Sum(row => row.Amount) })
+                    .ToDictionary(figure => figure.EmployeeRef, figure => figure.Hours);
 
                 Rows = new ObservableCollection<EmployeeKeyFigures>(employees.Select(employeeRef =>
                 {

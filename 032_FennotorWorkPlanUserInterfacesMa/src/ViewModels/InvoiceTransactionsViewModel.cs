@@ -12,7 +12,6 @@ using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Data.Main.Exceptions;
 using Fennotor.WorkPlan.Security;
 using System.Linq;
-using Fennotor.WorkPlan.Security.Extensions;
 using MoreLinq;
 using Fennotor.Connections.Extensions;
 using Fennotor.WorkPlan.Common;
@@ -594,7 +593,7 @@ SELECT 1 WHERE EXISTS(
                     try
                     {
                         WorkPlanDB.Open();
-                        var wp = WorkPlanDB.InsertWorkPlan(WorkPlanRegType.InvoiceBase, "Fakturerbart oppdrag");
+                        var wp = WorkPlanDB.InsertWorkPlan(WorkPlanRegType.Single, "Fakturerbart oppdrag");
                         wp.OrderRef = OrderRef;
                         wp.EmployeeRef = InvoiceEmployeeRef;
                         wp.HourActivityRef = InvoiceHourActivityRef;
@@ -667,19 +666,19 @@ SELECT 1 WHERE EXISTS(
                         var validationErrors = new List<string>();
                         if (row.OrderRef <= 0)
                         {
-                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_order"), OrderRef));
+                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_order"), row.OrderRef));
                         }
                         if (row.EmployeeRef <= 0)
                         {
-                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_employee"), InvoiceEmployeeRef));
+                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_employee"), row.EmployeeRef));
                         }
                         if (row.HourActivityRef <= 0)
                         {
-                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_houractivity"), InvoiceHourActivityRef));
+                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_houractivity"), row.HourActivityRef));
                         }
                         if (row.Amount == decimal.Zero)
                         {
-                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_amount"), InvoiceAmount));
+                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.invalid_amount"), row.Amount));
                         }
                         // The payroll activity must pass the type 10 or Payroll row test; this
                         // message does not take the ref as an argument.
@@ -690,7 +689,7 @@ SELECT 1 WHERE EXISTS(
                         var access = accessProvider.GetOrderAccess(row.OrderRef);
                         if (!access.CanWrite)
                         {
-                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.no_order_access"), OrderRef));
+                            validationErrors.Add(String.Format(strings.Get("workplan.invoice_transactions.validation_errors.no_order_access"), row.OrderRef));
                         }
 
                         if (validationErrors.Count > 0)
@@ -706,7 +705,7 @@ SELECT 1 WHERE EXISTS(
                                 WorkPlanDB.Open();
                                 // The row description becomes the work plan's text; null is stored
                                 // as an empty string.
-                                var wp = WorkPlanDB.InsertWorkPlan(WorkPlanRegType.InvoiceBase, row.Description ?? string.Empty);
+                                var wp = WorkPlanDB.InsertWorkPlan(WorkPlanRegType.Single, row.Description ?? string.Empty);
                                 wp.OrderRef = row.OrderRef;
                                 wp.EmployeeRef = row.EmployeeRef;
                                 wp.HourActivityRef = row.HourActivityRef;

@@ -513,7 +513,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                     // Only an exactly zero length is widened, so the appointment stays visible:
                     // 08:00–08:00 becomes 08:00–09:00. A ToTime earlier than FromTime passes
                     // through unchanged.
-                    if (endTime.Subtract(startTime).IsZero())
+                    if (endTime.Subtract(startTime) == TimeSpan.Zero)
                     {
                         endTime = startTime.Add(TimeSpan.FromHours(1));
                     }

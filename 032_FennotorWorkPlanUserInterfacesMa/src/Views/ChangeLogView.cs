@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Windows.Controls;
-using Fennotor.WorkPlan.UI.Commands;
 using Fennotor.WorkPlan.UI.Extensions;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;

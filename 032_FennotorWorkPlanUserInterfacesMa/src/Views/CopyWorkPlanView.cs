@@ -4,12 +4,10 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
-using Fennotor.WorkPlan.Common.Interfaces;
 using Fennotor.WorkPlan.Controls;
 using Fennotor.WorkPlan.UI.Extensions;
 using Fennotor.WorkPlan.UI.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
-using Fennotor.WorkPlan.Security.Interfaces;
 using Xceed.Wpf.DataGrid;
 using Xceed.Wpf.DataGrid.Settings;
 using Fennotor.Common.Exceptions;
@@ -19,7 +17,6 @@ using Fennotor.WorkPlan.Data.EFModels;
 using Fennotor.WorkPlan.Injection;
 using Fennotor.WorkPlan.UserInterfaces.Main.Exceptions;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
-using Fennotor.WorkPlan.Resources;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 {

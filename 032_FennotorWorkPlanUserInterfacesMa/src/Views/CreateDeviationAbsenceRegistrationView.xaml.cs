@@ -515,7 +515,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                     // only days between the row's own dates are read.
                     foreach (var wpr in db.GetRows(row.FromDate, row.ToDate,
                             x => x.WorkPlanRef == row.WorkPlanRef &&
-                                 x.WorkPlan.Type == (byte) WorkPlanType.WorkPlan).ToList()
+                                 x.WorkPlan.Type == (byte) Data.WorkPlanRegType.Rule).ToList()
                         .Where(x => x.WorkPlanRef == row.WorkPlanRef))
                     {
                         // Only rows that are not finalized, not yet transactioned, of plain work
@@ -524,7 +524,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                         // is set to 0, while rows already at 0 are skipped and get no addition
                         // either.
                         if (wpr.IsFinalized == 0 &&
-                            wpr.WorkPlan.Type == (byte) WorkPlanType.WorkPlan &&
+                            wpr.WorkPlan.Type == (byte) Data.WorkPlanRegType.Rule &&
                             wpr.Status != (byte) WorkPlanStatus.Transactioned &&
                             wpr.Amount != row.Amount)
                         {
@@ -718,7 +718,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             // runs in memory after ToList.
             var r = (from wp in db.UniT.WorkPlans
                      where wp.EmployeeRef == Employee
-                           && wp.Type == (int) WorkPlanType.WorkPlan
+                           && wp.Type == (int) Data.WorkPlanRegType.Rule
                            && wp.Rows.Any(x => x.Date >= FromDate && x.Date <= ToDate)
                      select wp)
                 .ToList()

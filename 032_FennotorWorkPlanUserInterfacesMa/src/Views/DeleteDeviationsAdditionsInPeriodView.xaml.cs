@@ -1,21 +1,14 @@
 using Fennotor.Common.Exceptions;
 using Fennotor.Common.Utils.WPF;
 using Fennotor.WorkPlan.Logging.Logging;
-using Fennotor.WorkPlan.UI.Factories;
 using Fennotor.WorkPlan.UI.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
-using Fennotor.WorkPlan.UserInterfaces.Main.Views.Interface;
 using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Fennotor.Common.Utils;
-using Fennotor.WorkPlan.Entities;
-using Fennotor.WorkPlan.Security.Activities;
-using Fennotor.WorkPlan.UserInterfaces.Main.CustomControls;
-using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels.WorkPlanActivities;
-using Fennotor.WorkPlan.UserInterfaces.Main.Views.Factories;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 {

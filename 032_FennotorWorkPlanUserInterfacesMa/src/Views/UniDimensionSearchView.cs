@@ -59,7 +59,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
           }
         }
       }
-      catch(Common.Exceptions.UserCancelledException)
+      catch(Fennotor.Common.Exceptions.UserCancelledException)
       {
 
       }

@@ -74,7 +74,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                     }
                 }
             }
-            catch (Common.Exceptions.UserCancelledException)
+            catch (Fennotor.Common.Exceptions.UserCancelledException)
             {
 
             }

@@ -96,7 +96,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                         return true;
                     }
                 }
-                catch (Common.Exceptions.UserCancelledException)
+                catch (Fennotor.Common.Exceptions.UserCancelledException)
                 {
 
                 }

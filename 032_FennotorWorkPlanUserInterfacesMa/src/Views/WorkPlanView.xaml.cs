@@ -342,7 +342,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                     // Only an ordinary row day that is not already a deviation asks whether to
                     // change the rule or just the day; single, absence and addition rows, and days
                     // that are already deviations, fall through without a prompt or write here.
-                    if (type == WorkPlanRegType.Ordinary && !day.IsDeviation)
+                    if (type == WorkPlanRegType.Rule && !day.IsDeviation)
                     {
                         // Pending changes must be saved or discarded first, because both branches
                         // below write to the database and then request a refresh that reloads the
@@ -645,7 +645,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 return false;
             }
 
-            if (row.Type != (int)WorkPlanRegType.Ordinary)
+            if (row.Type != (int)WorkPlanRegType.Rule)
             {
                 return false;
             }
@@ -724,7 +724,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 return false;
             }
 
-            if (row.Type != (int)WorkPlanRegType.Ordinary)
+            if (row.Type != (int)WorkPlanRegType.Rule)
             {
                 return false;
             }

@@ -414,6 +414,39 @@ UPDATE [WorkPlan].[Import_WorkPlans] SET Import_Status = 1 WHERE Id = @Import_Wo
                 .Index(t => t.OrderBudgetDetailId);
 
             CreateTable(
+                "WorkPlan.OrderBudgetTemplates",
+                c => new
+                {
+                    Id = c.Int(nullable: false, identity: true),
+                    Description = c.String(),
+                    OrderRef = c.Int(nullable: false),
+                    BudgetTypeId = c.Int(nullable: false),
+                    DistributionKey = c.Int(nullable: false),
+                })
+                .PrimaryKey(t => t.Id);
+
+            CreateTable(
+                "WorkPlan.OrderBudgetTemplateDetails",
+                c => new
+                {
+                    Id = c.Int(nullable: false, identity: true),
+                    OrderBudgetTemplateId = c.Int(nullable: false),
+                    DistributionMode = c.Int(nullable: false),
+                    Amount = c.Decimal(nullable: false, precision: 18, scale: 2),
+                    Monday = c.Boolean(nullable: false),
+                    Tuesday = c.Boolean(nullable: false),
+                    Wednesday = c.Boolean(nullable: false),
+                    Thursday = c.Boolean(nullable: false),
+                    Friday = c.Boolean(nullable: false),
+                    Saturday = c.Boolean(nullable: false),
+                    Sunday = c.Boolean(nullable: false),
+                    WeekdaysIntervalMode = c.Int(nullable: false),
+                })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("WorkPlan.OrderBudgetTemplates", t => t.OrderBudgetTemplateId, cascadeDelete: true)
+                .Index(t => t.OrderBudgetTemplateId);
+
+            CreateTable(
                 "WorkPlan.Import_WorkPlans",
                 c => new
                 {
@@ -467,6 +500,17 @@ UPDATE [WorkPlan].[Import_WorkPlans] SET Import_Status = 1 WHERE Id = @Import_Wo
                     Value = c.String(),
                 })
                 .PrimaryKey(t => t.Name);
+
+            CreateTable(
+                "WorkPlan.UserSettings",
+                c => new
+                {
+                    UserId = c.Int(nullable: false),
+                    Category = c.String(nullable: false, maxLength: 100),
+                    Name = c.String(nullable: false, maxLength: 100),
+                    Value = c.String(),
+                })
+                .PrimaryKey(t => new { t.UserId, t.Category, t.Name });
 
             CreateTable(
                 "WorkPlan.SupervisorUserLinks",
@@ -552,8 +596,8 @@ END");
 
             foreach (var table in new[]
                      {
-                         "Approval", "RecordLocks", "users", "SupervisorUserLinks", "Settings", "Import_WorkPlanRows", "Import_WorkPlans",
-                         "OrderBudgetDetailAdjustments", "OrderBudgetDetails", "OrderBudgets", "OrderBudgetTypes", "ChangeLog", "EmployeeColors",
+                         "Approval", "RecordLocks", "users", "SupervisorUserLinks", "UserSettings", "Settings", "Import_WorkPlanRows", "Import_WorkPlans",
+                         "OrderBudgetTemplateDetails", "OrderBudgetTemplates", "OrderBudgetDetailAdjustments", "OrderBudgetDetails", "OrderBudgets", "OrderBudgetTypes", "ChangeLog", "EmployeeColors",
                          "SubstituteCandidateLinks", "PayrollRows", "InvoiceRows", "AbsenceLinks", "AdditionLinks", "RuleLinks", "Rules", "Rows", "WorkPlans"
                      })
             {

@@ -1,3 +1,5 @@
+using Fennotor.WorkPlan.Common.Extensions;
+
 namespace Fennotor.WorkPlan.Budget.Models
 {
     /// <summary>

@@ -2,15 +2,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Fennotor.Common.Extensions.Xceed.WPF.Controls;
 using Fennotor.Common.Utils;
-using Fennotor.Common.View;
 using Fennotor.WorkPlan.Controls;
-using Fennotor.WorkPlan.Models;
-using Fennotor.WorkPlan.Recur.Models;
 using Fennotor.WorkPlan.UI.Extensions;
 using Fennotor.WorkPlan.UI.Views;
-using Fennotor.WorkPlan.Views;
 using Xceed.Wpf.DataGrid.Settings;
 
 namespace Fennotor.WorkPlan.Budget.Views

@@ -4,7 +4,6 @@ using Fennotor.Common.Utils;
 using Fennotor.Common.Utils.WPF;
 using Fennotor.WorkPlan.Controls;
 using Fennotor.WorkPlan.UI.Interfaces;
-using Fennotor.WorkPlan.UI.PageElements;
 
 namespace Fennotor.WorkPlan.Budget.Views
 {
@@ -50,6 +49,14 @@ namespace Fennotor.WorkPlan.Budget.Views
             {
                 viewModel.Generate();
             }
+        }
+
+        /// <summary>
+        /// Finish is offered on the preview page only while the generated budget is valid.
+        /// </summary>
+        private void Wizzard_OnFinish(object sender, Wizzard.FinishEventArgs e)
+        {
+            viewModel.Save();
         }
 
         private void Wizzard_OnClose(object sender, System.EventArgs e)

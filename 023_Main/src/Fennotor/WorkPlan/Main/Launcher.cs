@@ -12,7 +12,6 @@ using Fennotor.WorkPlan.Main.CoreServices;
 using Fennotor.WorkPlan.Startup;
 using Fennotor.WorkPlan.UI.Views;
 using Fennotor.WorkPlan.UserInterfaces.Main.Views;
-using UniInterop;
 using IDatabaseUpdater = Fennotor.WorkPlan.Data.IDatabaseUpdater;
 
 namespace Fennotor.WorkPlan.Main
@@ -199,6 +198,7 @@ namespace Fennotor.WorkPlan.Main
 
                 workPlanDB.CleanupAbsenceRows();
                 workPlanDB.UpdateReferences();
+                bootstrapper.Get<WorkAssignment.WorklistStartupProcedures>().RunStartupProcedures();
             }
         }
     }

@@ -1,0 +1,347 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using Fennotor.WorkPlan.Budget;
+using Fennotor.WorkPlan.Budget.Models;
+using Fennotor.WorkPlan.Budget.Services;
+using Fennotor.WorkPlan.Budget.Validation;
+using Fennotor.WorkPlan.Budget.Views;
+using Fennotor.WorkPlan.Common.Extensions;
+using Fennotor.WorkPlan.Data.EFModels.UniT;
+using Fennotor.WorkPlan.Data.EFModels.WorkPlan.Budget;
+using Xunit;
+
+namespace Fennotor.WorkPlan.Tests
+{
+    public class BudgetTests
+    {
+        static BudgetTests()
+        {
+            // A context loads EF's configuration, after which EFModelsTests could no longer add its
+            // Loaded handler.
+            RuntimeHelpers.RunClassConstructor(typeof(EFModelsTests).TypeHandle);
+        }
+
+        /// <summary>
+        /// A DbSet whose queries run on a list.
+        /// </summary>
+        private class MemorySet<T> : DbSet<T>, IQueryable<T> where T : class
+        {
+            public readonly List<T> Items = new List<T>();
+            public Action<T> OnAdd = item => { };
+
+            public override T Add(T entity) { Items.Add(entity); OnAdd(entity); return entity; }
+            public override T Remove(T entity) { Items.Remove(entity); return entity; }
+            public override IEnumerable<T> RemoveRange(IEnumerable<T> entities) { var list = entities.ToList(); list.ForEach(e => Items.Remove(e)); return list; }
+            public override DbQuery<T> Include(string path) => this;
+            Type IQueryable.ElementType => typeof(T);
+            Expression IQueryable.Expression => Items.AsQueryable().Expression;
+            IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
+            IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
+        }
+
+        /// <summary>
+        /// The budget tables as lists; every context the factory makes works on them.
+        /// </summary>
+        private class MemoryDb : IFactory<UniTDbContext>
+        {
+            public static readonly DateTime Stamp = new DateTime(2025, 5, 5);
+            public readonly MemorySet<OrderBudget> Budgets = new MemorySet<OrderBudget>();
+            public readonly MemorySet<OrderBudgetDetail> Details = new MemorySet<OrderBudgetDetail>();
+            public readonly MemorySet<OrderBudgetDetailAdjustment> Adjustments = new MemorySet<OrderBudgetDetailAdjustment>();
+            public readonly MemorySet<OrderBudgetTemplate> Templates = new MemorySet<OrderBudgetTemplate>();
+            public readonly MemorySet<OrderBudgetTemplateDetail> TemplateDetails = new MemorySet<OrderBudgetTemplateDetail>();
+
+            public MemoryDb()
+            {
+                // As EF fixes up the other end of a relation when a record is added.
+                Details.OnAdd = d => (d.Budget.Details ?? (d.Budget.Details = new List<OrderBudgetDetail>())).Add(d);
+                Adjustments.OnAdd = a => (a.Detail.Adjustments ?? (a.Detail.Adjustments = new List<OrderBudgetDetailAdjustment>())).Add(a);
+            }
+
+            public UniTDbContext Create() => new Context(this);
+
+            public OrderBudget AddBudget(int templateId, DateTime start, DateTime end, params decimal[][] periods)
+            {
+                var budget = new OrderBudget { Id = Budgets.Items.Count + 1, OrderBudgetTemplateId = templateId, OrderRef = 100, BudgetTypeId = 3, StartDate = start, EndDate = end, Details = new List<OrderBudgetDetail>() };
+                Budgets.Items.Add(budget);
+                foreach (var period in periods)
+                {
+                    var detailStart = start.AddMonths(budget.Details.Count);
+                    var detail = new OrderBudgetDetail { Id = Details.Items.Count + 10, Budget = budget, OrderBudgetId = budget.Id, StartDate = detailStart, EndDate = detailStart.AddMonths(1).AddDays(-1), OriginalAmount = period[0], Amount = period.Sum(), Adjustments = new List<OrderBudgetDetailAdjustment>() };
+                    budget.Details.Add(detail);
+                    Details.Items.Add(detail);
+                    foreach (var change in period.Skip(1))
+                    {
+                        var adjustment = new OrderBudgetDetailAdjustment { Id = Adjustments.Items.Count + 1, Detail = detail, OrderBudgetDetailId = detail.Id, AmountChange = change, Signature = "ann" };
+                        detail.Adjustments.Add(adjustment);
+                        Adjustments.Items.Add(adjustment);
+                    }
+                }
+                return budget;
+            }
+
+            public void AddTemplate(int id, DistributionKey key, decimal fixedAmount)
+            {
+                var template = new OrderBudgetTemplate { Id = id, OrderRef = 100, BudgetTypeId = 3, DistributionKey = (int)key };
+                template.Details = new List<OrderBudgetTemplateDetail> { new OrderBudgetTemplateDetail { Id = id, Template = template, DistributionMode = (int)DistributionMode.Fixed, Amount = fixedAmount } };
+                Templates.Items.Add(template);
+            }
+
+            private static void Number<T>(MemorySet<T> set, Func<T, int> getId, Action<T, int> setId) where T : class
+            {
+                foreach (var item in set.Items.Where(i => getId(i) == 0).ToList())
+                    setId(item, set.Items.Max(getId) + 1);
+            }
+
+            private class Context : UniTDbContext
+            {
+                private readonly MemoryDb db;
+
+                public Context(MemoryDb db) : base("Data Source=nohost", 1)
+                {
+                    this.db = db;
+                    OrderBudgets = db.Budgets;
+                    OrderBudgetDetails = db.Details;
+                    OrderBudgetDetailAdjustments = db.Adjustments;
+                    OrderBudgetTemplates = db.Templates;
+                    OrderBudgetTemplateDetails = db.TemplateDetails;
+                }
+
+                /// <summary>
+                /// New records get the next Id and their keys; adjustments the time the database stamps.
+                /// </summary>
+                public override int SaveChanges()
+                {
+                    Number(db.Budgets, b => b.Id, (b, id) => b.Id = id);
+                    Number(db.Details, d => d.Id, (d, id) => d.Id = id);
+                    Number(db.Adjustments, a => a.Id, (a, id) => { a.Id = id; a.Created = Stamp; });
+                    db.Details.Items.ForEach(d => d.OrderBudgetId = d.Budget.Id);
+                    db.Adjustments.Items.ForEach(a => a.OrderBudgetDetailId = a.Detail.Id);
+                    return 0;
+                }
+            }
+        }
+
+        private class Settings : Dictionary<string, string>, ISettingsRepository
+        {
+            public string Get(string name) => TryGetValue(name, out var value) ? value : null;
+            public void Set(string name, string value) => this[name] = value;
+        }
+
+        private class Login : IUniLoginInfo
+        {
+            public int UserId => 1;
+            public int ClientNo => 1;
+            public int ClientYear => 2025;
+            public string UserName => "bob";
+        }
+
+        private class BudgetTypes : IBudgetTypeService
+        {
+            public BudgetTypeModel GetBudgetType(int id) => new BudgetTypeModel { Id = id, Name = "Hours" };
+        }
+
+        private class Strings : IStringProvider
+        {
+            public string Get(string key) => key;
+            public string GetOrDefault(string key, string defaultValue) => key;
+        }
+
+        private static BudgetTemplateService TemplateService(MemoryDb db) =>
+            new BudgetTemplateService(db, new BudgetTypes(), new ValidationPipeline<BudgetTemplateModel>(new[] { new BudgetTemplateValidator() }));
+
+        private static BudgetService BudgetService(MemoryDb db) =>
+            new BudgetService(db, new Login(), new ValidationPipeline<BudgetModel>(new[] { new BudgetValidator() }), TemplateService(db));
+
+        private static string[] ErrorKeys<T>(IValidator<T> validator, T model) =>
+            new ValidationPipeline<T>(new[] { validator }).Validate(model).Errors.Select(e => e.MessageKey.Replace("workplan.budget.validation.", "")).ToArray();
+
+        private static EndDateCalculationService EndDates(int lengthYears, int method) =>
+            new EndDateCalculationService(new Settings { ["workplan.rule.default_length_years"] = lengthYears.ToString(), ["workplan.rule.default_enddate_calculation_method"] = method.ToString() });
+
+        [Theory]
+        [InlineData(0, 0, "2025-12-31")]
+        [InlineData(1, 1, "2027-01-03")]
+        public void EndDate_IsTheYearEndAfterTheRuleLength_OrTheSundayOfItsWeek(int lengthYears, int method, string expected)
+        {
+            Assert.Equal(DateTime.Parse(expected), EndDates(lengthYears, method).CalculateEndDate(new DateTime(2025, 3, 10)));
+        }
+
+        [Fact]
+        public void BudgetValidator_RefusesMissingOrderAndTypeReversedDatesAndNoPeriods()
+        {
+            var budget = new BudgetModel { StartDate = new DateTime(2025, 2, 1), EndDate = new DateTime(2025, 1, 1) };
+
+            Assert.Equal(new[] { "order_missing", "budget_type_missing", "end_before_start", "no_periods" }, ErrorKeys(new BudgetValidator(), budget));
+        }
+
+        [Fact]
+        public void BudgetValidator_RefusesPeriodsOutsideTheBudgetOrOverlapping()
+        {
+            var budget = new BudgetModel { OrderRef = 1, BudgetType = 3, StartDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 2, 28) };
+            budget.Details.Add(new BudgetDetailModel { StartDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 1, 31) });
+            budget.Details.Add(new BudgetDetailModel { StartDate = new DateTime(2025, 3, 1), EndDate = new DateTime(2025, 3, 31) });
+            budget.Details.Add(new BudgetDetailModel { StartDate = new DateTime(2025, 1, 20), EndDate = new DateTime(2025, 2, 28) });
+
+            Assert.Equal(new[] { "periods_overlap", "period_outside_budget" }, ErrorKeys(new BudgetValidator(), budget));
+        }
+
+        [Fact]
+        public void TemplateValidator_RefusesUnknownTypeAndWeekdayLineWithoutDays()
+        {
+            var template = new BudgetTemplateModel { OrderRef = 1, BudgetType = new BudgetTypeModel { Id = 9 } };
+            template.Details.Add(new BudgetTemplateDetailModel { DistributionMode = DistributionMode.Weekdays, Amount = 8 });
+
+            Assert.Equal(new[] { "budget_type_missing", "no_weekdays" }, ErrorKeys(new BudgetTemplateValidator(), template));
+        }
+
+        [Fact]
+        public void Generate_CutsMonthsToTheDates_FixedLinesByDaysAndWeekdayLinesByChosenDays()
+        {
+            var template = new BudgetTemplateModel { Id = 5, OrderRef = 100, BudgetType = new BudgetTypeModel { Id = 3 }, DistributionKey = DistributionKey.Month };
+            template.Details.Add(new BudgetTemplateDetailModel { Amount = 310 });
+            // Mondays of odd ISO weeks: 27 January, 10 and 24 February.
+            template.Details.Add(new BudgetTemplateDetailModel { DistributionMode = DistributionMode.Weekdays, Amount = 7.5m, Monday = true, WeekdaysIntervalMode = WeekdaysIntervalMode.OddWeekNumbers });
+
+            var budget = TemplateService(null).GenerateBudgetFromTemplate(template, new DateTime(2025, 1, 15), new DateTime(2025, 2, 28));
+
+            Assert.Equal(new[] { new DateTime(2025, 1, 15), new DateTime(2025, 2, 1) }, budget.Details.Select(d => d.StartDate));
+            Assert.Equal(new[] { new DateTime(2025, 1, 31), new DateTime(2025, 2, 28) }, budget.Details.Select(d => d.EndDate));
+            Assert.Equal(new[] { 177.5m, 325m }, budget.Details.Select(d => d.OriginalAmount));
+            Assert.Equal(new[] { 177.5m, 325m }, budget.Details.Select(d => d.Amount));
+        }
+
+        [Fact]
+        public void Generate_WeeksRunFromMondayToSunday()
+        {
+            var template = new BudgetTemplateModel { BudgetType = new BudgetTypeModel { Id = 3 }, DistributionKey = DistributionKey.Week };
+            template.Details.Add(new BudgetTemplateDetailModel { Amount = 70 });
+
+            var budget = TemplateService(null).GenerateBudgetFromTemplate(template, new DateTime(2025, 1, 1), new DateTime(2025, 1, 12));
+
+            Assert.Equal(new[] { new DateTime(2025, 1, 5), new DateTime(2025, 1, 12) }, budget.Details.Select(d => d.EndDate));
+            Assert.Equal(new[] { 50m, 70m }, budget.Details.Select(d => d.OriginalAmount));
+        }
+
+        [Fact]
+        public void Recalculate_TakesTheTemplatesAmountsAndKeepsPeriodsAndAdjustments()
+        {
+            var db = new MemoryDb();
+            db.AddTemplate(5, DistributionKey.Month, 300);
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 2, 28), new[] { 100m, 200m, -50m }, new[] { 100m });
+
+            var budget = BudgetService(db).RecalculateBudget(1);
+
+            Assert.Equal(new[] { 10, 11 }, budget.Details.Select(d => d.Id));
+            Assert.Equal(new[] { 300m, 300m }, budget.Details.Select(d => d.OriginalAmount));
+            Assert.Equal(new[] { 450m, 300m }, budget.Details.Select(d => d.Amount));
+            Assert.Equal(2, budget.Details[0].Adjustments.Count);
+        }
+
+        [Fact]
+        public void Recalculate_RefusesATemplateWhosePeriodsNoLongerMatch()
+        {
+            var db = new MemoryDb();
+            db.AddTemplate(5, DistributionKey.Week, 70);
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 2, 28), new[] { 100m }, new[] { 100m });
+
+            var error = Assert.Throws<Exception>(() => BudgetService(db).RecalculateBudget(1));
+            Assert.Contains("Period dates do not match", error.Message);
+        }
+
+        [Fact]
+        public void SaveBudget_RecomputesAmountsAndRemovesPeriodsThatAreGone()
+        {
+            var db = new MemoryDb();
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 2, 28), new[] { 100m, 20m }, new[] { 100m });
+            var service = BudgetService(db);
+            var budget = service.GetBudget(1);
+            budget.Details[0].OriginalAmount = 80;
+            budget.Details[0].Amount = 0;
+            budget.Details.RemoveAt(1);
+
+            service.SaveBudget(budget);
+
+            Assert.Equal(10, db.Details.Items.Single().Id);
+            Assert.Equal(100m, db.Details.Items.Single().Amount);
+            Assert.Equal(80m, db.Details.Items.Single().OriginalAmount);
+        }
+
+        [Fact]
+        public void SaveAdjustments_WritesChangedOnes_SignsNewOnes_AndSetsThePeriodAmount()
+        {
+            var db = new MemoryDb();
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 2, 28), new[] { 100m, 20m }, new[] { 100m });
+            var service = BudgetService(db);
+            var budget = service.GetBudget(1);
+            budget.Details.AcceptChanges();
+            budget.Details[0].Adjustments.AcceptChanges();
+            var detail = budget.Details[0];
+            detail.Adjustments[0].AmountChange = 25;
+            var added = new BudgetDetailAdjustmentModel { AmountChange = -30, Comment = "less" };
+            detail.Adjustments.Add(added);
+            detail.IsChanged = true;
+
+            service.SaveBudgetAdjustments(budget);
+
+            Assert.Equal(new[] { 25m, -30m }, db.Adjustments.Items.Select(a => a.AmountChange));
+            Assert.Equal(new[] { "ann", "bob" }, db.Adjustments.Items.Select(a => a.Signature));
+            Assert.Equal(95m, db.Details.Items[0].Amount);
+            Assert.Equal(95m, detail.Amount);
+            Assert.Equal(2, added.Id);
+            Assert.Equal("bob", added.Signature);
+            Assert.Equal(MemoryDb.Stamp, added.Created);
+        }
+
+        [Fact]
+        public void GenerateWizard_StartsAfterTheTemplatesLatestBudgetAndSavesTheValidPreview()
+        {
+            var db = new MemoryDb();
+            db.AddTemplate(5, DistributionKey.Month, 300);
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 12, 31));
+            var viewModel = new GenerateBudgetFromTemplateViewModel(TemplateService(db), BudgetService(db), EndDates(0, 0)) { BudgetTemplateId = 5 };
+
+            viewModel.Refresh();
+            viewModel.Generate();
+            viewModel.Save();
+
+            Assert.Equal(new DateTime(2026, 12, 31), viewModel.ToDate);
+            Assert.True(viewModel.ValidationResult.IsValid);
+            var saved = db.Budgets.Items.Last();
+            Assert.Equal(new DateTime(2026, 1, 1), saved.StartDate);
+            Assert.Equal(5, saved.OrderBudgetTemplateId);
+            Assert.Equal(12, db.Details.Items.Count(d => d.Budget == saved));
+        }
+
+        [Fact]
+        public void Renew_MakesTheNextBudgetOfEachLatestOne_AndKeepsWhyARowFailed()
+        {
+            var db = new MemoryDb();
+            db.AddTemplate(5, DistributionKey.Year, 1000);
+            db.AddBudget(5, new DateTime(2024, 1, 1), new DateTime(2024, 12, 31));
+            db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 12, 31));
+            db.AddBudget(9, new DateTime(2025, 1, 1), new DateTime(2025, 6, 30));
+            var viewModel = new RenewBudgetViewModel(BudgetService(db), TemplateService(db), EndDates(0, 0), new Strings());
+
+            viewModel.Refresh();
+            viewModel.Rows.ToList().ForEach(r => r.IsSelected = true);
+            viewModel.Renew();
+
+            Assert.Equal(new[] { 3, 2 }, viewModel.Rows.Select(r => r.Budget.Id));
+            Assert.Equal(RenewalRowStatus.Failed, viewModel.Rows[0].Status);
+            Assert.Equal(RenewalRowStatus.Renewed, viewModel.Rows[1].Status);
+            Assert.Equal("workplan.budget.messages.template_missing", viewModel.Rows[0].Message);
+            var renewed = db.Budgets.Items.Single(b => b.Id == 4);
+            Assert.Equal(new DateTime(2026, 1, 1), renewed.StartDate);
+            Assert.Equal(new DateTime(2026, 12, 31), renewed.EndDate);
+            Assert.Equal(1000m, renewed.Details.Single().Amount);
+        }
+    }
+}
