@@ -773,13 +773,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             }
 
             // After the deviation step every column other than the listed ones becomes read-only,
-            // leaving the absence activity and order as the values the user can still change.
+            // leaving the check box, the absence activity and order as the values the user can
+            // still change.
             // Reset restores the original flags.
             foreach (var c in RulesGrid.Columns)
             {
                 switch (c.FieldName)
                 {
-                    case "Chosen":
+                    case nameof(CreateDeviationAbsenceViewRow.IsSelected):
                     case nameof(CreateDeviationAbsenceViewRow.AbsenceHourActivityRef):
                     case nameof(CreateDeviationAbsenceViewRow.AbsenceOrderRef):
                         break;

@@ -7,6 +7,7 @@ using static Fennotor.WorkPlan.Controls.Wizzard;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
 using Fennotor.WorkPlan.SubstituteCandidate;
+using Fennotor.WorkPlan.UI.Extensions;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 {

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading;
+using Fennotor.WorkPlan.Common.Utils;
+using Fennotor.WorkPlan.Data.Main;
+using Fennotor.WorkPlan.Data.Main.Interfaces;
+using Fennotor.WorkPlan.Recurrence;
+using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
+using Fennotor.WorkPlan.UserInterfaces.Main.Extensions;
+using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
+using Fennotor.WorkPlan.UserInterfaces.Main.Services.Search;
+using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
+using Xunit;
+using WorkPlanEntity = Fennotor.WorkPlan.Data.EFModels.WorkPlan.WorkPlan;
+
+namespace Fennotor.WorkPlan.Tests
+{
+    public class MainWindowTests
+    {
+        private class KeyStrings : IStringProvider
+        {
+            public string Get(string key) { return key; }
+            public string GetOrDefault(string key, string defaultValue) { return defaultValue; }
+        }
+
+        private class UserSettings : Dictionary<string, string>, IGSettingsRepository
+        {
+            public string Get(string category, string name) { string value; return TryGetValue(category + "/" + name, out value) ? value : null; }
+            public void Set(string category, string name, string value) { this[category + "/" + name] = value; }
+        }
+
+        private class RecordingSearchService : ISearchService
+        {
+            private readonly SearchService criteriaSource;
+            public List<SearchCriteria> Searched;
+
+            public RecordingSearchService(ISelection selection)
+            {
+                criteriaSource = new SearchService(null, null, null, selection, null, null, null, null, new KeyStrings());
+            }
+
+            public IEnumerable<SearchCriteria> GetAvailableCriteria() { return criteriaSource.GetAvailableCriteria(); }
+
+            public IEnumerable<SearchResult> Search(IEnumerable<SearchCriteria> searchCriteria)
+            {
+                Searched = searchCriteria.ToList();
+                return new[] { new SearchResult { Id = 7100123, Description = "Cleaning" } };
+            }
+        }
+
+        private class RecordingWeekSource : IWeekViewRowSource
+        {
+            public DateTime Date;
+            public Func<WorkPlanEntity, bool> Filter;
+
+            public IEnumerable<WeekViewRow> GetWeekViewRows(DateTime currentDate, Expression<Func<WorkPlanEntity, bool>> predicate)
+            {
+                Date = currentDate;
+                Filter = predicate.Compile();
+                var row = new WeekViewRow { WorkPlanRef = 1, Description = "Cleaning" };
+                row.Days[2].Amount = 4m;
+                row.IsChanged = false;
+                return new[] { row };
+            }
+        }
+
+        private static readonly DateTime Wednesday = new DateTime(2024, 5, 8);
+
+        private static Selection NewSelection(GroupMode groupMode)
+        {
+            var selection = new Selection(groupMode);
+            selection.SetSelection(new SelectionParameters { GroupRef = 10, Date = Wednesday });
+            return selection;
+        }
+
+        [Fact]
+        public void SelectionChangeIsAnnouncedBeforeAndAfterWithAFrozenCopy()
+        {
+            var selection = NewSelection(GroupMode.Order);
+            var events = new List<string>();
+            selection.SelectionChanging += (s, e) => events.Add($"changing {e.OldSelection.GroupRef}->{e.NewSelection.GroupRef} active {selection.ActiveSelection.GroupRef}");
+            selection.SelectionChanged += (s, e) => events.Add($"changed {e.OldSelection.GroupRef}->{e.NewSelection.GroupRef} active {selection.ActiveSelection.GroupRef}");
+
+            var parameters = new SelectionParameters { GroupRef = 20, Date = Wednesday };
+            selection.SetSelection(parameters);
+            parameters.GroupRef = 30;
+
+            Assert.Equal(new[] { "changing 10->20 active 10", "changed 10->20 active 20" }, events);
+            Assert.Equal(20, selection.ActiveSelection.GroupRef);
+        }
+
+        [Fact]
+        public void CancelledSelectionChangeKeepsTheActiveSelection()
+        {
+            var selection = NewSelection(GroupMode.Order);
+            var changed = false;
+            selection.SelectionChanging += (s, e) => e.Cancel = e.NewSelection.Date > e.OldSelection.Date;
+            selection.SelectionChanged += (s, e) => changed = true;
+
+            selection.SetSelection(new SelectionParameters { GroupRef = 10, Date = Wednesday.AddDays(7) });
+
+            Assert.False(changed);
+            Assert.Equal(Wednesday, selection.ActiveSelection.Date);
+        }
+
+        [Fact]
+        public void SearchCriteriaDependOnTheGroupMode()
+        {
+            var orderCriteria = new SearchService(null, null, null, NewSelection(GroupMode.Order), null, null, null, null, new KeyStrings()).GetAvailableCriteria().ToList();
+            var employeeCriteria = new SearchService(null, null, null, NewSelection(GroupMode.Employee), null, null, null, null, new KeyStrings()).GetAvailableCriteria().ToList();
+
+            Assert.Equal("workplan.search.criteria.order.ordercomment", orderCriteria.Single(c => c.Name == "OrderComment").Description);
+            Assert.Equal("0", orderCriteria.Single(c => c.Name == "OrderClosed").SearchText);
+            Assert.All(orderCriteria, c => Assert.Equal(ComparisonMethod.Contains, c.ComparisonMethod));
+            Assert.Equal(new[] { "ID", "Name", "Dim2", "EmpStatus" }, employeeCriteria.Select(c => c.Name));
+            Assert.Throws<Exception>(() => new SearchService(null, null, null, NewSelection(GroupMode.None), null, null, null, null, new KeyStrings()));
+        }
+
+        [Fact]
+        public void LoadedSearchRunsWithTheSavedTextsOnFreshCriteria()
+        {
+            var selection = NewSelection(GroupMode.Order);
+            var service = new RecordingSearchService(selection);
+            var settings = new UserSettings();
+            var viewModel = new SearchViewModel(service, selection, settings);
+
+            viewModel.Criteria.Single(c => c.Name == "OrderComment").SearchText = "clean";
+            viewModel.Criteria.Single(c => c.Name == "OrderClosed").ComparisonMethod = ComparisonMethod.Equal;
+            viewModel.SaveSearch("Cleaning");
+            viewModel.Clear();
+            Assert.Equal("", viewModel.Criteria.Single(c => c.Name == "OrderComment").SearchText);
+
+            // Saved under the window's group mode; an employee window does not see it.
+            Assert.Empty(new SearchViewModel(new RecordingSearchService(NewSelection(GroupMode.Employee)), NewSelection(GroupMode.Employee), settings).SavedSearches);
+
+            viewModel.LoadSearch("Cleaning");
+
+            Assert.Equal("clean", service.Searched.Single(c => c.Name == "OrderComment").SearchText);
+            Assert.Equal(ComparisonMethod.Equal, service.Searched.Single(c => c.Name == "OrderClosed").ComparisonMethod);
+            Assert.Equal("workplan.search.criteria.order.id", service.Searched.Single(c => c.Name == "ID").Description);
+            Assert.Equal(7100123, viewModel.Results.Single().Id);
+
+            viewModel.DeleteSearch("Cleaning");
+            viewModel.LoadSavedSearches();
+            Assert.Empty(viewModel.SavedSearches);
+        }
+
+        [Fact]
+        public void ActivatingAResultSelectsItOnTheSameDate()
+        {
+            var selection = NewSelection(GroupMode.Employee);
+            var viewModel = new SearchViewModel(new RecordingSearchService(selection), selection, new UserSettings());
+
+            viewModel.ActivateResult(new SearchResult { Id = 4711 });
+
+            Assert.Equal(4711, selection.ActiveSelection.GroupRef);
+            Assert.Equal(Wednesday, selection.ActiveSelection.Date);
+        }
+
+        [Fact]
+        public void WeekGridHoldsTheGroupsPlansOfTheSelectedWeekAndCountsEditsAsChanges()
+        {
+            var source = new RecordingWeekSource();
+            var viewModel = new WorkPlanViewModel(NewSelection(GroupMode.Employee), source, null, null, null, null, new KeyStrings(), new IDetailTabViewModel[0]);
+
+            viewModel.Refresh();
+
+            Assert.Equal(Wednesday, source.Date);
+            Assert.Equal(new DateTime(2024, 5, 6), viewModel.WeekDates[0]);
+            Assert.Equal(new DateTime(2024, 5, 12), viewModel.WeekDates[6]);
+            Assert.True(source.Filter(new WorkPlanEntity { EmployeeRef = 10 }));
+            Assert.False(source.Filter(new WorkPlanEntity { EmployeeRef = 11, OrderRef = 10 }));
+            Assert.False(viewModel.HasChanges());
+
+            int dayIndex;
+            DayColumnUtils.GetDayIndex("Day2", out dayIndex);
+            var row = viewModel.WeekViewRows.Single();
+            row.Days[dayIndex].Amount = 7.5m;
+            Assert.True(viewModel.HasChanges());
+            // An edit taken back is no change.
+            row.Day2 = 4m;
+            Assert.False(viewModel.HasChanges());
+        }
+
+        [Fact]
+        public void RecurrenceDescriptionFollowsTheFrequency()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
+                var weekly = new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.Weekly, Interval = 2 };
+                weekly.WeekDays.AddNumberString("1,5");
+                var yearly = new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.YearlyWeekDayNoOfMonth, Interval = 1, Number = 3, WeekDay = DayOfWeek.Tuesday, Month = 2 };
+
+                Assert.Equal("Every 3 days", new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.DailyInterval, Interval = 3 }.GetRecurrenceDescription());
+                Assert.Equal("Every workday", new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.DailyEveryWorkDay }.GetRecurrenceDescription());
+                Assert.Equal("Every 2 week on monday,friday", weekly.GetRecurrenceDescription());
+                Assert.Equal("The 15. day of every 1 month", new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.MonthlyDay, Interval = 1, Day = 15 }.GetRecurrenceDescription());
+                Assert.Equal("The 3. tuesday of February every 1 years", yearly.GetRecurrenceDescription());
+                Assert.Equal("Never", new SimpleRecurrencePattern().GetRecurrenceDescription());
+                Assert.Equal("Hver 2. uke", weekly.GetRecurrenceDescription(new Dictionary<SimpleRecurrenceFrequency, string> { { SimpleRecurrenceFrequency.Weekly, "Hver %INTERVAL%. uke" } }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+    }
+}
