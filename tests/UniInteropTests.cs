@@ -13,6 +13,8 @@ namespace Fennotor.WorkPlan.Tests
             public bool Closed;
             public object US => null;
             public int UniUserID => 5;
+            public int ClientNo => 1;
+            public int ClientYear => 2026;
             public void Close() { Closed = true; }
             public int Execute(string sql, params object[] args) => throw new NotSupportedException();
             public T GetSQL<T>(string sql, params object[] args) => throw new NotSupportedException();

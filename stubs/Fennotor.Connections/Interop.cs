@@ -73,12 +73,16 @@ namespace Fennotor.Connections.UserConnectionsInterop
         {
             US = USInterop.USExtensions.CreateUS(info);
             UniUserID = info.UniUserId;
+            ClientNo = info.ClientNo;
+            ClientYear = info.ClientYear;
             connection = info.CreateUniConnectionFactory().CreateConnection();
             connection.Open();
         }
 
         public object US { get; private set; }
         public int UniUserID { get; private set; }
+        public int ClientNo { get; private set; }
+        public int ClientYear { get; private set; }
 
         private DbCommand CreateCommand(string sql, object[] args)
         {

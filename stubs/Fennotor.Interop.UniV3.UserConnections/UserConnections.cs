@@ -12,6 +12,8 @@ namespace Fennotor.Interop.UniV3.UserConnections
         /// </summary>
         object US { get; }
         int UniUserID { get; }
+        int ClientNo { get; }
+        int ClientYear { get; }
         int Execute(string sql, params object[] args);
         T GetSQL<T>(string sql, params object[] args);
         DataTable ExecuteDataTable(string sql, params object[] args);
