@@ -81,9 +81,10 @@ namespace Fennotor.WorkPlan.Tests
             form.SetSimpleRecurrencePattern(srp);
             form.Show();
             Application.DoEvents();
+            var before = Application.OpenForms.Cast<Form>().ToList();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => {
-                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f));
                 if (box == null) return;
                 timer.Stop();
                 caption = box.Text;

@@ -204,13 +204,13 @@ namespace Fennotor.WorkPlan.Import.GUI
                         catch (InvalidInputDataException errors)
                         {
                             ReportMessage(ParseMessageType.Error, "Feil i kildedata: " + errors.Message);
-                            return new WorkPlanParseResult(ParseStatus.Error, importObject);
+                            return new WorkPlanParseResult(ParseStatus.Failed, importObject);
                         }
-                        catch (OperationCanceledException) { return new WorkPlanParseResult(ParseStatus.Cancelled, importObject); }
+                        catch (OperationCanceledException) { return new WorkPlanParseResult(ParseStatus.Canceled, importObject); }
                         catch (Exception ex)
                         {
                             ReportMessage(new ParseMessage(ParseMessageType.Error, "En feil oppstod under innlesing av fil: " + ex.ToString()));
-                            return new WorkPlanParseResult(ParseStatus.Error, null);
+                            return new WorkPlanParseResult(ParseStatus.Failed, null);
                         }
 
                         // For example, plans with 3 and 4 rows give "2 planer og 7 rader".
@@ -228,7 +228,7 @@ namespace Fennotor.WorkPlan.Import.GUI
                         catch (Exception ex)
                         {
                             ReportMessage(new ParseMessage(ParseMessageType.Error, "Det oppstod en feil ved lagring av importdata fra skript:\n" + ex.ToString()));
-                            return new WorkPlanParseResult(ParseStatus.Error, importObject);
+                            return new WorkPlanParseResult(ParseStatus.Failed, importObject);
                         }
 
                         return finalResult;
@@ -244,7 +244,7 @@ namespace Fennotor.WorkPlan.Import.GUI
                 WorkPlanParseResult parseResult = task.Result;
                 // Status is checked first because a failed parse can return a null ImportObject;
                 // the short-circuit keeps WorkPlans from being read then.
-                if (parseResult.Status == ParseStatus.OK && parseResult.ImportObject.WorkPlans.Count > 0)
+                if (parseResult.Status == ParseStatus.Completed && parseResult.ImportObject.WorkPlans.Count > 0)
                 {
                     // HasImported is only ever set to true here, so it stays true through later
                     // failed or cancelled runs.
@@ -252,13 +252,13 @@ namespace Fennotor.WorkPlan.Import.GUI
                 }
                 switch (parseResult.Status)
                 {
-                    case ParseStatus.OK:
+                    case ParseStatus.Completed:
                         ReportStatus(ParseMessageType.Success, "Innlesing fullført.");
                         break;
-                    case ParseStatus.Error:
+                    case ParseStatus.Failed:
                         ReportStatus(ParseMessageType.Error, "Innlesing mislyktes.");
                         break;
-                    case ParseStatus.Cancelled:
+                    case ParseStatus.Canceled:
                         ReportStatus(ParseMessageType.Info, "Innlesing avbrutt av bruker.");
                         break;
                 }
@@ -271,12 +271,12 @@ namespace Fennotor.WorkPlan.Import.GUI
 
         private void importObject_WorkPlanRowAdded(object sender, WorkPlanImportObject.ItemEventArgs<WorkPlanImportObject.WorkPlanRow> e)
         {
-            ReportMessage(ParseMessageType.Log, "Rad funnet: " + e.Item);
+            ReportMessage(ParseMessageType.None, "Rad funnet: " + e.Item);
         }
 
         private void importObject_WorkPlanAdded(object sender, WorkPlanImportObject.ItemEventArgs<WorkPlanImportObject.WorkPlan> e)
         {
-            ReportMessage(ParseMessageType.Log, "Plan funnet: " + e.Item);
+            ReportMessage(ParseMessageType.None, "Plan funnet: " + e.Item);
         }
 
         public void Cancel()

@@ -13,7 +13,7 @@ namespace HostExample
     static class Program
     {
         [STAThread]
-        static int Main(string[] args)
+        static void Main(string[] args)
         {
             var json = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "host.json"));
             var arg = WorkPlanStartupInfo.FromJson(json).ToArg();
@@ -28,9 +28,7 @@ namespace HostExample
 
             var workPlan = new CTimWorkPlan();
             Console.WriteLine("Setup: {0}", workPlan.Setup(arg));
-            var code = workPlan.Launch();
-            Console.WriteLine("Launch: {0}", code);
-            return code;
+            Console.WriteLine("Launch: {0}", workPlan.Launch());
         }
     }
 }

@@ -79,5 +79,12 @@ namespace Fennotor.Connections.Uni.Extensions
         {
             return new UniConnectionFactory(info);
         }
+
+        public static DbConnection OpenConnection(this IUniConnectionInfo info)
+        {
+            var connection = info.CreateUniConnectionFactory().CreateConnection();
+            connection.Open();
+            return connection;
+        }
     }
 }
