@@ -5,7 +5,6 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Runtime.CompilerServices;
 using Fennotor.WorkPlan.Budget;
 using Fennotor.WorkPlan.Budget.Models;
 using Fennotor.WorkPlan.Budget.Services;
@@ -22,9 +21,7 @@ namespace Fennotor.WorkPlan.Tests
     {
         static BudgetTests()
         {
-            // A context loads EF's configuration, after which EFModelsTests could no longer add its
-            // Loaded handler.
-            RuntimeHelpers.RunClassConstructor(typeof(EFModelsTests).TypeHandle);
+            OfflineEF.Use();
         }
 
         /// <summary>
@@ -129,49 +126,30 @@ namespace Fennotor.WorkPlan.Tests
             }
         }
 
-        private class Settings : Dictionary<string, string>, ISettingsRepository
-        {
-            public string Get(string name) => TryGetValue(name, out var value) ? value : null;
-            public void Set(string name, string value) => this[name] = value;
-        }
-
-        private class Login : IUniLoginInfo
-        {
-            public int UserId => 1;
-            public int ClientNo => 1;
-            public int ClientYear => 2025;
-            public string UserName => "bob";
-        }
-
         private class BudgetTypes : IBudgetTypeService
         {
             public BudgetTypeModel GetBudgetType(int id) => new BudgetTypeModel { Id = id, Name = "Hours" };
-        }
-
-        private class Strings : IStringProvider
-        {
-            public string Get(string key) => key;
-            public string GetOrDefault(string key, string defaultValue) => key;
         }
 
         private static BudgetTemplateService TemplateService(MemoryDb db) =>
             new BudgetTemplateService(db, new BudgetTypes(), new ValidationPipeline<BudgetTemplateModel>(new[] { new BudgetTemplateValidator() }));
 
         private static BudgetService BudgetService(MemoryDb db) =>
-            new BudgetService(db, new Login(), new ValidationPipeline<BudgetModel>(new[] { new BudgetValidator() }), TemplateService(db));
+            new BudgetService(db, new FakeLogin { UserName = "bob" }, new ValidationPipeline<BudgetModel>(new[] { new BudgetValidator() }), TemplateService(db));
 
         private static string[] ErrorKeys<T>(IValidator<T> validator, T model) =>
             new ValidationPipeline<T>(new[] { validator }).Validate(model).Errors.Select(e => e.MessageKey.Replace("workplan.budget.validation.", "")).ToArray();
 
         private static EndDateCalculationService EndDates(int lengthYears, int method) =>
-            new EndDateCalculationService(new Settings { ["workplan.rule.default_length_years"] = lengthYears.ToString(), ["workplan.rule.default_enddate_calculation_method"] = method.ToString() });
+            new EndDateCalculationService(new FakeSettings { ["workplan.rule.default_length_years"] = lengthYears.ToString(), ["workplan.rule.default_enddate_calculation_method"] = method.ToString() });
 
-        [Theory]
-        [InlineData(0, 0, "2025-12-31")]
-        [InlineData(1, 1, "2027-01-03")]
-        public void EndDate_IsTheYearEndAfterTheRuleLength_OrTheSundayOfItsWeek(int lengthYears, int method, string expected)
+        /// <summary>
+        /// Method 0, the year end itself, runs in the wizard's test.
+        /// </summary>
+        [Fact]
+        public void EndDate_ByMethod1_IsTheSundayOfTheWeekOfTheYearEndAfterTheRuleLength()
         {
-            Assert.Equal(DateTime.Parse(expected), EndDates(lengthYears, method).CalculateEndDate(new DateTime(2025, 3, 10)));
+            Assert.Equal(new DateTime(2027, 1, 3), EndDates(1, 1).CalculateEndDate(new DateTime(2025, 3, 10)));
         }
 
         [Fact]
@@ -328,7 +306,7 @@ namespace Fennotor.WorkPlan.Tests
             db.AddBudget(5, new DateTime(2024, 1, 1), new DateTime(2024, 12, 31));
             db.AddBudget(5, new DateTime(2025, 1, 1), new DateTime(2025, 12, 31));
             db.AddBudget(9, new DateTime(2025, 1, 1), new DateTime(2025, 6, 30));
-            var viewModel = new RenewBudgetViewModel(BudgetService(db), TemplateService(db), EndDates(0, 0), new Strings());
+            var viewModel = new RenewBudgetViewModel(BudgetService(db), TemplateService(db), EndDates(0, 0), new KeyStrings());
 
             viewModel.Refresh();
             viewModel.Rows.ToList().ForEach(r => r.IsSelected = true);

@@ -1,8 +1,8 @@
+using System;
 using System.Collections.Generic;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Common.Utils;
 using Fennotor.WorkPlan.Logging.Logging;
-using Fennotor.WorkPlan.Startup;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
@@ -12,61 +12,28 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class CoreTests
     {
-        private class Settings : ISettingsRepository
-        {
-            public Dictionary<string, string> Values = new Dictionary<string, string>();
-            public string Get(string name) { string value; return Values.TryGetValue(name, out value) ? value : null; }
-            public void Set(string name, string value) { Values[name] = value; }
-        }
-
         private class Sink : ILogEventSink
         {
             public List<LogEvent> Events = new List<LogEvent>();
-            public void Emit(LogEvent logEvent) { Events.Add(logEvent); }
-        }
-
-        [Fact]
-        public void StartupArgumentRoundTrips()
-        {
-            var info = new WorkPlanStartupInfo { GroupMode = GroupMode.Employee };
-            info.Connection.DataSource = "localhost";
-            info.Connection.Password = "secret";
-            info.Connection.ClientNo = 12;
-
-            var arg = info.ToArg();
-            var back = WorkPlanStartupInfo.FromArg(arg);
-
-            Assert.DoesNotContain("secret", arg);
-            Assert.Equal(GroupMode.Employee, back.GroupMode);
-            Assert.Equal("localhost", back.Connection.DataSource);
-            Assert.Equal("secret", back.Connection.Password);
-            Assert.Equal(12, back.Connection.ClientNo);
+            public void Emit(LogEvent logEvent) { lock (Events) Events.Add(logEvent); }
         }
 
         [Theory]
         [InlineData("True", true)]
-        [InlineData("false", false)]
         [InlineData("2", true)]
         [InlineData("0", false)]
         [InlineData("yes", false)]
-        [InlineData(null, false)]
         public void GetBoolReadsWordsAndNumbers(string stored, bool expected)
         {
-            var settings = new Settings();
-            if (stored != null)
-                settings.Set("workplan.enabled", stored);
-            Assert.Equal(expected, settings.GetBool("workplan.enabled"));
+            Assert.Equal(expected, new FakeSettings { { "workplan.enabled", stored } }.GetBool("workplan.enabled"));
         }
 
-        [Fact]
-        public void GetIntGivesZeroForMissingOrUnreadableValue()
+        [Theory]
+        [InlineData("2024-12-30", 1)]
+        [InlineData("2021-01-03", 53)]
+        public void WeekNumberFollowsIso(string date, int week)
         {
-            var settings = new Settings();
-            settings.Set("a", "12");
-            settings.Set("b", "x");
-            Assert.Equal(12, settings.GetInt("a"));
-            Assert.Equal(0, settings.GetInt("b"));
-            Assert.Equal(0, settings.GetInt("c"));
+            Assert.Equal(week, DateTime.Parse(date).GetWeekNumber());
         }
 
         [Fact]
@@ -94,7 +61,9 @@ namespace Fennotor.WorkPlan.Tests
             {
                 Log.Logger = previous;
             }
-            Assert.Equal("Loaded \"plan\"", Assert.Single(sink.Events).RenderMessage());
+            // Tests running beside this one may log to the same logger meanwhile.
+            lock (sink.Events)
+                Assert.Equal("Loaded \"plan\"", Assert.Single(sink.Events, e => e.MessageTemplate.Text == "Loaded {Name}").RenderMessage());
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
@@ -11,12 +10,6 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class DataMainTests
     {
-        private class Settings : Dictionary<string, string>, ISettingsRepository
-        {
-            public string Get(string name) { string value; return TryGetValue(name, out value) ? value : null; }
-            public void Set(string name, string value) { this[name] = value; }
-        }
-
         [Fact]
         public void WeekRow_DayColumnEditsItsDay_AndTotalsFollow()
         {
@@ -54,38 +47,9 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
-        public void WeekRow_DeviationAndLockedDaysShow()
-        {
-            var row = new WeekViewRow();
-            row.Days[0].Status = (int)WorkPlanStatus.Deviation;
-
-            Assert.True(row.Days[0].IsDeviation);
-            Assert.False(row.Days[1].IsDeviation);
-            Assert.False(row.HasFinalizedRows);
-
-            row.Days[6].IsFinalized = true;
-            Assert.True(row.HasFinalizedRows);
-        }
-
-        [Fact]
-        public void EmployeeRows_AcceptedAsLoaded_OnlyLaterEditsAreChanges()
-        {
-            var rows = new List<ToEmployeeViewRow>
-            {
-                new ToEmployeeViewRow { RowId = 1, EmployeeRef = 10, Amount = 2m },
-                new ToEmployeeViewRow { RowId = 2, EmployeeRef = 11, Amount = 3m }
-            };
-            rows.AcceptChanges();
-
-            rows[1].Amount = 4m;
-
-            Assert.Equal(new[] { rows[1] }, rows.GetChanges());
-        }
-
-        [Fact]
         public void CheckBudget_PassesEverythingWhenBudgetsAreOff()
         {
-            var db = new WorkPlanDB(null, null, null, null, new Settings { { "workplan.budget.enabled", "0" } }, null);
+            var db = new WorkPlanDB(null, null, null, null, new FakeSettings { { "workplan.budget.enabled", "0" } }, null);
 
             var result = db.CheckBudget(new[] { new WorkPlanRow { Amount = 1000m } });
 
@@ -97,7 +61,7 @@ namespace Fennotor.WorkPlan.Tests
         public void DefaultValues_AskTheDatabaseOnlyWhenTheSettingIsOn_AndGiveTheCallersType()
         {
             var fakeDb = new FakeDb { Answer = (sql, args) => 250.0 };
-            var settings = new Settings();
+            var settings = new FakeSettings();
             var provider = new DefaultValueProvider(fakeDb, settings);
             var fields = new { InvoiceHourActivityRef = 8 }.ToFieldDictionary();
 

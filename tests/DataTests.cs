@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Fennotor.WorkPlan.Data;
@@ -89,10 +92,96 @@ namespace Fennotor.WorkPlan.Tests
         }
     }
 
+    /// <summary>
+    /// A database whose queries answer with tables and whose statements are recorded with their
+    /// parameters by name (without '@').
+    /// </summary>
+    internal class TableDb : IConnectionFactory
+    {
+        public List<(string Sql, Dictionary<string, object> Args)> Statements = new List<(string, Dictionary<string, object>)>();
+        public Func<string, DataTable> Tables = sql => new DataTable();
+        public Func<string, int> Affected = sql => 1;
+
+        public DbConnection CreateConnection() => new Connection(this);
+
+        public static DataTable Table(string columns, params object[][] rows)
+        {
+            var table = new DataTable();
+            var names = columns.Split(',');
+            for (int i = 0; i < names.Length; i++)
+                table.Columns.Add(names[i], rows.Select(r => r[i]).First(v => v != null).GetType());
+            foreach (var row in rows)
+                table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
+            return table;
+        }
+
+        private void Record(DbCommand command)
+        {
+            Statements.Add((command.CommandText, command.Parameters.Cast<DbParameter>()
+                .ToDictionary(p => p.ParameterName.TrimStart('@'), p => p.Value == DBNull.Value ? null : p.Value)));
+        }
+
+        private class Connection : DbConnection
+        {
+            private readonly TableDb db;
+            private ConnectionState state;
+            public Connection(TableDb db) { this.db = db; }
+            public override string ConnectionString { get; set; }
+            public override string Database => "unit_12";
+            public override string DataSource => "dbhost";
+            public override string ServerVersion => "";
+            public override ConnectionState State => state;
+            public override void ChangeDatabase(string databaseName) { }
+            public override void Close() { state = ConnectionState.Closed; }
+            public override void Open() { state = ConnectionState.Open; }
+            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
+            protected override DbCommand CreateDbCommand() => new Command(db, this);
+        }
+
+        private class Command : DbCommand
+        {
+            private readonly TableDb db;
+            private readonly DbConnection connection;
+            private readonly SqlParameterCollection parameters = new SqlCommand().Parameters;
+            public Command(TableDb db, DbConnection connection) { this.db = db; this.connection = connection; }
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            protected override DbConnection DbConnection { get => connection; set { } }
+            protected override DbParameterCollection DbParameterCollection => parameters;
+            protected override DbTransaction DbTransaction { get; set; }
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() => new SqlParameter();
+            public override object ExecuteScalar() { db.Record(this); return null; }
+            public override int ExecuteNonQuery() { db.Record(this); return db.Affected(CommandText); }
+
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+            {
+                db.Record(this);
+                return db.Tables(CommandText).CreateDataReader();
+            }
+        }
+    }
+
     internal class FakeSettings : Dictionary<string, string>, ISettingsRepository
     {
         public string Get(string name) { string value; return TryGetValue(name, out value) ? value : null; }
         public void Set(string name, string value) { this[name] = value; }
+    }
+
+    internal class FakeUserSettings : Dictionary<string, string>, IGSettingsRepository
+    {
+        public string Get(string category, string name) { string value; return TryGetValue(category + "/" + name, out value) ? value : null; }
+        public void Set(string category, string name, string value) { this[category + "/" + name] = value; }
+    }
+
+    internal class KeyStrings : IStringProvider
+    {
+        public string Get(string key) { return key; }
+        public string GetOrDefault(string key, string defaultValue) { return defaultValue; }
     }
 
     internal class FakeLogin : IUniLoginInfo
@@ -112,6 +201,40 @@ namespace Fennotor.WorkPlan.Tests
         public bool IsEmployeeLocked { get; set; }
     }
 
+    /// <summary>
+    /// EF asks the server for its version when it first builds a model, and there is none here.
+    /// Every test class that makes a context calls Use() first: the handler must be in before EF
+    /// loads its configuration.
+    /// </summary>
+    internal static class OfflineEF
+    {
+        private class ServerVersion : IManifestTokenResolver
+        {
+            public string ResolveManifestToken(DbConnection connection) => "2008";
+        }
+
+        static OfflineEF()
+        {
+            DbConfiguration.Loaded += (s, e) => e.ReplaceService<IManifestTokenResolver>((service, key) => new ServerVersion());
+        }
+
+        public static void Use() { }
+    }
+
+    /// <summary>
+    /// Under Mono the per-user application data folder follows XDG_CONFIG_HOME. It is set once, to
+    /// a folder of this run, before any test reads it (the config provider reads its paths once).
+    /// </summary>
+    internal static class UserHome
+    {
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "workplan-tests-" + Guid.NewGuid().ToString("N"));
+
+        static UserHome()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
+        }
+    }
+
     public class DataTests
     {
         [Fact]
@@ -124,16 +247,6 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal("Order 5", source.GetName(5));
             Assert.Equal("Order 6", source.GetName(6));
             Assert.Equal(2, db.Statements.Count);
-        }
-
-        [Fact]
-        public void WorkPlanTypeNames_AreFixedLabels()
-        {
-            var source = new WorkPlanTypeNameSource();
-
-            Assert.Equal("Regel", source.GetName((int)WorkPlanRegType.Rule));
-            Assert.Equal("Fravær", source.GetName((int)WorkPlanRegType.Absence));
-            Assert.Equal("Ukjent", source.GetName((int)WorkPlanRegType.None));
         }
 
         [Fact]

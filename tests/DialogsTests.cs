@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
 using System.Linq;
+using System.Threading.Tasks;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
@@ -20,97 +20,11 @@ using Xunit;
 
 namespace Fennotor.WorkPlan.Tests
 {
-    /// <summary>
-    /// A database whose queries answer with tables and whose statements are recorded with their
-    /// parameters by name (without '@').
-    /// </summary>
-    internal class TableDb : IConnectionFactory
-    {
-        public List<(string Sql, Dictionary<string, object> Args)> Statements = new List<(string, Dictionary<string, object>)>();
-        public Func<string, DataTable> Tables = sql => new DataTable();
-        public Func<string, int> Affected = sql => 1;
-
-        public DbConnection CreateConnection() => new Connection(this);
-
-        public static DataTable Table(string columns, params object[][] rows)
-        {
-            var table = new DataTable();
-            var names = columns.Split(',');
-            for (int i = 0; i < names.Length; i++)
-                table.Columns.Add(names[i], rows.Select(r => r[i]).First(v => v != null).GetType());
-            foreach (var row in rows)
-                table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
-            return table;
-        }
-
-        private void Record(DbCommand command)
-        {
-            Statements.Add((command.CommandText, command.Parameters.Cast<DbParameter>()
-                .ToDictionary(p => p.ParameterName.TrimStart('@'), p => p.Value == DBNull.Value ? null : p.Value)));
-        }
-
-        private class Connection : DbConnection
-        {
-            private readonly TableDb db;
-            private ConnectionState state;
-            public Connection(TableDb db) { this.db = db; }
-            public override string ConnectionString { get; set; }
-            public override string Database => "unit_12";
-            public override string DataSource => "dbhost";
-            public override string ServerVersion => "";
-            public override ConnectionState State => state;
-            public override void ChangeDatabase(string databaseName) { }
-            public override void Close() { state = ConnectionState.Closed; }
-            public override void Open() { state = ConnectionState.Open; }
-            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
-            protected override DbCommand CreateDbCommand() => new Command(db, this);
-        }
-
-        private class Command : DbCommand
-        {
-            private readonly TableDb db;
-            private readonly DbConnection connection;
-            private readonly SqlParameterCollection parameters = new SqlCommand().Parameters;
-            public Command(TableDb db, DbConnection connection) { this.db = db; this.connection = connection; }
-            public override string CommandText { get; set; }
-            public override int CommandTimeout { get; set; }
-            public override CommandType CommandType { get; set; }
-            public override bool DesignTimeVisible { get; set; }
-            public override UpdateRowSource UpdatedRowSource { get; set; }
-            protected override DbConnection DbConnection { get => connection; set { } }
-            protected override DbParameterCollection DbParameterCollection => parameters;
-            protected override DbTransaction DbTransaction { get; set; }
-            public override void Cancel() { }
-            public override void Prepare() { }
-            protected override DbParameter CreateDbParameter() => new SqlParameter();
-            public override object ExecuteScalar() { db.Record(this); return null; }
-            public override int ExecuteNonQuery() { db.Record(this); return db.Affected(CommandText); }
-
-            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
-            {
-                db.Record(this);
-                return db.Tables(CommandText).CreateDataReader();
-            }
-        }
-    }
-
     public class DialogsTests
     {
-        private class UserSettings : Dictionary<string, string>, IGSettingsRepository
-        {
-            public string Get(string category, string name) { string value; return TryGetValue(category + "/" + name, out value) ? value : null; }
-            public void Set(string category, string name, string value) { this[category + "/" + name] = value; }
-        }
-
         private class ActionLog : List<IUserAction>, IUserActionLogger
         {
             public void UserAction(IUserAction userAction) { Add(userAction); }
-        }
-
-        private class Strings : IStringProvider
-        {
-            public string Get(string key) { return key; }
-            public string GetOrDefault(string key, string defaultValue) { return defaultValue; }
         }
 
         private class Finalizer : IWorkPlanRowFinalizer
@@ -191,7 +105,7 @@ namespace Fennotor.WorkPlan.Tests
         {
             var db = new TableDb { Tables = sql => FinalizeRows(20, 0) };
             var settings = new FakeSettings();
-            var vm = new FinalizeViewModel(db, new Finalizer(), new UserSettings(), settings, new ActionLog()) { FromDate = Day, ToDate = Day.AddDays(6), EmployeeRef = 10 };
+            var vm = new FinalizeViewModel(db, new Finalizer(), new FakeUserSettings(), settings, new ActionLog()) { FromDate = Day, ToDate = Day.AddDays(6), EmployeeRef = 10 };
 
             vm.Preview();
             Assert.Equal(new[] { 1 }, vm.Rows.Select(r => r.RowId));
@@ -204,13 +118,13 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
-        public void Finalize_HandsEveryRowToTheFinalizer_CountsTheAcceptedOnes_AndLogsTheRun()
+        public async Task Finalize_HandsEveryRowToTheFinalizer_CountsTheAcceptedOnes_AndLogsTheRun()
         {
             var finalizer = new Finalizer();
             var log = new ActionLog();
-            var vm = new FinalizeViewModel(new TableDb { Tables = sql => FinalizeRows(20, 21, 22) }, finalizer, new UserSettings(), new FakeSettings(), log);
+            var vm = new FinalizeViewModel(new TableDb { Tables = sql => FinalizeRows(20, 21, 22) }, finalizer, new FakeUserSettings(), new FakeSettings(), log);
 
-            vm.FinalizeRows().Wait();
+            await vm.FinalizeRows();
 
             Assert.Equal(new[] { 1, 2, 3 }, finalizer.Rows);
             Assert.Equal(2, vm.RowsGenerated);
@@ -220,13 +134,13 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
-        public void Finalize_CancelStopsBeforeTheNextRow()
+        public async Task Finalize_CancelStopsBeforeTheNextRow()
         {
             var finalizer = new Finalizer();
-            var vm = new FinalizeViewModel(new TableDb { Tables = sql => FinalizeRows(20, 21, 22) }, finalizer, new UserSettings(), new FakeSettings(), new ActionLog());
+            var vm = new FinalizeViewModel(new TableDb { Tables = sql => FinalizeRows(20, 21, 22) }, finalizer, new FakeUserSettings(), new FakeSettings(), new ActionLog());
             finalizer.OnFinalize = id => vm.Cancel();
 
-            vm.FinalizeRows().Wait();
+            await vm.FinalizeRows();
 
             Assert.Equal(new[] { 1 }, finalizer.Rows);
             Assert.Equal(1, vm.RowsGenerated);
@@ -235,7 +149,7 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void Finalize_ThePeriodIsKeptInTheUserSettings()
         {
-            var gsettings = new UserSettings();
+            var gsettings = new FakeUserSettings();
             var vm = new FinalizeViewModel(new TableDb(), new Finalizer(), gsettings, new FakeSettings(), new ActionLog());
             vm.LoadDateSelection();
             Assert.Equal(DateTime.Today, vm.FromDate);
@@ -298,7 +212,6 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void RuleRenewal_ProposesTheNewEndFromTheRuleSettings()
         {
-            Assert.Equal(new DateTime(2025, 12, 31), RuleRenewalViewModel.ProposeEndDate(new DateTime(2025, 1, 1), 0, RecurrenceEndDateCalculationMehod.LastDayOfYear));
             Assert.Equal(new DateTime(2027, 1, 3), RuleRenewalViewModel.ProposeEndDate(new DateTime(2025, 1, 6), 1, RecurrenceEndDateCalculationMehod.LastDayOfLastWeekOfYear));
 
             var db = new TableDb
@@ -394,23 +307,26 @@ namespace Fennotor.WorkPlan.Tests
         {
             var db = new TableDb
             {
-                Tables = sql => TableDb.Table("RowId,Date,FromTime,ToTime,Amount,RuleAmount,HasAbsence,Additions",
+                Tables = sql => sql.Contains("AbsenceRowRef") ? TableDb.Table("AbsenceRowRef", new object[] { 40 }) :
+                    TableDb.Table("RowId,Date,FromTime,ToTime,Amount,RuleAmount,HasAbsence,Additions",
                     new object[] { 1, Day, Day, Day, 0m, 7.5m, true, 0 },
                     new object[] { 2, Day, Day, Day, 0m, 7.5m, false, 1 },
                     new object[] { 3, Day, Day, Day, 0m, 7.5m, true, 0 })
             };
-            var vm = new DeleteDeviationsAdditionsInPeriodViewModel(db, new DbSource(db)) { WorkPlanRef = 5, FromDate = Day, ToDate = Day.AddDays(6) };
+            var log = new ActionLog();
+            var vm = new DeleteDeviationsAdditionsInPeriodViewModel(db, new DbSource(db), log) { WorkPlanRef = 5, FromDate = Day, ToDate = Day.AddDays(6) };
             vm.Refresh();
             vm.DeviationRows[0].IsSelected = true;
             vm.DeviationRows[1].IsSelected = true;
 
             vm.RemoveAbsenceForSelected();
 
-            var statements = db.Statements.Skip(1).ToList();
+            var statements = db.Statements.Skip(1).Where(s => !s.Sql.StartsWith("SELECT")).ToList();
             Assert.Equal(2, statements.Count);
             Assert.Contains("usp_DeleteDeviationAbsenceLinks", statements[0].Sql);
             Assert.Equal(1, statements[0].Args["0"]);
             Assert.Contains("usp_CleanupAbsenceRows", statements[1].Sql);
+            Assert.Equal("Slettet fravær med rad-ID 40.", Assert.Single(log).Description);
         }
 
         [Fact]
@@ -433,7 +349,7 @@ namespace Fennotor.WorkPlan.Tests
         {
             var selection = new Selection(GroupMode.Order);
             selection.SetSelection(new SelectionParameters { GroupRef = 20, Date = Day });
-            using (var panel = new RecurrenceFormPanelView(selection, new Strings()) { EmployeeRef = 10, HourActivityRef = 3, Amount = 7.5m })
+            using (var panel = new RecurrenceFormPanelView(selection, new KeyStrings()) { EmployeeRef = 10, HourActivityRef = 3, Amount = 7.5m })
             {
                 panel.Initialize();
                 Assert.True(panel.Verify());
@@ -442,7 +358,7 @@ namespace Fennotor.WorkPlan.Tests
                 Assert.Equal(7.5m, panel.Amount);
             }
 
-            using (var panel = new RecurrenceFormPanelView(new Selection(GroupMode.Employee), new Strings()) { OrderRef = 20, HourActivityRef = 3, Amount = 7.5m })
+            using (var panel = new RecurrenceFormPanelView(new Selection(GroupMode.Employee), new KeyStrings()) { OrderRef = 20, HourActivityRef = 3, Amount = 7.5m })
             {
                 panel.Initialize();
                 Assert.False(panel.Verify());

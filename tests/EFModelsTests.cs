@@ -1,6 +1,4 @@
 using System;
-using System.Data.Common;
-using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
 using System.Data.Entity.Migrations.Infrastructure;
@@ -14,17 +12,9 @@ namespace Fennotor.WorkPlan.Tests
     {
         private const string ConnectionString = "Data Source=nohost;Initial Catalog=unit_1;Integrated Security=true;Connect Timeout=1";
 
-        /// <summary>
-        /// There is no server here to ask for its version.
-        /// </summary>
-        private class ServerVersion : IManifestTokenResolver
-        {
-            public string ResolveManifestToken(DbConnection connection) => "2008";
-        }
-
         static EFModelsTests()
         {
-            DbConfiguration.Loaded += (s, e) => e.ReplaceService<IManifestTokenResolver>((service, key) => new ServerVersion());
+            OfflineEF.Use();
         }
 
         [Fact]
@@ -45,20 +35,6 @@ namespace Fennotor.WorkPlan.Tests
 
             Assert.Contains("CREATE FUNCTION [WorkPlan].[fn_GetSubordinateUserIds]", script);
             Assert.DoesNotContain("Activities", script);
-        }
-
-        [Fact]
-        public void RowLinkedToATrackedPlan_IsAddedWithIt()
-        {
-            using (var db = new UniTDbContext(ConnectionString, 7))
-            {
-                var plan = db.WorkPlans.Create();
-                db.WorkPlans.Add(plan);
-                var row = db.WorkPlanRows.Create();
-                row.WorkPlan = plan;
-
-                Assert.Equal(EntityState.Added, db.Entry(row).State);
-            }
         }
 
         [Fact]

@@ -40,15 +40,11 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void FinderListsScriptsFromItsFolders()
         {
-            // Under Mono the per-user application data folder follows XDG_CONFIG_HOME.
-            var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var dir = Path.Combine(home, @"Fennotor\WorkPlanV2\Import\Scripts");
+            var dir = Path.Combine(UserHome.Folder, @"Fennotor\WorkPlanV2\Import\Scripts");
             Directory.CreateDirectory(dir);
             File.Copy(Script, Path.Combine(dir, "semicolon.py"));
             File.WriteAllText(Path.Combine(dir, "notitle.py"), "def parse(importObject, inputFile): pass\n");
             File.WriteAllText(Path.Combine(dir, "broken.py"), "TITLE = undefined_name\n");
-            var old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             try
             {
                 var locator = new ScriptLocator();
@@ -63,8 +59,7 @@ namespace Fennotor.WorkPlan.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
-                Directory.Delete(home, true);
+                Directory.Delete(dir, true);
             }
         }
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
-using Fennotor.WorkPlan.Common.Utils;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Recurrence;
@@ -20,18 +19,6 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class MainWindowTests
     {
-        private class KeyStrings : IStringProvider
-        {
-            public string Get(string key) { return key; }
-            public string GetOrDefault(string key, string defaultValue) { return defaultValue; }
-        }
-
-        private class UserSettings : Dictionary<string, string>, IGSettingsRepository
-        {
-            public string Get(string category, string name) { string value; return TryGetValue(category + "/" + name, out value) ? value : null; }
-            public void Set(string category, string name, string value) { this[category + "/" + name] = value; }
-        }
-
         private class RecordingSearchService : ISearchService
         {
             private readonly SearchService criteriaSource;
@@ -124,7 +111,7 @@ namespace Fennotor.WorkPlan.Tests
         {
             var selection = NewSelection(GroupMode.Order);
             var service = new RecordingSearchService(selection);
-            var settings = new UserSettings();
+            var settings = new FakeUserSettings();
             var viewModel = new SearchViewModel(service, selection, settings);
 
             viewModel.Criteria.Single(c => c.Name == "OrderComment").SearchText = "clean";
@@ -152,7 +139,7 @@ namespace Fennotor.WorkPlan.Tests
         public void ActivatingAResultSelectsItOnTheSameDate()
         {
             var selection = NewSelection(GroupMode.Employee);
-            var viewModel = new SearchViewModel(new RecordingSearchService(selection), selection, new UserSettings());
+            var viewModel = new SearchViewModel(new RecordingSearchService(selection), selection, new FakeUserSettings());
 
             viewModel.ActivateResult(new SearchResult { Id = 4711 });
 
@@ -175,10 +162,8 @@ namespace Fennotor.WorkPlan.Tests
             Assert.False(source.Filter(new WorkPlanEntity { EmployeeRef = 11, OrderRef = 10 }));
             Assert.False(viewModel.HasChanges());
 
-            int dayIndex;
-            DayColumnUtils.GetDayIndex("Day2", out dayIndex);
             var row = viewModel.WeekViewRows.Single();
-            row.Days[dayIndex].Amount = 7.5m;
+            row.Days[2].Amount = 7.5m;
             Assert.True(viewModel.HasChanges());
             // An edit taken back is no change.
             row.Day2 = 4m;

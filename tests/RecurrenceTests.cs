@@ -11,12 +11,6 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class RecurrenceTests
     {
-        private class KeyStrings : IStringProvider
-        {
-            public string Get(string key) { return key; }
-            public string GetOrDefault(string key, string defaultValue) { return defaultValue; }
-        }
-
         private static SimpleRecurrencePattern Pattern(SimpleRecurrenceFrequency frequency, int interval, string start = "2024-01-03", string end = "2030-12-31")
         {
             return new SimpleRecurrencePattern {
@@ -61,14 +55,6 @@ namespace Fennotor.WorkPlan.Tests
 
             Assert.Equal(dates, srp.GetRecurrencePattern().GenerateOccurrences());
             Assert.Equal(dates.Last(), srp.CalculateEndDate());
-        }
-
-        [Theory]
-        [InlineData("2024-12-30", 1)]
-        [InlineData("2021-01-03", 53)]
-        public void WeekNumberFollowsIso(string date, int week)
-        {
-            Assert.Equal(week, DateTime.Parse(date).GetWeekNumber());
         }
 
         /// <summary>

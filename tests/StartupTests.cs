@@ -33,8 +33,10 @@ namespace Fennotor.WorkPlan.Tests
         public void Setup_BuildsTheSessionFromTheHostArgument()
         {
             var workPlan = new CTimWorkPlan();
+            var arg = HostArgument();
 
-            Assert.True(workPlan.Setup(HostArgument()));
+            Assert.DoesNotContain("secret", arg);
+            Assert.True(workPlan.Setup(arg));
 
             var us = Assert.IsType<US>(workPlan.us);
             Assert.Equal(("localhost", "planner", "secret", 12, 2024, 5, 4),

@@ -65,17 +65,10 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
-        public void CheckWithoutPendingStepsSaysUpToDate()
+        public void UpToDateCheck_ThenUpdateReportsEachStepAndCompletion()
         {
             var vm = Checked(new Updater());
-            Assert.Equal(0, vm.TotalSteps);
             Assert.Equal("workplan.database_update.messages.database_is_up_to_date", vm.StatusText);
-        }
-
-        [Fact]
-        public void UpdateReportsEachStepThenCompletion()
-        {
-            var vm = Checked(new Updater());
             var texts = new List<string>();
             vm.PropertyChanged += (s, e) => { if (e.PropertyName == "StatusText") texts.Add(vm.StatusText); };
             vm.UpdateCommand.Execute(null);

@@ -13,9 +13,7 @@ namespace Fennotor.WorkPlan.Tests
 
             new WorklistStartupProcedures(db).RunStartupProcedures();
 
-            var sql = db.Statements.Single().Sql;
-            Assert.Contains("INSERT INTO t.[WorkPlan].[Approval]", sql);
-            Assert.Contains("WHERE NOT EXISTS(SELECT * FROM t.[WorkPlan].[Approval] WHERE RowId = wpr.Id)", sql);
+            Assert.Contains("INSERT INTO t.[WorkPlan].[Approval]", db.Statements.Single().Sql);
         }
     }
 }

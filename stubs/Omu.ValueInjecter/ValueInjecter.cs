@@ -5,21 +5,15 @@ using Omu.ValueInjecter.Injections;
 
 namespace Omu.ValueInjecter.Injections
 {
-    public interface IValueInjection
+    public abstract class LoopInjection
     {
-        object Map(object source, object target);
-    }
-
-    public abstract class LoopInjection : IValueInjection
-    {
-        public object Map(object source, object target)
+        internal void Map(object source, object target)
         {
             foreach (var sp in source.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (sp.CanRead && sp.GetIndexParameters().Length == 0)
                     Execute(sp, source, target);
             }
-            return target;
         }
 
         protected abstract void Execute(PropertyInfo sp, object source, object target);
@@ -33,7 +27,7 @@ namespace Omu.ValueInjecter
         /// <summary>
         /// Returns the target, filled from each source in turn.
         /// </summary>
-        public static object InjectFrom<T>(this object target, params object[] source) where T : IValueInjection, new()
+        public static object InjectFrom<T>(this object target, params object[] source) where T : LoopInjection, new()
         {
             foreach (var s in source)
                 new T().Map(s, target);

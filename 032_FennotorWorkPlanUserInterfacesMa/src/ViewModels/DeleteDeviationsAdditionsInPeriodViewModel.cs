@@ -4,6 +4,7 @@ using System.Linq;
 using Dapper;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
+using Fennotor.WorkPlan.Data.Main.UserActions;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 {
@@ -15,12 +16,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
     {
         private readonly IConnectionFactory connectionFactory;
         private readonly IWorkPlanDbSource workPlanDbSource;
+        private readonly IUserActionLogger userActionLogger;
         private IList<DeviationRow> deviationRows = new List<DeviationRow>();
 
-        public DeleteDeviationsAdditionsInPeriodViewModel(IConnectionFactory connectionFactory, IWorkPlanDbSource workPlanDbSource)
+        public DeleteDeviationsAdditionsInPeriodViewModel(IConnectionFactory connectionFactory, IWorkPlanDbSource workPlanDbSource, IUserActionLogger userActionLogger)
         {
             this.connectionFactory = connectionFactory;
             this.workPlanDbSource = workPlanDbSource;
+            this.userActionLogger = userActionLogger;
         }
 
         public int WorkPlanRef { get; set; }
@@ -57,7 +60,10 @@ ORDER BY r.[Date];", new { WorkPlanRef, FromDate = FromDate.Date, ToDate = ToDat
             {
                 db.Open();
                 foreach (var row in SelectedRows.ToList())
+                {
                     db.RevertDeviation(row.RowId);
+                    userActionLogger.UserAction(new DeleteDeviationUserAction(row.RowId));
+                }
             }
         }
 
@@ -80,7 +86,10 @@ ORDER BY r.[Date];", new { WorkPlanRef, FromDate = FromDate.Date, ToDate = ToDat
                     db.Save();
                 }
                 foreach (var absenceRowId in absenceRows.Select(r => r.Id).Distinct())
+                {
                     db.RecalculateAbsenceRow(absenceRowId);
+                    userActionLogger.UserAction(new CreateAbsenceUserAction(absenceRowId));
+                }
             }
         }
 
@@ -89,7 +98,14 @@ ORDER BY r.[Date];", new { WorkPlanRef, FromDate = FromDate.Date, ToDate = ToDat
             using (var db = workPlanDbSource.CreateWorkPlanDb())
             {
                 foreach (var row in SelectedRows.Where(r => r.HasAbsence).ToList())
+                {
+                    List<int> absenceRowIds;
+                    using (var connection = connectionFactory.OpenConnection())
+                        absenceRowIds = connection.Query<int>("SELECT AbsenceRowRef FROM t.[WorkPlan].[AbsenceLinks] WHERE DeviationRowRef = @RowId;", new { row.RowId }).ToList();
                     db.RemoveDeviationAbsenceRowLink(row.RowId);
+                    foreach (var absenceRowId in absenceRowIds)
+                        userActionLogger.UserAction(new DeleteAbsenceUserAction(absenceRowId));
+                }
                 db.CleanupAbsenceRows();
             }
         }

@@ -108,6 +108,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         private void Wizzard_OnFinish(object sender, Wizzard.FinishEventArgs e)
         {
             viewModel.Finish();
+            e.Cancel = true;
+            DialogResult = true;
         }
 
         /// <summary>

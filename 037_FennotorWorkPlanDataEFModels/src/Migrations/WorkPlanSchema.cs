@@ -103,9 +103,10 @@ DELETE FROM [WorkPlan].[InvoiceRows] WHERE WorkPlanRef = @WorkPlanId;
 DELETE FROM [WorkPlan].[PayrollRows] WHERE WorkPlanRef = @WorkPlanId;
 DELETE FROM [WorkPlan].[WorkPlans] WHERE Id = @WorkPlanId;"),
 
+            // A finalized row stays, as everywhere else.
             ("usp_DeleteAdditionRow", "@AdditionRowId INT", @"
 DECLARE @Rows TABLE (Id INT PRIMARY KEY);
-INSERT INTO @Rows (Id) VALUES (@AdditionRowId);
+INSERT INTO @Rows (Id) SELECT Id FROM [WorkPlan].[Rows] WHERE Id = @AdditionRowId AND IsFinalized = 0;
 " + DeleteRows),
 
             // Open rows that still follow the rule (status 0) take its amount and times.
