@@ -18,33 +18,27 @@ using Xunit;
 namespace Fennotor.WorkPlan.Tests
 {
     /// <summary>
-    /// A database for tests: records each statement with its parameter values and answers it
-    /// through Answer (a list answers as rows). Like SQL Server, it refuses an @N with no parameter.
+    /// The ADO.NET plumbing the test databases share: each command hands its work to the database.
     /// </summary>
-    internal class FakeDb : IConnectionFactory
+    internal abstract class FakeConnectionFactory : IConnectionFactory
     {
-        public List<(string Sql, object[] Args)> Statements = new List<(string, object[])>();
-        public Func<string, object[], object> Answer = (sql, args) => null;
+        private readonly string database;
+
+        protected FakeConnectionFactory(string database) { this.database = database; }
 
         public DbConnection CreateConnection() => new Connection(this);
 
-        private object Run(DbCommand command)
-        {
-            foreach (Match m in Regex.Matches(command.CommandText, @"@\d+"))
-                if (!command.Parameters.Contains(m.Value))
-                    throw new InvalidOperationException("Must declare the scalar variable " + m.Value);
-            var args = command.Parameters.Cast<DbParameter>().Select(p => p.Value == DBNull.Value ? null : p.Value).ToArray();
-            Statements.Add((command.CommandText, args));
-            return Answer(command.CommandText, args);
-        }
+        protected abstract object Scalar(DbCommand command);
+        protected abstract int NonQuery(DbCommand command);
+        protected abstract DbDataReader Reader(DbCommand command);
 
         private class Connection : DbConnection
         {
-            private readonly FakeDb db;
+            private readonly FakeConnectionFactory db;
             private ConnectionState state;
-            public Connection(FakeDb db) { this.db = db; }
-            public override string ConnectionString { get; set; } = "Data Source=dbhost;Initial Catalog=master";
-            public override string Database => "master";
+            public Connection(FakeConnectionFactory db) { this.db = db; ConnectionString = "Data Source=dbhost;Initial Catalog=" + db.database; }
+            public override string ConnectionString { get; set; }
+            public override string Database => db.database;
             public override string DataSource => "dbhost";
             public override string ServerVersion => "";
             public override ConnectionState State => state;
@@ -57,10 +51,10 @@ namespace Fennotor.WorkPlan.Tests
 
         private class Command : DbCommand
         {
-            private readonly FakeDb db;
+            private readonly FakeConnectionFactory db;
             private readonly DbConnection connection;
             private readonly SqlParameterCollection parameters = new SqlCommand().Parameters;
-            public Command(FakeDb db, DbConnection connection) { this.db = db; this.connection = connection; }
+            public Command(FakeConnectionFactory db, DbConnection connection) { this.db = db; this.connection = connection; }
             public override string CommandText { get; set; }
             public override int CommandTimeout { get; set; }
             public override CommandType CommandType { get; set; }
@@ -72,23 +66,43 @@ namespace Fennotor.WorkPlan.Tests
             public override void Cancel() { }
             public override void Prepare() { }
             protected override DbParameter CreateDbParameter() => new SqlParameter();
+            public override object ExecuteScalar() => db.Scalar(this);
+            public override int ExecuteNonQuery() => db.NonQuery(this);
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => db.Reader(this);
+        }
+    }
 
-            public override object ExecuteScalar()
-            {
-                Assert.Equal(ConnectionState.Open, connection.State);
-                return db.Run(this);
-            }
+    /// <summary>
+    /// A database for tests: records each statement with its parameter values and answers it
+    /// through Answer (a list answers as rows). Like SQL Server, it refuses an @N with no parameter.
+    /// </summary>
+    internal class FakeDb : FakeConnectionFactory
+    {
+        public List<(string Sql, object[] Args)> Statements = new List<(string, object[])>();
+        public Func<string, object[], object> Answer = (sql, args) => null;
 
-            public override int ExecuteNonQuery() => Convert.ToInt32(ExecuteScalar() ?? 0);
+        public FakeDb() : base("master") { }
 
-            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
-            {
-                var table = new DataTable();
-                table.Columns.Add("Value", typeof(object));
-                foreach (var value in (System.Collections.IEnumerable)ExecuteScalar())
-                    table.Rows.Add(value);
-                return table.CreateDataReader();
-            }
+        protected override object Scalar(DbCommand command)
+        {
+            Assert.Equal(ConnectionState.Open, command.Connection.State);
+            foreach (Match m in Regex.Matches(command.CommandText, @"@\d+"))
+                if (!command.Parameters.Contains(m.Value))
+                    throw new InvalidOperationException("Must declare the scalar variable " + m.Value);
+            var args = command.Parameters.Cast<DbParameter>().Select(p => p.Value == DBNull.Value ? null : p.Value).ToArray();
+            Statements.Add((command.CommandText, args));
+            return Answer(command.CommandText, args);
+        }
+
+        protected override int NonQuery(DbCommand command) => Convert.ToInt32(Scalar(command) ?? 0);
+
+        protected override DbDataReader Reader(DbCommand command)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Value", typeof(object));
+            foreach (var value in (System.Collections.IEnumerable)Scalar(command))
+                table.Rows.Add(value);
+            return table.CreateDataReader();
         }
     }
 
@@ -96,13 +110,13 @@ namespace Fennotor.WorkPlan.Tests
     /// A database whose queries answer with tables and whose statements are recorded with their
     /// parameters by name (without '@').
     /// </summary>
-    internal class TableDb : IConnectionFactory
+    internal class TableDb : FakeConnectionFactory
     {
         public List<(string Sql, Dictionary<string, object> Args)> Statements = new List<(string, Dictionary<string, object>)>();
         public Func<string, DataTable> Tables = sql => new DataTable();
         public Func<string, int> Affected = sql => 1;
 
-        public DbConnection CreateConnection() => new Connection(this);
+        public TableDb() : base("unit_12") { }
 
         public static DataTable Table(string columns, params object[][] rows)
         {
@@ -121,49 +135,9 @@ namespace Fennotor.WorkPlan.Tests
                 .ToDictionary(p => p.ParameterName.TrimStart('@'), p => p.Value == DBNull.Value ? null : p.Value)));
         }
 
-        private class Connection : DbConnection
-        {
-            private readonly TableDb db;
-            private ConnectionState state;
-            public Connection(TableDb db) { this.db = db; }
-            public override string ConnectionString { get; set; }
-            public override string Database => "unit_12";
-            public override string DataSource => "dbhost";
-            public override string ServerVersion => "";
-            public override ConnectionState State => state;
-            public override void ChangeDatabase(string databaseName) { }
-            public override void Close() { state = ConnectionState.Closed; }
-            public override void Open() { state = ConnectionState.Open; }
-            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => throw new NotSupportedException();
-            protected override DbCommand CreateDbCommand() => new Command(db, this);
-        }
-
-        private class Command : DbCommand
-        {
-            private readonly TableDb db;
-            private readonly DbConnection connection;
-            private readonly SqlParameterCollection parameters = new SqlCommand().Parameters;
-            public Command(TableDb db, DbConnection connection) { this.db = db; this.connection = connection; }
-            public override string CommandText { get; set; }
-            public override int CommandTimeout { get; set; }
-            public override CommandType CommandType { get; set; }
-            public override bool DesignTimeVisible { get; set; }
-            public override UpdateRowSource UpdatedRowSource { get; set; }
-            protected override DbConnection DbConnection { get => connection; set { } }
-            protected override DbParameterCollection DbParameterCollection => parameters;
-            protected override DbTransaction DbTransaction { get; set; }
-            public override void Cancel() { }
-            public override void Prepare() { }
-            protected override DbParameter CreateDbParameter() => new SqlParameter();
-            public override object ExecuteScalar() { db.Record(this); return null; }
-            public override int ExecuteNonQuery() { db.Record(this); return db.Affected(CommandText); }
-
-            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
-            {
-                db.Record(this);
-                return db.Tables(CommandText).CreateDataReader();
-            }
-        }
+        protected override object Scalar(DbCommand command) { Record(command); return null; }
+        protected override int NonQuery(DbCommand command) { Record(command); return Affected(command.CommandText); }
+        protected override DbDataReader Reader(DbCommand command) { Record(command); return Tables(command.CommandText).CreateDataReader(); }
     }
 
     internal class FakeSettings : Dictionary<string, string>, ISettingsRepository
