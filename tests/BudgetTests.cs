@@ -143,15 +143,6 @@ namespace Fennotor.WorkPlan.Tests
         private static EndDateCalculationService EndDates(int lengthYears, int method) =>
             new EndDateCalculationService(new FakeSettings { ["workplan.rule.default_length_years"] = lengthYears.ToString(), ["workplan.rule.default_enddate_calculation_method"] = method.ToString() });
 
-        /// <summary>
-        /// Method 0, the year end itself, runs in the wizard's test.
-        /// </summary>
-        [Fact]
-        public void EndDate_ByMethod1_IsTheSundayOfTheWeekOfTheYearEndAfterTheRuleLength()
-        {
-            Assert.Equal(new DateTime(2027, 1, 3), EndDates(1, 1).CalculateEndDate(new DateTime(2025, 3, 10)));
-        }
-
         [Fact]
         public void BudgetValidator_RefusesMissingOrderAndTypeReversedDatesAndNoPeriods()
         {

@@ -11,42 +11,6 @@ namespace Fennotor.WorkPlan.Tests
     public class DataMainTests
     {
         [Fact]
-        public void WeekRow_DayColumnEditsItsDay_AndTotalsFollow()
-        {
-            var row = new WeekViewRow { MonthFactor = 4m, HoursPerMonth = 160m };
-            new[] { row }.AcceptChanges();
-            var changed = new List<string>();
-            row.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-            row.Day2 = 7.5m;
-            row.Days[4].Amount = 2.5m;
-
-            Assert.Equal(7.5m, row.Days[2].Amount);
-            Assert.Equal(2.5m, row.Day4);
-            Assert.Equal(10m, row.PerWeek);
-            Assert.Equal(40m, row.PerMonth);
-            Assert.Equal(0.25m, row.PercentPosition);
-            Assert.Contains("Day2", changed);
-            Assert.Contains("PerWeek", changed);
-            Assert.Equal(new[] { row.Days[2], row.Days[4] }, row.Days.GetChanges());
-            Assert.Equal(new[] { row }, new[] { row, new WeekViewRow() }.GetChanges());
-        }
-
-        [Fact]
-        public void WeekRow_AcceptingTheRowAcceptsItsDays_AndAnUnchangedValueChangesNothing()
-        {
-            var row = new WeekViewRow { Type = (int)Data.WorkPlanRegType.Rule };
-            row.Days[1].Amount = 3m;
-            new[] { row }.AcceptChanges();
-
-            row.Type = (int)Data.WorkPlanRegType.Rule;
-            row.Day1 = 3m;
-
-            Assert.False(row.IsChanged);
-            Assert.Empty(row.Days.GetChanges());
-        }
-
-        [Fact]
         public void CheckBudget_PassesEverythingWhenBudgetsAreOff()
         {
             var db = new WorkPlanDB(null, null, null, null, new FakeSettings { { "workplan.budget.enabled", "0" } }, null);

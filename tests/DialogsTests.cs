@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
+using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
@@ -212,20 +213,18 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void RuleRenewal_ProposesTheNewEndFromTheRuleSettings()
         {
-            Assert.Equal(new DateTime(2027, 1, 3), RuleRenewalViewModel.ProposeEndDate(new DateTime(2025, 1, 6), 1, RecurrenceEndDateCalculationMehod.LastDayOfLastWeekOfYear));
-
             var db = new TableDb
             {
                 Tables = sql => TableDb.Table("WorkPlanId,OrderRef,EmployeeRef,HourActivityRef,Description,StartDate,EndDate",
                     new object[] { 5, 20, 10, 3, "Rule", new DateTime(2024, 1, 1), new DateTime(2024, 12, 31) })
             };
-            var settings = new FakeSettings { ["workplan.rule.default_length_years"] = "1" };
-            var vm = new RuleRenewalViewModel(db, new DbSource(db), settings) { OrderRef = 20 };
+            var settings = new FakeSettings { ["workplan.rule.default_length_years"] = "1", ["workplan.rule.default_enddate_calculation_method"] = "1" };
+            var vm = new RuleRenewalViewModel(db, new DbSource(db), new EndDateCalculationService(settings)) { OrderRef = 20 };
 
             vm.Refresh();
 
             Assert.Equal(20, db.Statements.Single().Args["OrderRef"]);
-            Assert.Equal(new DateTime(2026, 12, 31), vm.Rules.Single().NewEndDate);
+            Assert.Equal(new DateTime(2027, 1, 3), vm.Rules.Single().NewEndDate);
             Assert.Equal(RenewableRuleStatus.None, vm.Rules.Single().Status);
         }
 

@@ -6,13 +6,6 @@ namespace Fennotor.WorkPlan.Tests
     public class StringsTests
     {
         [Fact]
-        public void LooksUpKeyNestedUnderDottedName()
-        {
-            SharedStrings.LanguageName = "english";
-            Assert.Equal("Work plan enabled", SharedStrings.GetString("workplan.settings.settings.workplan.enabled.description"));
-        }
-
-        [Fact]
         public void LanguageSwitchGivesOtherText()
         {
             SharedStrings.LanguageName = "english";

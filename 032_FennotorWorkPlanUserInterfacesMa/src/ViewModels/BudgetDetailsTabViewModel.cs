@@ -6,6 +6,7 @@ using JetBrains.Annotations;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
+using Fennotor.WorkPlan.Resources;
 using System.Data.Entity;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection.Filters;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
@@ -109,11 +110,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                         row.DetailStartDate = detail.StartDate;
                         row.DetailEndDate = detail.EndDate;
                         row.DetailAmount = detail.Amount;
-                        row.DetailUsedAmount = (from wpr in db.UniT.WorkPlanRows
-                                                join ha in db.UniT.HourActivity on wpr.WorkPlan.HourActivityRef equals ha.ActivityID
-                                                where wpr.WorkPlan.OrderRef == budget.OrderRef && ha.BudgetType == budget.BudgetTypeId
-                                                      && wpr.Date >= detail.StartDate && wpr.Date <= detail.EndDate
-                                                select (decimal?)wpr.Amount).Sum() ?? 0;
+                        row.DetailUsedAmount = db.GetSumHoursInPeriod(budget.OrderRef, budget.BudgetTypeId, detail.StartDate, detail.EndDate, wpr => true);
                     }
 
                     return row;

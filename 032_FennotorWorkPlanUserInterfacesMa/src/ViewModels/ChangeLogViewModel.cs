@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
+using Fennotor.WorkPlan.Resources;
 using System.Linq;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection.Filters;
 using Fennotor.WorkPlan.Data.Main.Interfaces;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Dapper;
 using Fennotor.Common.Utils.WPF;
+using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Enums;
@@ -22,18 +23,18 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
     {
         private readonly IConnectionFactory connectionFactory;
         private readonly IWorkPlanDbSource workPlanDbSource;
-        private readonly ISettingsRepository settings;
+        private readonly IEndDateCalculationService endDateCalculationService;
         private CancellationTokenSource cancellation;
         private IList<RenewableRule> rules = new List<RenewableRule>();
         private bool isRenewing;
         private bool isGroupByVisible;
         private bool isFilterRowVisible;
 
-        public RuleRenewalViewModel(IConnectionFactory connectionFactory, IWorkPlanDbSource workPlanDbSource, ISettingsRepository settings)
+        public RuleRenewalViewModel(IConnectionFactory connectionFactory, IWorkPlanDbSource workPlanDbSource, IEndDateCalculationService endDateCalculationService)
         {
             this.connectionFactory = connectionFactory;
             this.workPlanDbSource = workPlanDbSource;
-            this.settings = settings;
+            this.endDateCalculationService = endDateCalculationService;
             RefreshCommand = new DelegateCommand(o => Refresh(), o => !IsRenewing);
             RenewCommand = new DelegateCommand(o => StartRenewal(), o => !IsRenewing);
         }
@@ -76,8 +77,6 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
         public void Refresh()
         {
-            var years = settings.GetInt("workplan.rule.default_length_years");
-            var method = (RecurrenceEndDateCalculationMehod)settings.GetInt("workplan.rule.default_enddate_calculation_method");
             using (var connection = connectionFactory.OpenConnection())
             {
                 Rules = connection.Query<RenewableRule>(@"SELECT Id AS WorkPlanId, OrderRef, EmployeeRef, HourActivityRef, Description, StartDate, EndDate
@@ -88,17 +87,7 @@ WHERE [Type] = 1 AND EndDate BETWEEN @Today AND @ExpiresBefore
 ORDER BY EndDate, OrderRef;", new { DateTime.Today, ExpiresBefore, OrderRef, Dim1, Dim2, Dim3, Dim4 }).ToList();
             }
             foreach (var rule in Rules)
-                rule.NewEndDate = ProposeEndDate(rule.EndDate.AddDays(1), years, method);
-        }
-
-        /// <summary>
-        /// December 31 of the start's year plus the given years; for LastDayOfLastWeekOfYear the
-        /// Sunday of that day's week.
-        /// </summary>
-        public static DateTime ProposeEndDate(DateTime start, int years, RecurrenceEndDateCalculationMehod method)
-        {
-            var end = new DateTime(start.Year + years, 12, 31);
-            return method == RecurrenceEndDateCalculationMehod.LastDayOfLastWeekOfYear ? end.DateByDayOfWeek(DayOfWeek.Sunday).Date : end;
+                rule.NewEndDate = endDateCalculationService.CalculateEndDate(rule.EndDate.AddDays(1));
         }
 
         /// <summary>

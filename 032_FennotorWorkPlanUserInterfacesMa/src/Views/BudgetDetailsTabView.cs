@@ -15,6 +15,7 @@ using Fennotor.WorkPlan.Data.EFModels;
 using Fennotor.WorkPlan.Data.Main.Exceptions;
 using Fennotor.WorkPlan.DefaultValues;
 using Fennotor.WorkPlan.Injection;
+using Fennotor.WorkPlan.Resources;
 using Fennotor.WorkPlan.Security;
 using Fennotor.WorkPlan.Strings;
 using Fennotor.WorkPlan.UI.Extensions;

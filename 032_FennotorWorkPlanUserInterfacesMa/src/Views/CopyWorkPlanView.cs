@@ -17,6 +17,7 @@ using Fennotor.WorkPlan.Data.EFModels;
 using Fennotor.WorkPlan.Injection;
 using Fennotor.WorkPlan.UserInterfaces.Main.Exceptions;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
+using Fennotor.WorkPlan.Resources;
 
 namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 {

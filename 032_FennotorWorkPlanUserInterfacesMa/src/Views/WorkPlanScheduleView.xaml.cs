@@ -191,7 +191,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             scheduler.Arrange(newRenderSize);
 
             // 4. Print the scheduler as a 2D visual.
-            dialog.PrintVisual(scheduler, "WorkPlan " + selection.GroupMode.ToString() + " " + viewModel.GroupsText + " " + CurrentDate.ToString("yyyy-MM-dd"));
+            dialog.PrintVisual(scheduler, "WorkPlan " + selection.GroupMode.ToString() + " " + String.Join(",", viewModel.Groups) + " " + CurrentDate.ToString("yyyy-MM-dd"));
 
             // Removing the transform lets the control lay itself out again at window size after
             // printing.

@@ -196,7 +196,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Services.Search
                     settings.GetBool("workplan.require_order_seller_link"))
                 {
                     var accessibleUserIds = accessProvider.GetAccessibleUserIds().ToList();
-                    whereList.Add("EXISTS(SELECT * FROM c..Selger WHERE Nr = o.Selgernr1 AND Bruker_ID IN (" + string.Join(",", accessibleUserIds.Select(id => id.ToString()).DefaultIfEmpty("NULL")) + "))");
+                    whereList.Add("EXISTS(SELECT * FROM c..Selger WHERE Nr = o.Selgernr1 AND Bruker_ID IN (" + string.Join(",", accessibleUserIds) + "))");
                 }
                 // All conditions are joined with AND. With none, the whole table is returned.
                 if (whereList.Count > 0)
