@@ -12,13 +12,9 @@ namespace Fennotor.Connections.Sql.Databases
 {
     public interface IConnection
     {
-        /// <summary>
-        /// The SQL with its database prefixes replaced by the client's database names.
-        /// </summary>
-        string MapDatabases(string sql);
     }
 
-    public class Connection : DbConnection, IConnection
+    public class Connection : DbConnection
     {
         // A prefix counts only in a three-part name: "t..X", "t.dbo.X", "t.[WorkPlan].[X]".
         private static readonly Regex PrefixRegex = new Regex(@"(?<![\w\]\.@#$])(\w+)\.(?=\.|(\w+|\[[^\]]+\])\.(\w|\[))");
@@ -32,7 +28,7 @@ namespace Fennotor.Connections.Sql.Databases
             this.databases = databases;
         }
 
-        public string MapDatabases(string sql)
+        private string MapDatabases(string sql)
         {
             return sql == null ? null : PrefixRegex.Replace(sql, m => MapDatabase(m.Groups[1].Value) + ".");
         }

@@ -28,9 +28,6 @@ namespace Telerik.Windows.Controls
             "CurrentDate", typeof(DateTime), typeof(RadScheduleView),
             new FrameworkPropertyMetadata(DateTime.Today, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnRangePropertyChanged));
 
-        public static readonly DependencyProperty ActiveViewDefinitionIndexProperty = DependencyProperty.Register(
-            "ActiveViewDefinitionIndex", typeof(int), typeof(RadScheduleView), new FrameworkPropertyMetadata(0, OnRangePropertyChanged));
-
         public event EventHandler VisibleRangeChanged;
         public event EventHandler<AppointmentCreatingEventArgs> AppointmentCreating;
         public event EventHandler<AppointmentDeletingEventArgs> AppointmentDeleting;
@@ -64,25 +61,11 @@ namespace Telerik.Windows.Controls
             set { SetValue(CurrentDateProperty, value); }
         }
 
-        public int ActiveViewDefinitionIndex
-        {
-            get { return (int)GetValue(ActiveViewDefinitionIndexProperty); }
-            set { SetValue(ActiveViewDefinitionIndexProperty, value); }
-        }
-
         /// <summary>
-        /// The days the active view definition shows around the current date; one day without definitions.
+        /// The day of the current date: this plain view has no view switching, so the day view
+        /// stays the active one.
         /// </summary>
-        public DateSpan VisibleRange
-        {
-            get
-            {
-                var index = ActiveViewDefinitionIndex;
-                var definition = index >= 0 && index < ViewDefinitions.Count ? ViewDefinitions[index] : new DayViewDefinition();
-                var start = definition.GetVisibleStart(CurrentDate.Date);
-                return new DateSpan(start, start.AddDays(definition.VisibleDays));
-            }
-        }
+        public DateSpan VisibleRange => new DateSpan(CurrentDate.Date, CurrentDate.Date.AddDays(1));
 
         private static void OnRangePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -97,48 +80,22 @@ namespace Telerik.Windows.Controls
 
     public class WeekViewDefinition : ViewDefinitionBase
     {
-        public WeekViewDefinition()
-        {
-            VisibleDays = 7;
-        }
-
-        protected internal override DateTime GetVisibleStart(DateTime date)
-        {
-            var firstDay = CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-            return date.AddDays(-(((int)date.DayOfWeek - (int)firstDay + 7) % 7));
-        }
     }
 
     public class MonthViewDefinition : ViewDefinitionBase
     {
-        public MonthViewDefinition()
-        {
-            VisibleDays = 42;
-            Orientation = Orientation.Horizontal;
-        }
-
-        protected internal override DateTime GetVisibleStart(DateTime date) => new DateTime(date.Year, date.Month, 1);
     }
 
     public class TimelineViewDefinition : ViewDefinitionBase
     {
-        public TimelineViewDefinition()
-        {
-            VisibleDays = 7;
-            Orientation = Orientation.Horizontal;
-        }
     }
 
     /// <summary>
-    /// Picks the horizontal or the vertical style after the orientation of the active view definition.
+    /// Has no style of its own; a derived selector picks one.
     /// </summary>
     public class OrientedAppointmentItemStyleSelector : StyleSelector
     {
-        public Style HorizontalStyle { get; set; }
-        public Style VerticalStyle { get; set; }
-
-        public virtual Style SelectStyle(object item, DependencyObject container, ViewDefinitionBase activeViewDefinition) =>
-            activeViewDefinition?.Orientation == Orientation.Horizontal ? HorizontalStyle : VerticalStyle;
+        public virtual Style SelectStyle(object item, DependencyObject container, ViewDefinitionBase activeViewDefinition) => null;
     }
 
     /// <summary>
@@ -171,10 +128,6 @@ namespace Telerik.Windows.Controls.ScheduleView
     {
         public TimeSpan DayStartTime { get; set; } = TimeSpan.Zero;
         public TimeSpan DayEndTime { get; set; } = TimeSpan.FromDays(1);
-        public int VisibleDays { get; set; } = 1;
-        public Orientation Orientation { get; set; } = Orientation.Vertical;
-
-        protected internal virtual DateTime GetVisibleStart(DateTime date) => date;
     }
 
     public class DateSpan
@@ -195,9 +148,6 @@ namespace Telerik.Windows.Controls.ScheduleView
 
     public interface IAppointment
     {
-        DateTime Start { get; set; }
-        DateTime End { get; set; }
-        string Subject { get; set; }
     }
 
     public class Appointment : IAppointment
@@ -228,7 +178,6 @@ namespace Telerik.Windows.Controls.ScheduleView
 
     public interface IResourceType
     {
-        string Name { get; }
     }
 
     /// <summary>
@@ -238,11 +187,9 @@ namespace Telerik.Windows.Controls.ScheduleView
     {
         public ResourceType(string name)
         {
-            Name = name;
             Resources = new ResourceCollection(name);
         }
 
-        public string Name { get; }
         public ResourceCollection Resources { get; }
     }
 
