@@ -126,13 +126,8 @@ namespace Fennotor.WorkPlan.Tests
             }
         }
 
-        private class BudgetTypes : IBudgetTypeService
-        {
-            public BudgetTypeModel GetBudgetType(int id) => new BudgetTypeModel { Id = id, Name = "Hours" };
-        }
-
         private static BudgetTemplateService TemplateService(MemoryDb db) =>
-            new BudgetTemplateService(db, new BudgetTypes(), new ValidationPipeline<BudgetTemplateModel>(new[] { new BudgetTemplateValidator() }));
+            new BudgetTemplateService(db, new BudgetTypeService(new FakeDb()), new ValidationPipeline<BudgetTemplateModel>(new[] { new BudgetTemplateValidator() }));
 
         private static BudgetService BudgetService(MemoryDb db) =>
             new BudgetService(db, new FakeLogin { UserName = "bob" }, new ValidationPipeline<BudgetModel>(new[] { new BudgetValidator() }), TemplateService(db));
@@ -172,12 +167,29 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
-        public void TemplateValidator_RefusesUnknownTypeAndWeekdayLineWithoutDays()
+        public void TemplateValidator_RefusesMissingTypeAndWeekdayLineWithoutDays()
         {
-            var template = new BudgetTemplateModel { OrderRef = 1, BudgetType = new BudgetTypeModel { Id = 9 } };
+            var template = new BudgetTemplateModel { OrderRef = 1 };
             template.Details.Add(new BudgetTemplateDetailModel { DistributionMode = DistributionMode.Weekdays, Amount = 8 });
 
             Assert.Equal(new[] { "budget_type_missing", "no_weekdays" }, ErrorKeys(new BudgetTemplateValidator(), template));
+        }
+
+        /// <summary>
+        /// The budget type table is empty here, as the migration makes it.
+        /// </summary>
+        [Fact]
+        public void TemplateView_SavesANewTemplateWhoseTypeTheTableDoesNotName()
+        {
+            var db = new MemoryDb();
+            var viewModel = new BudgetTemplateViewModel(TemplateService(db), new BudgetTypeService(new FakeDb()), null, null);
+            viewModel.Load(0);
+            viewModel.Template.OrderRef = 100;
+            viewModel.BudgetTypeId = 4;
+            viewModel.Template.Details.Add(new BudgetTemplateDetailModel { Amount = 10 });
+
+            Assert.True(viewModel.Save(), viewModel.ErrorText);
+            Assert.Equal(4, db.Templates.Items.Single().BudgetTypeId);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.IO;
 using Fennotor.WorkPlan.Configuration;
+using Fennotor.WorkPlan.Logging.Serilog;
+using Serilog;
 using Xunit;
 
 namespace Fennotor.WorkPlan.Tests
@@ -23,6 +25,27 @@ namespace Fennotor.WorkPlan.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void Serilog_WritesDebugLinesWhenVerbosityIsDebug()
+        {
+            var file = Path.Combine(UserHome.Folder, "Fennotor", "WorkPlanV2", "config.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "{ \"verbosity\": \"Debug\" }");
+            try
+            {
+                SerilogLogging.Initialize("SerilogTest");
+                Log.Debug("A debug line");
+                Log.CloseAndFlush();
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            var log = Assert.Single(Directory.GetFiles(UserHome.Folder, "SerilogTest_*.log", SearchOption.AllDirectories));
+            Assert.Contains("A debug line", File.ReadAllText(log));
         }
     }
 }

@@ -196,8 +196,9 @@ namespace Fennotor.WorkPlan.Tests
     }
 
     /// <summary>
-    /// Under Mono the per-user application data folder follows XDG_CONFIG_HOME. It is set once, to
-    /// a folder of this run, before any test reads it (the config provider reads its paths once).
+    /// Under Mono the per-user application data folders follow XDG_CONFIG_HOME and XDG_DATA_HOME.
+    /// They are set once, to a folder of this run, before any test reads them (the config provider
+    /// reads its paths once).
     /// </summary>
     internal static class UserHome
     {
@@ -206,6 +207,7 @@ namespace Fennotor.WorkPlan.Tests
         static UserHome()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
         }
     }
 

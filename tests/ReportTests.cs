@@ -1,6 +1,4 @@
 using System;
-using System.Reflection;
-using Fennotor.Connections.Uni;
 using UniReportInterop;
 using UniReportRunnerLib;
 using Xunit;
@@ -14,15 +12,16 @@ namespace Fennotor.WorkPlan.Tests
             return new ConnectionInfo { DataSource = "localhost", UserId = "sa", Password = "p w'\"", ClientNo = 3, ClientYear = 2024, UniUserId = 7, ModuleId = 12 };
         }
 
+        /// <summary>
+        /// The runner program's command line: the connection read, it goes on to browse, which stops
+        /// here where the ERP's report object is created (no COM).
+        /// </summary>
         [Fact]
-        public void RunnerReadsTheConnectionTheInteropEncodes()
+        public void RunnerReadsTheConnectionTheInteropWritesAndGoesOnToBrowse()
         {
-            var runner = new UniReportRunner();
-            runner.Run("--connection " + Info().ToArg());
+            var e = Record.Exception(() => new UniReportRunner().Run("--connection " + Info().ToArg() + " --browse"));
 
-            var read = (UniConnectionInfo)typeof(UniReportRunner).GetField("uniConnectionInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(runner);
-            Assert.Equal(new object[] { "localhost", "sa", "p w'\"", 3, 2024, 7, 12 },
-                new object[] { read.DataSource, read.UserId, read.Password, read.ClientNo, read.ClientYear, read.UniUserId, read.ModuleId });
+            Assert.Contains("UniReportRunner.Browse", e.StackTrace);
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace Fennotor.WorkPlan.Logging.Serilog
 
 			var logLevel = LogLevelToSerilogLevel(Config.Verbosity);
 			var logger = new LoggerConfiguration();
+			logger.MinimumLevel.Is(logLevel);
 			logger.Enrich.WithThreadId();
 			// 1024*1024*1024 caps the file at 1 GiB.
 			logger.WriteTo.File(logPath, logLevel, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss} [{Level:u3}] [{ThreadId}] {Message:lj}{NewLine}{Exception}", fileSizeLimitBytes: 1024 * 1024 * 1024);

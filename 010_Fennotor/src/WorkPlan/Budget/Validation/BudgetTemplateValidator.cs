@@ -5,7 +5,7 @@ using Fennotor.WorkPlan.Budget.Models;
 namespace Fennotor.WorkPlan.Budget.Validation
 {
     /// <summary>
-    /// A template needs an order, a known budget type and amount lines; a line per weekday needs a
+    /// A template needs an order, a budget type and amount lines; a line per weekday needs a
     /// weekday.
     /// </summary>
     public class BudgetTemplateValidator : IValidator<BudgetTemplateModel>
@@ -14,8 +14,7 @@ namespace Fennotor.WorkPlan.Budget.Validation
         {
             if (model.OrderRef <= 0)
                 yield return new ValidationError("workplan.budget.validation.order_missing");
-            // A type id that the budget type table lacks is kept without a name.
-            if (model.BudgetType?.Name == null)
+            if ((model.BudgetType?.Id ?? 0) <= 0)
                 yield return new ValidationError("workplan.budget.validation.budget_type_missing");
             if (model.Details.Count == 0)
                 yield return new ValidationError("workplan.budget.validation.no_amount_lines");

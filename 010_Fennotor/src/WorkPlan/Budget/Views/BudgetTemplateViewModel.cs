@@ -45,7 +45,7 @@ namespace Fennotor.WorkPlan.Budget.Views
         public BudgetTemplateModel Template { get => template; private set => Set(ref template, value); }
 
         /// <summary>
-        /// Looks the type up; an unknown id is kept without a name, which validation refuses.
+        /// Looks the type up; an id that the budget type table lacks is kept without a name.
         /// </summary>
         public int BudgetTypeId
         {

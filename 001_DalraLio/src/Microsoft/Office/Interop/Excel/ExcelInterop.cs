@@ -42,6 +42,7 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     [ComImport]
     [Guid("000208D8-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface _Worksheet
     {
@@ -67,6 +68,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [ComImport]
     [Guid("000208D8-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Worksheet : _Worksheet
     {
@@ -74,6 +76,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [ComImport]
     [Guid("000208D5-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Application
     {
@@ -113,6 +116,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [ComImport]
     [Guid("000208DA-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Workbook
     {
@@ -128,6 +132,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [ComImport]
     [Guid("000208D7-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Sheets : System.Collections.IEnumerable
     {
@@ -155,6 +160,7 @@ namespace Microsoft.Office.Interop.Excel
     /// </summary>
     [ComImport]
     [Guid("000208DB-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [DefaultMember("_Default")]
     public interface Workbooks : System.Collections.IEnumerable
@@ -173,12 +179,11 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>
-    /// Dual interface: vtable slot order follows declaration order, so members must not be
-    /// reordered, added or removed in between.
+    /// Dispatch interface: calls go by DispId, so members need not follow Excel's vtable order.
     /// </summary>
     [Guid("00020846-0000-0000-C000-000000000046")]
     [ComImport]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Range : System.Collections.IEnumerable
     {
@@ -277,7 +282,7 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     [Guid("00020855-0000-0000-C000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface Borders : System.Collections.IEnumerable
@@ -298,7 +303,7 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     [Guid("00020870-0000-0000-C000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface Interior
@@ -323,7 +328,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [Guid("0002084D-0000-0000-C000-000000000046")]
     [ComImport]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     public interface Font
     {
@@ -390,7 +395,7 @@ namespace Microsoft.Office.Interop.Excel
 
     [Guid("00020854-0000-0000-C000-000000000046")]
     [TypeIdentifier]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImport]
     public interface Border
     {
