@@ -1,15 +1,22 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
+using Fennotor.WorkPlan.Data.EFModels.UniT;
+using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Recurrence;
+using Fennotor.WorkPlan.UserInterfaces.Main;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
+using Fennotor.WorkPlan.UserInterfaces.Main.Prompts;
 using Fennotor.WorkPlan.UserInterfaces.Main.Extensions;
 using Fennotor.WorkPlan.UserInterfaces.Main.Selection;
+using Fennotor.WorkPlan.UserInterfaces.Main.Services;
 using Fennotor.WorkPlan.UserInterfaces.Main.Services.Search;
 using Fennotor.WorkPlan.UserInterfaces.Main.ViewModels;
 using Xunit;
@@ -54,7 +61,69 @@ namespace Fennotor.WorkPlan.Tests
             }
         }
 
+        /// <summary>
+        /// A DbSet whose queries run on a list.
+        /// </summary>
+        private class MemorySet<T> : DbSet<T>, IQueryable<T> where T : class, new()
+        {
+            public readonly List<T> Items = new List<T>();
+
+            public override T Create() => new T();
+            public override T Add(T entity) { Items.Add(entity); return entity; }
+            public override System.Data.Entity.Infrastructure.DbQuery<T> Include(string path) => this;
+            Type IQueryable.ElementType => typeof(T);
+            Expression IQueryable.Expression => Items.AsQueryable().Expression;
+            IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
+            IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Plan 1 and the plans' tables as lists; each WorkPlanDB it makes works on them, and a
+        /// save numbers the new rows.
+        /// </summary>
+        private class MemoryDb : IWorkPlanDbSource, IFactory<UniTDbContext>
+        {
+            public readonly FakeDb Commands = new FakeDb();
+            public readonly FakeSettings Settings = new FakeSettings();
+            public readonly MemorySet<WorkPlanEntity> Plans = new MemorySet<WorkPlanEntity> { Items = { new WorkPlanEntity { Id = 1 } } };
+            public readonly MemorySet<WorkPlanRow> Rows = new MemorySet<WorkPlanRow>();
+            public readonly MemorySet<HourActivity> Activities = new MemorySet<HourActivity>();
+
+            public ISettingsRepository GetSettings() => Settings;
+            public System.Data.Common.DbConnection CreateConnection() => Commands.CreateConnection();
+            public WorkPlanDB CreateWorkPlanDb() => new WorkPlanDB(Commands, null, this, new FakeLogin(), Settings, null);
+            public UniTDbContext Create() => new Context(this);
+
+            private class Context : UniTDbContext
+            {
+                private readonly MemoryDb db;
+
+                public Context(MemoryDb db) : base("Data Source=nohost", 1)
+                {
+                    this.db = db;
+                    WorkPlans = db.Plans;
+                    WorkPlanRows = db.Rows;
+                    HourActivity = db.Activities;
+                    OrderBudgets = new MemorySet<Data.EFModels.WorkPlan.Budget.OrderBudget>();
+                }
+
+                public override int SaveChanges()
+                {
+                    db.Rows.Items.Where(row => row.Id == 0).ToList().ForEach(row => row.Id = db.Rows.Items.Max(r => r.Id) + 1);
+                    return 0;
+                }
+            }
+        }
+
         private static readonly DateTime Wednesday = new DateTime(2024, 5, 8);
+
+        private static WorkPlanViewModel WeekGrid(MemoryDb db)
+        {
+            var viewModel = new WorkPlanViewModel(NewSelection(GroupMode.Employee), new RecordingWeekSource(), db, null, db.Settings, null, new KeyStrings(), null, null, new IDetailTabViewModel[0]);
+            viewModel.Refresh();
+            return viewModel;
+        }
 
         private static Selection NewSelection(GroupMode groupMode)
         {
@@ -151,7 +220,7 @@ namespace Fennotor.WorkPlan.Tests
         public void WeekGridHoldsTheGroupsPlansOfTheSelectedWeekAndCountsEditsAsChanges()
         {
             var source = new RecordingWeekSource();
-            var viewModel = new WorkPlanViewModel(NewSelection(GroupMode.Employee), source, null, null, null, null, new KeyStrings(), new IDetailTabViewModel[0]);
+            var viewModel = new WorkPlanViewModel(NewSelection(GroupMode.Employee), source, null, null, null, null, new KeyStrings(), null, null, new IDetailTabViewModel[0]);
 
             viewModel.Refresh();
 
@@ -168,6 +237,56 @@ namespace Fennotor.WorkPlan.Tests
             // An edit taken back is no change.
             row.Day2 = 4m;
             Assert.False(viewModel.HasChanges());
+        }
+
+        [Fact]
+        public void SavingADayTwiceWritesOneRow()
+        {
+            var db = new MemoryDb();
+            var viewModel = WeekGrid(db);
+            var day = viewModel.WeekViewRows.Single().Days[2];
+
+            day.Amount = 7.5m;
+            viewModel.Save();
+            day.Amount = 8m;
+            viewModel.Save();
+
+            var row = db.Rows.Items.Single();
+            Assert.Equal((Wednesday, 8m, row.Id), (row.Date, row.Amount, day.RowId));
+        }
+
+        [Fact]
+        public void RefusedSaveKeepsTheEditsAndStopsTheDelete()
+        {
+            var db = new MemoryDb { Settings = { { "workplan.budget.enabled", "1" } }, Activities = { Items = { new HourActivity { BudgetType = 3 } } } };
+            var viewModel = WeekGrid(db);
+            var shown = 0;
+            viewModel.ConfirmDeleteWorkPlanPrompt = new DelegatePrompt<ConfirmDeleteWorkPlanPromptArgs>(args => args.ConfirmDeletion = true);
+            viewModel.UnsavedChangesPrompt = new DelegatePrompt<UnsavedChangesPromptArgs>(args => args.Response = UnsavedChangesResponse.Save);
+            viewModel.BudgetNotValidPrompt = new DelegatePrompt<BudgetNotValidPromptArgs>(args => shown++);
+            var row = viewModel.WeekViewRows.Single();
+            row.Days[2].Amount = 7.5m;
+
+            viewModel.DeleteWorkPlanCommand.Execute(row);
+
+            Assert.Equal(1, shown);
+            Assert.True(viewModel.HasChanges());
+            Assert.Empty(db.Commands.Statements);
+        }
+
+        [Fact]
+        public void CancelledSelectionChangeLeavesTheHeaderOnTheSelectionInForce()
+        {
+            var selection = new Selection(GroupMode.None);
+            selection.SetSelection(new SelectionParameters { GroupRef = 10, Date = new DateTime(2024, 3, 6) });
+            var viewModel = new MainViewModel(null, null, new FakeDb(), null, new FakeLogin(), new FakeSettings(), null, null, selection, new UserNotifier(), null, new KeyStrings());
+            // As the main window does when its unsaved-changes prompt is answered Cancel.
+            selection.SelectionChanging += (s, e) => e.Cancel = true;
+
+            viewModel.SelectedDate = new DateTime(2025, 3, 5);
+            viewModel.GroupRef = 20;
+
+            Assert.Equal((10, new DateTime(2024, 3, 6)), (viewModel.GroupRef, viewModel.SelectedDate));
         }
 
         [Fact]

@@ -148,6 +148,12 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 // other parameters are kept.
                 var newSelectionParameters = new SelectionParameters(selection.ActiveSelection) {GroupRef = newGroupRef};
                 selection.SetSelection(newSelectionParameters);
+                // A cancelled change leaves the old selection in force, and the header shows it.
+                if (selection.ActiveSelection.GroupRef != newGroupRef)
+                {
+                    groupRef = selection.ActiveSelection.GroupRef;
+                    OnPropertyChanged("GroupRef");
+                }
             }
         }
         /// <summary>
@@ -171,6 +177,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
                 var newSelectionParameters = new SelectionParameters(selection.ActiveSelection) {Date = value};
                 selection.SetSelection(newSelectionParameters);
+                if (selection.ActiveSelection.Date != value)
+                {
+                    selectedDate = selection.ActiveSelection.Date;
+                    OnPropertyChanged("WeekText");
+                    OnPropertyChanged("DateRangeText");
+                    OnPropertyChanged("SelectedDate");
+                }
             }
         }
         /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Fennotor.Common.Utils.WPF;
+using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
@@ -35,6 +36,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
         private readonly ISettingsRepository settings;
         private readonly IUserActionLogger userActionLogger;
         private readonly IStringProvider strings;
+        private readonly IUserNotifier userNotifier;
+        private readonly IEndDateCalculationService endDateCalculationService;
 
         private Dictionary<WeekViewRow, string> fetchedRows = new Dictionary<WeekViewRow, string>();
         private ObservableCollection<WeekViewRow> weekViewRows = new ObservableCollection<WeekViewRow>();
@@ -50,7 +53,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
         public WorkPlanViewModel(ISelection selection, IWeekViewRowSource weekViewRowSource, IWorkPlanDbSource workPlanDbSource,
             IRefreshRequester refreshRequester, ISettingsRepository settings, IUserActionLogger userActionLogger,
-            IStringProvider strings, IEnumerable<IDetailTabViewModel> detailTabViewModels)
+            IStringProvider strings, IUserNotifier userNotifier, IEndDateCalculationService endDateCalculationService,
+            IEnumerable<IDetailTabViewModel> detailTabViewModels)
         {
             this.selection = selection;
             this.weekViewRowSource = weekViewRowSource;
@@ -59,6 +63,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             this.settings = settings;
             this.userActionLogger = userActionLogger;
             this.strings = strings;
+            this.userNotifier = userNotifier;
+            this.endDateCalculationService = endDateCalculationService;
             // The container hands out a new set of tabs on every enumeration, so one set is kept.
             DetailTabViewModels = detailTabViewModels.ToList();
             WeekDates = GetWeekDates();
@@ -153,6 +159,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 var savedPlans = new Dictionary<WeekViewRow, Data.EFModels.WorkPlan.WorkPlan>();
                 var checkedRows = new List<WorkPlanRow>();
                 var deviations = new List<WeekViewRow.WeekViewDay>();
+                var insertedRows = new Dictionary<WeekViewRow.WeekViewDay, WorkPlanRow>();
                 foreach (var row in changed)
                 {
                     var isNew = row.WorkPlanRef == 0;
@@ -197,6 +204,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                             dbRow.Date = WeekDates[i];
                             dbRow.FromTime = dbRow.ToTime = WeekDates[i].ToSqlTime();
                             db.UniT.WorkPlanRows.Add(dbRow);
+                            insertedRows[day] = dbRow;
                         }
                         dbRow.Amount = day.Amount;
                         checkedRows.Add(dbRow);
@@ -212,6 +220,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 }
 
                 db.Save();
+                // The new rows' ids go to their days, so a later save changes those rows.
+                foreach (var inserted in insertedRows)
+                    inserted.Key.RowId = inserted.Value.Id;
                 foreach (var day in deviations)
                 {
                     db.SetDeviationRowAmount(day.RowId, day.Amount);
@@ -246,7 +257,15 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             using (var db = workPlanDbSource.CreateWorkPlanDb())
             {
                 db.Open();
-                db.DeleteWorkPlan(row.WorkPlanRef);
+                try
+                {
+                    db.DeleteWorkPlan(row.WorkPlanRef);
+                }
+                catch (WorkPlanLockedWorkPlanDeletionException ex)
+                {
+                    userNotifier.Notify(NotificationType.Error, ex.Message);
+                    return;
+                }
             }
 
             if (row.Type == (int)WorkPlanRegType.Rule)
@@ -277,7 +296,15 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
                 // Rows outside the new period are removed by the database; those now inside it
                 // are generated and saved here.
-                db.SetWorkPlanStartEndDate(row.WorkPlanRef, args.StartDate, args.EndDate);
+                try
+                {
+                    db.SetWorkPlanStartEndDate(row.WorkPlanRef, args.StartDate, args.EndDate);
+                }
+                catch (WorkPlanInvalidEndDateException ex)
+                {
+                    userNotifier.Notify(NotificationType.Error, ex.Message);
+                    return;
+                }
                 db.Save();
                 userActionLogger.UserAction(new SetEndDateUserAction(row.WorkPlanRef, previousEndDate, args.EndDate));
             }
@@ -287,7 +314,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
         /// <summary>
         /// A new rule plan with the same rules, amounts and times as the row's plan over a period
-        /// the user chooses, starting by default the day after the plan ends.
+        /// the user chooses, starting by default the day after the plan ends and ending on the
+        /// configured default end for that start.
         /// </summary>
         private void CreateRuleBasedOnRule(WeekViewRow row)
         {
@@ -301,6 +329,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 var sourceRules = source.Rules.ToList();
                 var args = new CreateRuleRecurrencePromptArgs { RecurrencePattern = db.CreateSimpleRecurrencePatternFromRecurrence(sourceRules.First()) };
                 args.RecurrencePattern.DateStart = source.EndDate.AddDays(1);
+                args.RecurrencePattern.DateEnd = endDateCalculationService.CalculateEndDate(args.RecurrencePattern.DateStart);
                 CreateRuleRecurrencePrompt.Prompt(args);
                 if (args.Cancel)
                     return;
@@ -341,7 +370,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
         }
 
         /// <summary>
-        /// False when the user cancels; Save and Discard let the caller go on.
+        /// False when the user cancels or the save is refused (Save has shown why, and the edits
+        /// stay); Save and Discard let the caller go on.
         /// </summary>
         private bool RequireSave()
         {
@@ -351,7 +381,16 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             var args = new UnsavedChangesPromptArgs();
             UnsavedChangesPrompt.Prompt(args);
             if (args.Response == UnsavedChangesResponse.Save)
-                Save();
+            {
+                try
+                {
+                    Save();
+                }
+                catch (WorkPlanBudgetNotValidException)
+                {
+                    return false;
+                }
+            }
             return args.Response != UnsavedChangesResponse.Cancel;
         }
 

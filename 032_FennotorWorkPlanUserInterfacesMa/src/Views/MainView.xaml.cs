@@ -238,11 +238,11 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         #region selection_SelectionChanging
         private void selection_SelectionChanging(object sender, SelectionChangingEventArgs e)
         {
-            // Moving within the same group and the same week number changes nothing that is
-            // loaded. The change is cancelled outright, with no unsaved-changes prompt and no
+            // Moving within the same group and the same week (the same Monday) changes nothing that
+            // is loaded. The change is cancelled outright, with no unsaved-changes prompt and no
             // refresh.
             if (e.OldSelection.GroupRef == e.NewSelection.GroupRef
-                && e.OldSelection.Date.GetWeekNumber() == e.NewSelection.Date.GetWeekNumber())
+                && e.OldSelection.Date.DateByDayOfWeek(DayOfWeek.Monday).Date == e.NewSelection.Date.DateByDayOfWeek(DayOfWeek.Monday).Date)
             {
                 e.Cancel = true;
                 return;
@@ -367,6 +367,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
                 viewModel.Save();
                 InitiateRefresh();
+            }
+            catch (WorkPlanBudgetNotValidException)
+            {
+                // Save has shown why; the edits stay in the grid.
             }
             finally
             {
@@ -571,9 +575,16 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             switch (result)
             {
                 case UnsavedChangesResponse.Save:
-                    // Any exception from Save propagates to the caller, which then does not
+                    // A refused save has shown why and keeps the edits; the caller does not
                     // proceed.
-                    viewModel.Save();
+                    try
+                    {
+                        viewModel.Save();
+                    }
+                    catch (WorkPlanBudgetNotValidException)
+                    {
+                        return false;
+                    }
                     return true;
 
                 case UnsavedChangesResponse.Discard:

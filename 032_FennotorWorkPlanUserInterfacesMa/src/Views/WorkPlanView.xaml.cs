@@ -183,8 +183,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         }
 
         /// <summary>
-        /// Returns false only when the user cancels. Save and Discard both let the caller go on,
-        /// and Discard keeps the unsaved changes in the view model.
+        /// Returns false when the user cancels or the save is refused (Save has shown why, and the
+        /// edits stay). Save and Discard both let the caller go on, and Discard keeps the unsaved
+        /// changes in the view model.
         /// </summary>
         private bool RequireSave()
         {
@@ -199,7 +200,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             switch (response.Response)
             {
                 case UnsavedChangesResponse.Save:
-                    viewModel.Save();
+                    try
+                    {
+                        viewModel.Save();
+                    }
+                    catch (WorkPlanBudgetNotValidException)
+                    {
+                        return false;
+                    }
                     break;
                 case UnsavedChangesResponse.Discard:
                     break;
@@ -259,12 +267,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 var type = (WorkPlanRegType)weekViewRow.Type;
 
                 int dayIndex;
-                // Day columns are locked one day at a time by IsFinalized. Other columns on a
-                // single row are locked as soon as any of its rows is finalized.
+                // Day columns are locked one day at a time by IsFinalized, and on a rule row on a
+                // day the rule holds no row for (neither the rule nor a deviation can change it).
+                // Other columns on a single row are locked as soon as any of its rows is finalized.
                 if (DayColumnUtils.GetDayIndex(dataCell.FieldName, out dayIndex))
                 {
                     var day = weekViewRow.Days[dayIndex];
-                    if (day.IsFinalized)
+                    if (day.IsFinalized || (type == WorkPlanRegType.Rule && day.RowId == 0))
                     {
                         e.Cancel = true;
                     }
