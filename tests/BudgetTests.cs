@@ -25,25 +25,6 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         /// <summary>
-        /// A DbSet whose queries run on a list.
-        /// </summary>
-        private class MemorySet<T> : DbSet<T>, IQueryable<T> where T : class
-        {
-            public readonly List<T> Items = new List<T>();
-            public Action<T> OnAdd = item => { };
-
-            public override T Add(T entity) { Items.Add(entity); OnAdd(entity); return entity; }
-            public override T Remove(T entity) { Items.Remove(entity); return entity; }
-            public override IEnumerable<T> RemoveRange(IEnumerable<T> entities) { var list = entities.ToList(); list.ForEach(e => Items.Remove(e)); return list; }
-            public override DbQuery<T> Include(string path) => this;
-            Type IQueryable.ElementType => typeof(T);
-            Expression IQueryable.Expression => Items.AsQueryable().Expression;
-            IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
-            IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
-            IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
-        }
-
-        /// <summary>
         /// The budget tables as lists; every context the factory makes works on them.
         /// </summary>
         private class MemoryDb : IFactory<UniTDbContext>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -7,6 +8,7 @@ using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.Exceptions;
@@ -193,6 +195,26 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         public static void Use() { }
+    }
+
+    /// <summary>
+    /// A DbSet whose queries run on a list.
+    /// </summary>
+    internal class MemorySet<T> : DbSet<T>, IQueryable<T> where T : class
+    {
+        public readonly List<T> Items = new List<T>();
+        public Action<T> OnAdd = item => { };
+
+        public override T Create() => Activator.CreateInstance<T>();
+        public override T Add(T entity) { Items.Add(entity); OnAdd(entity); return entity; }
+        public override T Remove(T entity) { Items.Remove(entity); return entity; }
+        public override IEnumerable<T> RemoveRange(IEnumerable<T> entities) { var list = entities.ToList(); list.ForEach(e => Items.Remove(e)); return list; }
+        public override DbQuery<T> Include(string path) => this;
+        Type IQueryable.ElementType => typeof(T);
+        Expression IQueryable.Expression => Items.AsQueryable().Expression;
+        IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
+        IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
     }
 
     /// <summary>

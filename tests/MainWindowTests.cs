@@ -62,23 +62,6 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         /// <summary>
-        /// A DbSet whose queries run on a list.
-        /// </summary>
-        private class MemorySet<T> : DbSet<T>, IQueryable<T> where T : class, new()
-        {
-            public readonly List<T> Items = new List<T>();
-
-            public override T Create() => new T();
-            public override T Add(T entity) { Items.Add(entity); return entity; }
-            public override System.Data.Entity.Infrastructure.DbQuery<T> Include(string path) => this;
-            Type IQueryable.ElementType => typeof(T);
-            Expression IQueryable.Expression => Items.AsQueryable().Expression;
-            IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
-            IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
-            IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
-        }
-
-        /// <summary>
         /// Plan 1 and the plans' tables as lists; each WorkPlanDB it makes works on them, and a
         /// save numbers the new rows.
         /// </summary>
