@@ -1,6 +1,4 @@
-// Stands in for the Telerik UI for WPF calendar, buttons and ribbon, and maps its XAML namespace.
-using System;
-using System.Windows;
+// Stands in for the Telerik UI for WPF calendar (handed on to WPF's Calendar), buttons and ribbon, and maps its XAML namespace.
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
@@ -9,26 +7,11 @@ using System.Windows.Markup;
 
 namespace Telerik.Windows.Controls
 {
-    public class RadCalendar : Control
+    /// <summary>
+    /// WPF's own calendar, with its SelectedDate and DisplayDate.
+    /// </summary>
+    public class RadCalendar : Calendar
     {
-        public static readonly DependencyProperty SelectedDateProperty = DependencyProperty.Register(
-            "SelectedDate", typeof(DateTime?), typeof(RadCalendar),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public static readonly DependencyProperty DisplayDateProperty = DependencyProperty.Register(
-            "DisplayDate", typeof(DateTime), typeof(RadCalendar), new FrameworkPropertyMetadata(DateTime.Today));
-
-        public DateTime? SelectedDate
-        {
-            get { return (DateTime?)GetValue(SelectedDateProperty); }
-            set { SetValue(SelectedDateProperty, value); }
-        }
-
-        public DateTime DisplayDate
-        {
-            get { return (DateTime)GetValue(DisplayDateProperty); }
-            set { SetValue(DisplayDateProperty, value); }
-        }
     }
 
     public class RadButton : Button

@@ -1,47 +1,49 @@
-// Stands in for the Xceed DataGrid for WPF grid control: items, columns, selection, editing through
-// the items' editable view, and column-width user settings.
+// Stands in for the Xceed DataGrid for WPF grid control, handed on to WPF's own DataGrid: declared or
+// created columns, DataRow rows, selection, cell edits with the cells' EditBeginning and EditEnding,
+// the insertion row of the view's fixed headers, committing edits, and column-width user settings.
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Xceed.Wpf.DataGrid.Settings;
 
 namespace Xceed.Wpf.DataGrid
 {
-    public class DataGridControl : ItemsControl
+    public class DataGridControl : System.Windows.Controls.DataGrid
     {
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
-            "SelectedItem", typeof(object), typeof(DataGridControl),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        private static readonly DataGridLengthConverter WidthConverter = new DataGridLengthConverter();
+
+        private InsertionRow insertionRow;
+
+        public DataGridControl()
+        {
+            // The columns are the declared or created ones; lines are added only through an insertion
+            // row and removed only where the XAML lets the user delete rows.
+            AutoGenerateColumns = false;
+            CanUserAddRows = false;
+            CanUserDeleteRows = false;
+            Columns.CollectionChanged += Columns_CollectionChanged;
+        }
 
         public event EventHandler ItemsSourceChangeCompleted;
 
-        public ObservableCollection<ColumnBase> Columns { get; } = new ObservableCollection<ColumnBase>();
+        public new ObservableCollection<ColumnBase> Columns { get; } = new ObservableCollection<ColumnBase>();
 
         public bool AutoCreateColumns { get; set; } = true;
 
-        public SelectionMode SelectionMode { get; set; }
-
         public TableView View { get; set; }
 
-        public object SelectedItem
+        public new ColumnBase CurrentColumn
         {
-            get { return GetValue(SelectedItemProperty); }
-            set { SetValue(SelectedItemProperty, value); }
+            get { return (ColumnBase)base.CurrentColumn; }
+            set { base.CurrentColumn = value; }
         }
-
-        public int SelectedIndex
-        {
-            get { return SelectedItem == null ? -1 : Items.IndexOf(SelectedItem); }
-            set { SelectedItem = value >= 0 && value < Items.Count ? Items[value] : null; }
-        }
-
-        public object CurrentItem { get; set; }
-
-        public ColumnBase CurrentColumn { get; set; }
 
         public bool IsBeingEdited
         {
@@ -53,22 +55,22 @@ namespace Xceed.Wpf.DataGrid
         }
 
         /// <summary>
-        /// Commits the item being added or edited; a value the item rejects comes out as a DataGridException.
+        /// Commits the cell and the item being edited; a value the grid or the item rejects comes out as
+        /// a DataGridException.
         /// </summary>
         public void EndEdit()
         {
-            var view = (IEditableCollectionView)Items;
+            bool committed;
             try
             {
-                if (view.IsAddingNew)
-                    view.CommitNew();
-                if (view.IsEditingItem)
-                    view.CommitEdit();
+                committed = CommitEdit(DataGridEditingUnit.Row, true);
             }
             catch (Exception ex) when (!(ex is InvalidOperationException))
             {
                 throw new DataGridException(ex.Message, ex);
             }
+            if (!committed)
+                throw new DataGridException("The value being edited is not accepted.", null);
         }
 
         public void SaveUserSettings(SettingsRepository settingsRepository, UserSettings settings)
@@ -76,7 +78,7 @@ namespace Xceed.Wpf.DataGrid
             if ((settings & UserSettings.ColumnWidths) == 0)
                 return;
             foreach (var column in Columns)
-                settingsRepository.Columns.Add(new ColumnSettings { FieldName = column.FieldName, Width = column.Width.ToString() });
+                settingsRepository.Columns.Add(new ColumnSettings { FieldName = column.FieldName, Width = WidthConverter.ConvertToInvariantString(column.Width) });
         }
 
         public void LoadUserSettings(SettingsRepository settingsRepository, UserSettings settings)
@@ -87,19 +89,111 @@ namespace Xceed.Wpf.DataGrid
             {
                 var column = Columns.FirstOrDefault(c => c.FieldName == saved.FieldName);
                 if (column != null)
-                    column.Width = ColumnWidth.Parse(saved.Width);
+                    column.Width = (DataGridLength)WidthConverter.ConvertFromInvariantString(saved.Width);
             }
+        }
+
+        protected override DependencyObject GetContainerForItemOverride() => new DataRow();
+
+        /// <summary>
+        /// An insertion row among the view's fixed headers gives the grid its new-item row (at the end);
+        /// the insertion row itself is not shown, it gets the new item's EditEnding and EditEnded.
+        /// </summary>
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            insertionRow = View?.FixedHeaders.Select(header => header.LoadContent()).OfType<InsertionRow>().FirstOrDefault();
+            CanUserAddRows = insertionRow != null;
+            CreateColumns();
         }
 
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
             base.OnItemsSourceChanged(oldValue, newValue);
-            // Like the real grid, a grid without declared columns gets one per item property.
+            // Before the XAML has set AutoCreateColumns and the declared columns, OnInitialized creates them.
+            if (IsInitialized)
+                CreateColumns();
+            ItemsSourceChangeCompleted?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A cell that takes the keyboard outside an edit hands it to its DataCell, the focused cell the
+        /// callers look for.
+        /// </summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus is DataGridCell cell && !cell.IsEditing && cell.Content is DataCell dataCell)
+                dataCell.Focus();
+        }
+
+        /// <summary>
+        /// Typing on a cell begins its edit with the typed text.
+        /// </summary>
+        protected override void OnTextInput(TextCompositionEventArgs e)
+        {
+            base.OnTextInput(e);
+            if (!e.Handled && e.Text.Length > 0 && !char.IsControl(e.Text[0]))
+                e.Handled = BeginEdit(e);
+        }
+
+        protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
+        {
+            base.OnBeginningEdit(e);
+            if (!e.Cancel && e.Column.GetCellContent(e.Row) is Cell cell)
+                e.Cancel = CancelRoutedEventArgs.Raise(cell, Cell.EditBeginningEvent);
+        }
+
+        protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
+        {
+            base.OnCellEditEnding(e);
+            if (e.Cancel || e.EditAction != DataGridEditAction.Commit || !(e.EditingElement is Cell cell))
+                return;
+            cell.TakeEditorValue();
+            e.Cancel = CancelRoutedEventArgs.Raise(cell, Cell.EditEndingEvent);
+        }
+
+        /// <summary>
+        /// The new item's commit raises the insertion row's EditEnding with the item as its DataContext,
+        /// and its EditEnded once the grid has committed the item.
+        /// </summary>
+        protected override void OnRowEditEnding(DataGridRowEditEndingEventArgs e)
+        {
+            base.OnRowEditEnding(e);
+            var view = (IEditableCollectionView)Items;
+            if (insertionRow == null || e.Cancel || e.EditAction != DataGridEditAction.Commit
+                || !view.IsAddingNew || view.CurrentAddItem != e.Row.Item)
+                return;
+            insertionRow.DataContext = e.Row.Item;
+            e.Cancel = CancelRoutedEventArgs.Raise(insertionRow, Row.EditEndingEvent);
+            if (!e.Cancel)
+                Dispatcher.BeginInvoke(new Action(() => insertionRow.RaiseEvent(new RoutedEventArgs(Row.EditEndedEvent, insertionRow))));
+        }
+
+        /// <summary>
+        /// Like the real grid, a grid without declared columns gets one per item property, read-only
+        /// where the property is.
+        /// </summary>
+        private void CreateColumns()
+        {
             var properties = ((IItemProperties)Items).ItemProperties;
             if (AutoCreateColumns && Columns.Count == 0 && properties != null)
                 foreach (var property in properties)
-                    Columns.Add(new Column { FieldName = property.Name, Title = property.Name });
-            ItemsSourceChangeCompleted?.Invoke(this, EventArgs.Empty);
+                    Columns.Add(new Column
+                    {
+                        FieldName = property.Name,
+                        Title = property.Name,
+                        ReadOnly = (property.Descriptor as PropertyDescriptor)?.IsReadOnly ?? (property.Descriptor as PropertyInfo)?.CanWrite == false
+                    });
+        }
+
+        /// <summary>
+        /// Columns are only added (by the XAML or CreateColumns); WPF's grid shows each one.
+        /// </summary>
+        private void Columns_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (ColumnBase column in e.NewItems)
+                base.Columns.Add(column);
         }
     }
 

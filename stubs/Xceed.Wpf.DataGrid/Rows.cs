@@ -1,7 +1,11 @@
-// Stands in for the Xceed DataGrid for WPF rows and cells with their cancelable edit events.
+// Stands in for the Xceed DataGrid for WPF rows and cells with their cancelable edit events: rows are
+// WPF's own DataGrid rows, and a cell is what a column shows in one, its Content the item's value.
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
 
 namespace Xceed.Wpf.DataGrid
 {
@@ -14,9 +18,19 @@ namespace Xceed.Wpf.DataGrid
         }
 
         public bool Cancel { get; set; }
+
+        /// <summary>
+        /// Raises the event on the element and tells whether a handler canceled it.
+        /// </summary>
+        internal static bool Raise(UIElement element, RoutedEvent routedEvent)
+        {
+            var args = new CancelRoutedEventArgs(routedEvent, element);
+            element.RaiseEvent(args);
+            return args.Cancel;
+        }
     }
 
-    public class Row : Control
+    public class Row : DataGridRow
     {
         public static readonly RoutedEvent EditEndingEvent = EventManager.RegisterRoutedEvent(
             "EditEnding", RoutingStrategy.Bubble, typeof(CancelRoutedEventHandler), typeof(Row));
@@ -34,19 +48,6 @@ namespace Xceed.Wpf.DataGrid
         {
             add { AddHandler(EditEndedEvent, value); }
             remove { RemoveHandler(EditEndedEvent, value); }
-        }
-
-        /// <summary>
-        /// Commits the row's item unless an EditEnding handler cancels.
-        /// </summary>
-        public void EndEdit()
-        {
-            var args = new CancelRoutedEventArgs(EditEndingEvent, this);
-            RaiseEvent(args);
-            if (args.Cancel)
-                return;
-            (DataContext as IEditableObject)?.EndEdit();
-            RaiseEvent(new RoutedEventArgs(EditEndedEvent, this));
         }
     }
 
@@ -66,8 +67,6 @@ namespace Xceed.Wpf.DataGrid
         public static readonly RoutedEvent EditEndingEvent = EventManager.RegisterRoutedEvent(
             "EditEnding", RoutingStrategy.Bubble, typeof(CancelRoutedEventHandler), typeof(Cell));
 
-        private object originalContent;
-
         public event CancelRoutedEventHandler EditBeginning
         {
             add { AddHandler(EditBeginningEvent, value); }
@@ -82,38 +81,33 @@ namespace Xceed.Wpf.DataGrid
 
         public string FieldName { get; set; }
 
-        public bool IsBeingEdited { get; private set; }
-
-        public void BeginEdit()
-        {
-            if (IsBeingEdited || Raise(EditBeginningEvent))
-                return;
-            originalContent = Content;
-            IsBeingEdited = true;
-        }
-
-        public void EndEdit()
-        {
-            if (IsBeingEdited && !Raise(EditEndingEvent))
-                IsBeingEdited = false;
-        }
-
         /// <summary>
-        /// Leaves edit mode and puts back the content the cell had when the edit began.
+        /// Puts back the item's value; the edit then ends with it.
         /// </summary>
         public void CancelEdit()
         {
-            if (!IsBeingEdited)
-                return;
-            Content = originalContent;
-            IsBeingEdited = false;
+            BindingOperations.GetBindingExpression(this, ContentProperty).UpdateTarget();
         }
 
-        private bool Raise(RoutedEvent routedEvent)
+        /// <summary>
+        /// Takes the text typed in the cell's text box into the content, as the field's type where the
+        /// text converts to it.
+        /// </summary>
+        internal void TakeEditorValue()
         {
-            var args = new CancelRoutedEventArgs(routedEvent, this);
-            RaiseEvent(args);
-            return args.Cancel;
+            if (Keyboard.FocusedElement is TextBox box && IsAncestorOf(box))
+                BindingOperations.GetBindingExpression(box, TextBox.TextProperty)?.UpdateSource();
+            var property = TypeDescriptor.GetProperties(DataContext).Find(FieldName, false);
+            if (!(Content is string text) || property == null || property.PropertyType == typeof(string))
+                return;
+            try
+            {
+                Content = property.Converter.ConvertFrom(null, Language.GetSpecificCulture(), text);
+            }
+            catch (Exception)
+            {
+                // A text that does not convert stays text; the item's property rejects it on commit.
+            }
         }
     }
 
