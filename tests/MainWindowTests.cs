@@ -26,6 +26,11 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class MainWindowTests
     {
+        static MainWindowTests()
+        {
+            OfflineEF.Use();
+        }
+
         private class RecordingSearchService : ISearchService
         {
             private readonly SearchService criteriaSource;
