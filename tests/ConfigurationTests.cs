@@ -1,6 +1,8 @@
 using System.IO;
 using Fennotor.WorkPlan.Configuration;
+using Fennotor.WorkPlan.Logging.Log4Net;
 using Fennotor.WorkPlan.Logging.Serilog;
+using log4net;
 using Serilog;
 using Xunit;
 
@@ -46,6 +48,30 @@ namespace Fennotor.WorkPlan.Tests
 
             var log = Assert.Single(Directory.GetFiles(UserHome.Folder, "SerilogTest_*.log", SearchOption.AllDirectories));
             Assert.Contains("A debug line", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void Log4Net_FileTakesWarningsButNotInfoWhenVerbosityIsWarning()
+        {
+            var file = Path.Combine(UserHome.Folder, "Fennotor", "WorkPlanV2", "config.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "{ \"verbosity\": \"Warning\" }");
+            try
+            {
+                Log4NetLogging.Initialize("Log4NetTest");
+                var logger = LogManager.GetLogger(typeof(ConfigurationTests));
+                logger.Warn("A warning line");
+                logger.Info("An info line");
+                LogManager.Shutdown();
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            var log = File.ReadAllText(Assert.Single(Directory.GetFiles(UserHome.Folder, "Log4NetTest_*.log", SearchOption.AllDirectories)));
+            Assert.Contains("A warning line", log);
+            Assert.DoesNotContain("An info line", log);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fennotor.WorkPlan.Common.Extensions;
@@ -10,6 +11,11 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class DataMainTests
     {
+        static DataMainTests()
+        {
+            OfflineEF.Use();
+        }
+
         [Fact]
         public void CheckBudget_PassesEverythingWhenBudgetsAreOff()
         {
@@ -37,6 +43,28 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(new object[] { 8 }, fakeDb.Statements.Single().Args);
             Assert.Null(provider.SuggestValue("InvoicePrice", new { InvoiceHourActivityRef = 0 }.ToFieldDictionary()));
             Assert.Null(provider.SuggestValue("Description", fields));
+        }
+
+        [Fact]
+        public void GenerateRuleRows_AddsARowOnEachDateOfThePatternThatHasNoLinkYet()
+        {
+            var db = new MemoryDb();
+            var plan = db.Plans.Items.Single();
+            plan.StartDate = new DateTime(2024, 5, 6);
+            plan.EndDate = new DateTime(2024, 5, 19);
+            var from = new DateTime(1900, 1, 1, 8, 0, 0);
+            var to = new DateTime(1900, 1, 1, 15, 30, 0);
+            var rule = new WorkPlanRule { Id = 5, WorkPlanRef = 1, WorkPlan = plan, Type = 200, Interval = 1, WeekDays = "1,3", Amount = 7.5m, FromTime = from, ToTime = to };
+            rule.RuleLinks = new List<WorkPlanRuleLink> { new WorkPlanRuleLink { Rule = rule, Date = plan.StartDate } };
+            db.Rules.Items.Add(rule);
+            var workPlanDb = db.CreateWorkPlanDb();
+            workPlanDb.Open();
+
+            workPlanDb.GenerateRuleRows(1);
+
+            Assert.Equal(new[] { 8, 13, 15 }, db.RuleLinks.Items.Select(link => link.Date.Day));
+            Assert.All(db.RuleLinks.Items, link =>
+                Assert.Equal((link.Date, 7.5m, from, to, plan), (link.Row.Date, link.Row.Amount, link.Row.FromTime, link.Row.ToTime, link.Row.WorkPlan)));
         }
     }
 }

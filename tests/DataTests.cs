@@ -11,11 +11,16 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Fennotor.WorkPlan.Data;
+using Fennotor.WorkPlan.Data.EFModels.UniT;
+using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
+using WorkPlanDB = Fennotor.WorkPlan.Data.Main.WorkPlanDB;
+using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Data.Exceptions;
 using Fennotor.WorkPlan.Data.NameSources;
 using Fennotor.WorkPlan.Data.Services;
 using Fennotor.WorkPlan.Injection;
 using Xunit;
+using WorkPlanEntity = Fennotor.WorkPlan.Data.EFModels.WorkPlan.WorkPlan;
 
 namespace Fennotor.WorkPlan.Tests
 {
@@ -177,6 +182,11 @@ namespace Fennotor.WorkPlan.Tests
         public bool IsEmployeeLocked { get; set; }
     }
 
+    internal class ActionLog : List<IUserAction>, IUserActionLogger
+    {
+        public void UserAction(IUserAction userAction) { Add(userAction); }
+    }
+
     /// <summary>
     /// EF asks the server for its version when it first builds a model, and there is none here.
     /// Every test class that makes a context calls Use() first: the handler must be in before EF
@@ -215,6 +225,50 @@ namespace Fennotor.WorkPlan.Tests
         IQueryProvider IQueryable.Provider => Items.AsQueryable().Provider;
         IEnumerator<T> IEnumerable<T>.GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => Items.GetEnumerator();
+    }
+
+    /// <summary>
+    /// Plan 1 and the plans' tables as lists; each WorkPlanDB it makes works on them, and a
+    /// save numbers the new rows.
+    /// </summary>
+    internal class MemoryDb : IWorkPlanDbSource, IFactory<UniTDbContext>
+    {
+        public readonly FakeDb Commands = new FakeDb();
+        public readonly FakeSettings Settings = new FakeSettings();
+        public readonly MemorySet<WorkPlanEntity> Plans = new MemorySet<WorkPlanEntity> { Items = { new WorkPlanEntity { Id = 1 } } };
+        public readonly MemorySet<WorkPlanRow> Rows = new MemorySet<WorkPlanRow>();
+        public readonly MemorySet<HourActivity> Activities = new MemorySet<HourActivity>();
+        public readonly MemorySet<WorkPlanRule> Rules = new MemorySet<WorkPlanRule>();
+        public readonly MemorySet<WorkPlanRuleLink> RuleLinks = new MemorySet<WorkPlanRuleLink>();
+        public readonly MemorySet<WorkPlanAdditionLink> AdditionLinks = new MemorySet<WorkPlanAdditionLink>();
+
+        public ISettingsRepository GetSettings() => Settings;
+        public System.Data.Common.DbConnection CreateConnection() => Commands.CreateConnection();
+        public WorkPlanDB CreateWorkPlanDb() => new WorkPlanDB(Commands, null, this, new FakeLogin(), Settings, null);
+        public UniTDbContext Create() => new Context(this);
+
+        private class Context : UniTDbContext
+        {
+            private readonly MemoryDb db;
+
+            public Context(MemoryDb db) : base("Data Source=nohost", 1)
+            {
+                this.db = db;
+                WorkPlans = db.Plans;
+                WorkPlanRows = db.Rows;
+                HourActivity = db.Activities;
+                WorkPlanRules = db.Rules;
+                WorkPlanRuleLinks = db.RuleLinks;
+                WorkPlanAdditionLinks = db.AdditionLinks;
+                OrderBudgets = new MemorySet<Data.EFModels.WorkPlan.Budget.OrderBudget>();
+            }
+
+            public override int SaveChanges()
+            {
+                db.Rows.Items.Where(row => row.Id == 0).ToList().ForEach(row => row.Id = db.Rows.Items.Max(r => r.Id) + 1);
+                return 0;
+            }
+        }
     }
 
     /// <summary>

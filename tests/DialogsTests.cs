@@ -23,11 +23,6 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class DialogsTests
     {
-        private class ActionLog : List<IUserAction>, IUserActionLogger
-        {
-            public void UserAction(IUserAction userAction) { Add(userAction); }
-        }
-
         private class Finalizer : IWorkPlanRowFinalizer
         {
             public List<int> Rows = new List<int>();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data.Entity;
 using System.Globalization;
 using System.Linq;
@@ -66,42 +67,11 @@ namespace Fennotor.WorkPlan.Tests
             }
         }
 
-        /// <summary>
-        /// Plan 1 and the plans' tables as lists; each WorkPlanDB it makes works on them, and a
-        /// save numbers the new rows.
-        /// </summary>
-        private class MemoryDb : IWorkPlanDbSource, IFactory<UniTDbContext>
+        private class DetailSource : IDetailViewRowSource
         {
-            public readonly FakeDb Commands = new FakeDb();
-            public readonly FakeSettings Settings = new FakeSettings();
-            public readonly MemorySet<WorkPlanEntity> Plans = new MemorySet<WorkPlanEntity> { Items = { new WorkPlanEntity { Id = 1 } } };
-            public readonly MemorySet<WorkPlanRow> Rows = new MemorySet<WorkPlanRow>();
-            public readonly MemorySet<HourActivity> Activities = new MemorySet<HourActivity>();
+            public DetailViewRow[] Rows;
 
-            public ISettingsRepository GetSettings() => Settings;
-            public System.Data.Common.DbConnection CreateConnection() => Commands.CreateConnection();
-            public WorkPlanDB CreateWorkPlanDb() => new WorkPlanDB(Commands, null, this, new FakeLogin(), Settings, null);
-            public UniTDbContext Create() => new Context(this);
-
-            private class Context : UniTDbContext
-            {
-                private readonly MemoryDb db;
-
-                public Context(MemoryDb db) : base("Data Source=nohost", 1)
-                {
-                    this.db = db;
-                    WorkPlans = db.Plans;
-                    WorkPlanRows = db.Rows;
-                    HourActivity = db.Activities;
-                    OrderBudgets = new MemorySet<Data.EFModels.WorkPlan.Budget.OrderBudget>();
-                }
-
-                public override int SaveChanges()
-                {
-                    db.Rows.Items.Where(row => row.Id == 0).ToList().ForEach(row => row.Id = db.Rows.Items.Max(r => r.Id) + 1);
-                    return 0;
-                }
-            }
+            public IEnumerable<DetailViewRow> GetDetailViewRows(DateTime currentDate, Expression<Func<WorkPlanEntity, bool>> predicate) => Rows;
         }
 
         private static readonly DateTime Wednesday = new DateTime(2024, 5, 8);
@@ -260,6 +230,40 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(1, shown);
             Assert.True(viewModel.HasChanges());
             Assert.Empty(db.Commands.Statements);
+        }
+
+        [Fact]
+        public void RowDetailsSaveAddsChangesAndDeletesTheToEmployeeLines()
+        {
+            var db = new MemoryDb();
+            var plan = db.Plans.Items.Single();
+            plan.Type = 1;
+            var additionPlan = new WorkPlanEntity { Id = 2, EmployeeRef = 20 };
+            db.Plans.Items.Add(additionPlan);
+            db.Rows.Items.AddRange(new[]
+            {
+                new WorkPlanRow { Id = 1, WorkPlanRef = 1, WorkPlan = plan, Status = 1, Date = Wednesday, Amount = 2m },
+                new WorkPlanRow { Id = 2, WorkPlanRef = 2, WorkPlan = additionPlan, Amount = 3m },
+                new WorkPlanRow { Id = 3, WorkPlanRef = 3 },
+            });
+            var kept = new ToEmployeeViewRow { RowId = 2, EmployeeRef = 20, Amount = 3m };
+            var source = new DetailSource { Rows = new[] { new DetailViewRow { RowId = 1, ToEmployees = new ObservableCollection<ToEmployeeViewRow> { kept, new ToEmployeeViewRow { RowId = 3, EmployeeRef = 30, Amount = 1m } } } } };
+            var viewModel = new RowDetailsViewModel(NewSelection(GroupMode.Employee), source, db, new ActionLog(), new KeyStrings());
+            viewModel.Refresh();
+
+            var added = new ToEmployeeViewRow { EmployeeRef = 40, Amount = 1.5m, IsNew = true };
+            var lines = viewModel.Rows.Single().ToEmployees;
+            lines.RemoveAt(1);
+            lines.Add(added);
+            kept.EmployeeRef = 25;
+            kept.Amount = 2.5m;
+            viewModel.Save();
+
+            var addition = db.Rows.Items.Single(row => row.Id == added.RowId);
+            Assert.Equal((40, 1.5m, Wednesday, false), (addition.WorkPlan.EmployeeRef, addition.Amount, addition.Date, added.IsNew));
+            Assert.Equal((25, 2.5m), (additionPlan.EmployeeRef, db.Rows.Items[1].Amount));
+            Assert.Equal(new object[] { 3 }, db.Commands.Statements.Single(statement => statement.Sql.Contains("usp_DeleteAdditionRow")).Args);
+            Assert.False(viewModel.HasChanges());
         }
 
         [Fact]
