@@ -10,12 +10,21 @@ namespace Fennotor.WorkPlan.Tests
 {
     public class ConfigurationTests
     {
-        [Fact]
-        public void UserFileOverridesOnlyTheValuesItSets()
+        /// <summary>
+        /// Writes the user's config file, where the config provider looks for it, and gives its path.
+        /// </summary>
+        private static string WriteUserConfig(string json)
         {
             var file = Path.Combine(UserHome.Folder, "Fennotor", "WorkPlanV2", "config.json");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, "{ \"verbosity\": \"Debug\", \"enableJsonLog\": true }");
+            File.WriteAllText(file, json);
+            return file;
+        }
+
+        [Fact]
+        public void UserFileOverridesOnlyTheValuesItSets()
+        {
+            var file = WriteUserConfig("{ \"verbosity\": \"Debug\", \"enableJsonLog\": true }");
             try
             {
                 var config = new JsonWorkPlanConfigProvider().GetWorkPlanConfig();
@@ -32,9 +41,7 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void Serilog_WritesDebugLinesWhenVerbosityIsDebug()
         {
-            var file = Path.Combine(UserHome.Folder, "Fennotor", "WorkPlanV2", "config.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, "{ \"verbosity\": \"Debug\" }");
+            var file = WriteUserConfig("{ \"verbosity\": \"Debug\" }");
             try
             {
                 SerilogLogging.Initialize("SerilogTest");
@@ -53,9 +60,7 @@ namespace Fennotor.WorkPlan.Tests
         [Fact]
         public void Log4Net_FileTakesWarningsButNotInfoWhenVerbosityIsWarning()
         {
-            var file = Path.Combine(UserHome.Folder, "Fennotor", "WorkPlanV2", "config.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, "{ \"verbosity\": \"Warning\" }");
+            var file = WriteUserConfig("{ \"verbosity\": \"Warning\" }");
             try
             {
                 Log4NetLogging.Initialize("Log4NetTest");

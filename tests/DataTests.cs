@@ -13,13 +13,13 @@ using System.Text.RegularExpressions;
 using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.EFModels.UniT;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
-using WorkPlanDB = Fennotor.WorkPlan.Data.Main.WorkPlanDB;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Data.Exceptions;
 using Fennotor.WorkPlan.Data.NameSources;
 using Fennotor.WorkPlan.Data.Services;
 using Fennotor.WorkPlan.Injection;
 using Xunit;
+using WorkPlanDB = Fennotor.WorkPlan.Data.Main.WorkPlanDB;
 using WorkPlanEntity = Fennotor.WorkPlan.Data.EFModels.WorkPlan.WorkPlan;
 
 namespace Fennotor.WorkPlan.Tests
