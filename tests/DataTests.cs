@@ -19,8 +19,12 @@ using Fennotor.WorkPlan.Data.NameSources;
 using Fennotor.WorkPlan.Data.Services;
 using Fennotor.WorkPlan.Injection;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 using WorkPlanDB = Fennotor.WorkPlan.Data.Main.WorkPlanDB;
 using WorkPlanEntity = Fennotor.WorkPlan.Data.EFModels.WorkPlan.WorkPlan;
+
+[assembly: TestFramework("Fennotor.WorkPlan.Tests.UserHomeTestFramework", "Fennotor.WorkPlan.Tests")]
 
 namespace Fennotor.WorkPlan.Tests
 {
@@ -273,8 +277,8 @@ namespace Fennotor.WorkPlan.Tests
 
     /// <summary>
     /// Under Mono the per-user application data folders follow XDG_CONFIG_HOME and XDG_DATA_HOME.
-    /// They are set once, to a folder of this run, before any test reads them (the config provider
-    /// reads its paths once).
+    /// They are set once, to a folder of this run, before any test runs (the config provider reads
+    /// its paths once).
     /// </summary>
     internal static class UserHome
     {
@@ -284,6 +288,18 @@ namespace Fennotor.WorkPlan.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
+        }
+    }
+
+    /// <summary>
+    /// xUnit's framework with UserHome set when it starts, while no test runs: a variable set while
+    /// another thread reads the environment (WinForms reading DISPLAY) can hide that thread's value.
+    /// </summary>
+    public class UserHomeTestFramework : XunitTestFramework
+    {
+        public UserHomeTestFramework(IMessageSink messageSink) : base(messageSink)
+        {
+            _ = UserHome.Folder;
         }
     }
 
