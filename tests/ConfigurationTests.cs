@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Fennotor.WorkPlan.Configuration;
 using Fennotor.WorkPlan.Logging.Log4Net;
@@ -42,19 +43,27 @@ namespace Fennotor.WorkPlan.Tests
         public void Serilog_WritesDebugLinesWhenVerbosityIsDebug()
         {
             var file = WriteUserConfig("{ \"verbosity\": \"Debug\" }");
+            // SerilogLogging reads the config once per domain; a domain of its own starts it afresh.
+            var domain = AppDomain.CreateDomain("SerilogTest", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                SerilogLogging.Initialize("SerilogTest");
-                Log.Debug("A debug line");
-                Log.CloseAndFlush();
+                domain.DoCallBack(WriteSerilogDebugLine);
             }
             finally
             {
+                AppDomain.Unload(domain);
                 File.Delete(file);
             }
 
             var log = Assert.Single(Directory.GetFiles(UserHome.Folder, "SerilogTest_*.log", SearchOption.AllDirectories));
             Assert.Contains("A debug line", File.ReadAllText(log));
+        }
+
+        private static void WriteSerilogDebugLine()
+        {
+            SerilogLogging.Initialize("SerilogTest");
+            Log.Debug("A debug line");
+            Log.CloseAndFlush();
         }
 
         [Fact]
