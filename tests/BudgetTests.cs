@@ -1,17 +1,12 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Data.Entity;
-using System.Data.Entity.Infrastructure;
 using System.Linq;
-using System.Linq.Expressions;
 using Fennotor.WorkPlan.Budget;
 using Fennotor.WorkPlan.Budget.Models;
 using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Budget.Validation;
 using Fennotor.WorkPlan.Budget.Views;
 using Fennotor.WorkPlan.Common.Extensions;
-using Fennotor.WorkPlan.Data.EFModels.UniT;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan.Budget;
 using Xunit;
 
@@ -22,89 +17,6 @@ namespace Fennotor.WorkPlan.Tests
         static BudgetTests()
         {
             OfflineEF.Use();
-        }
-
-        /// <summary>
-        /// The budget tables as lists; every context the factory makes works on them.
-        /// </summary>
-        private class MemoryDb : IFactory<UniTDbContext>
-        {
-            public static readonly DateTime Stamp = new DateTime(2025, 5, 5);
-            public readonly MemorySet<OrderBudget> Budgets = new MemorySet<OrderBudget>();
-            public readonly MemorySet<OrderBudgetDetail> Details = new MemorySet<OrderBudgetDetail>();
-            public readonly MemorySet<OrderBudgetDetailAdjustment> Adjustments = new MemorySet<OrderBudgetDetailAdjustment>();
-            public readonly MemorySet<OrderBudgetTemplate> Templates = new MemorySet<OrderBudgetTemplate>();
-            public readonly MemorySet<OrderBudgetTemplateDetail> TemplateDetails = new MemorySet<OrderBudgetTemplateDetail>();
-
-            public MemoryDb()
-            {
-                // As EF fixes up the other end of a relation when a record is added.
-                Details.OnAdd = d => (d.Budget.Details ?? (d.Budget.Details = new List<OrderBudgetDetail>())).Add(d);
-                Adjustments.OnAdd = a => (a.Detail.Adjustments ?? (a.Detail.Adjustments = new List<OrderBudgetDetailAdjustment>())).Add(a);
-            }
-
-            public UniTDbContext Create() => new Context(this);
-
-            public OrderBudget AddBudget(int templateId, DateTime start, DateTime end, params decimal[][] periods)
-            {
-                var budget = new OrderBudget { Id = Budgets.Items.Count + 1, OrderBudgetTemplateId = templateId, OrderRef = 100, BudgetTypeId = 3, StartDate = start, EndDate = end, Details = new List<OrderBudgetDetail>() };
-                Budgets.Items.Add(budget);
-                foreach (var period in periods)
-                {
-                    var detailStart = start.AddMonths(budget.Details.Count);
-                    var detail = new OrderBudgetDetail { Id = Details.Items.Count + 10, Budget = budget, OrderBudgetId = budget.Id, StartDate = detailStart, EndDate = detailStart.AddMonths(1).AddDays(-1), OriginalAmount = period[0], Amount = period.Sum(), Adjustments = new List<OrderBudgetDetailAdjustment>() };
-                    budget.Details.Add(detail);
-                    Details.Items.Add(detail);
-                    foreach (var change in period.Skip(1))
-                    {
-                        var adjustment = new OrderBudgetDetailAdjustment { Id = Adjustments.Items.Count + 1, Detail = detail, OrderBudgetDetailId = detail.Id, AmountChange = change, Signature = "ann" };
-                        detail.Adjustments.Add(adjustment);
-                        Adjustments.Items.Add(adjustment);
-                    }
-                }
-                return budget;
-            }
-
-            public void AddTemplate(int id, DistributionKey key, decimal fixedAmount)
-            {
-                var template = new OrderBudgetTemplate { Id = id, OrderRef = 100, BudgetTypeId = 3, DistributionKey = (int)key };
-                template.Details = new List<OrderBudgetTemplateDetail> { new OrderBudgetTemplateDetail { Id = id, Template = template, DistributionMode = (int)DistributionMode.Fixed, Amount = fixedAmount } };
-                Templates.Items.Add(template);
-            }
-
-            private static void Number<T>(MemorySet<T> set, Func<T, int> getId, Action<T, int> setId) where T : class
-            {
-                foreach (var item in set.Items.Where(i => getId(i) == 0).ToList())
-                    setId(item, set.Items.Max(getId) + 1);
-            }
-
-            private class Context : UniTDbContext
-            {
-                private readonly MemoryDb db;
-
-                public Context(MemoryDb db) : base("Data Source=nohost", 1)
-                {
-                    this.db = db;
-                    OrderBudgets = db.Budgets;
-                    OrderBudgetDetails = db.Details;
-                    OrderBudgetDetailAdjustments = db.Adjustments;
-                    OrderBudgetTemplates = db.Templates;
-                    OrderBudgetTemplateDetails = db.TemplateDetails;
-                }
-
-                /// <summary>
-                /// New records get the next Id and their keys; adjustments the time the database stamps.
-                /// </summary>
-                public override int SaveChanges()
-                {
-                    Number(db.Budgets, b => b.Id, (b, id) => b.Id = id);
-                    Number(db.Details, d => d.Id, (d, id) => d.Id = id);
-                    Number(db.Adjustments, a => a.Id, (a, id) => { a.Id = id; a.Created = Stamp; });
-                    db.Details.Items.ForEach(d => d.OrderBudgetId = d.Budget.Id);
-                    db.Adjustments.Items.ForEach(a => a.OrderBudgetDetailId = a.Detail.Id);
-                    return 0;
-                }
-            }
         }
 
         private static BudgetTemplateService TemplateService(MemoryDb db) =>
@@ -304,6 +216,39 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(new DateTime(2026, 1, 1), renewed.StartDate);
             Assert.Equal(new DateTime(2026, 12, 31), renewed.EndDate);
             Assert.Equal(1000m, renewed.Details.Single().Amount);
+        }
+    }
+
+    /// <summary>
+    /// A budget or template as the budget tests start from, put straight into the in-memory tables.
+    /// </summary>
+    internal static class BudgetRecords
+    {
+        public static OrderBudget AddBudget(this MemoryDb db, int templateId, DateTime start, DateTime end, params decimal[][] periods)
+        {
+            var budget = new OrderBudget { Id = db.Budgets.Items.Count + 1, OrderBudgetTemplateId = templateId, OrderRef = 100, BudgetTypeId = 3, StartDate = start, EndDate = end, Details = new List<OrderBudgetDetail>() };
+            db.Budgets.Items.Add(budget);
+            foreach (var period in periods)
+            {
+                var detailStart = start.AddMonths(budget.Details.Count);
+                var detail = new OrderBudgetDetail { Id = db.Details.Items.Count + 10, Budget = budget, OrderBudgetId = budget.Id, StartDate = detailStart, EndDate = detailStart.AddMonths(1).AddDays(-1), OriginalAmount = period[0], Amount = period.Sum(), Adjustments = new List<OrderBudgetDetailAdjustment>() };
+                budget.Details.Add(detail);
+                db.Details.Items.Add(detail);
+                foreach (var change in period.Skip(1))
+                {
+                    var adjustment = new OrderBudgetDetailAdjustment { Id = db.Adjustments.Items.Count + 1, Detail = detail, OrderBudgetDetailId = detail.Id, AmountChange = change, Signature = "ann" };
+                    detail.Adjustments.Add(adjustment);
+                    db.Adjustments.Items.Add(adjustment);
+                }
+            }
+            return budget;
+        }
+
+        public static void AddTemplate(this MemoryDb db, int id, DistributionKey key, decimal fixedAmount)
+        {
+            var template = new OrderBudgetTemplate { Id = id, OrderRef = 100, BudgetTypeId = 3, DistributionKey = (int)key };
+            template.Details = new List<OrderBudgetTemplateDetail> { new OrderBudgetTemplateDetail { Id = id, Template = template, DistributionMode = (int)DistributionMode.Fixed, Amount = fixedAmount } };
+            db.Templates.Items.Add(template);
         }
     }
 }

@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.EFModels.UniT;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
+using Fennotor.WorkPlan.Data.EFModels.WorkPlan.Budget;
 using Fennotor.WorkPlan.Data.Main.Interfaces;
 using Fennotor.WorkPlan.Data.Exceptions;
 using Fennotor.WorkPlan.Data.NameSources;
@@ -232,11 +233,12 @@ namespace Fennotor.WorkPlan.Tests
     }
 
     /// <summary>
-    /// Plan 1 and the plans' tables as lists; each WorkPlanDB it makes works on them, and a
-    /// save numbers the new rows.
+    /// Plan 1, the plans' and the budgets' tables as lists; each WorkPlanDB and context it makes
+    /// works on them, and a save numbers the new records.
     /// </summary>
     internal class MemoryDb : IWorkPlanDbSource, IFactory<UniTDbContext>
     {
+        public static readonly DateTime Stamp = new DateTime(2025, 5, 5);
         public readonly FakeDb Commands = new FakeDb();
         public readonly FakeSettings Settings = new FakeSettings();
         public readonly MemorySet<WorkPlanEntity> Plans = new MemorySet<WorkPlanEntity> { Items = { new WorkPlanEntity { Id = 1 } } };
@@ -245,11 +247,29 @@ namespace Fennotor.WorkPlan.Tests
         public readonly MemorySet<WorkPlanRule> Rules = new MemorySet<WorkPlanRule>();
         public readonly MemorySet<WorkPlanRuleLink> RuleLinks = new MemorySet<WorkPlanRuleLink>();
         public readonly MemorySet<WorkPlanAdditionLink> AdditionLinks = new MemorySet<WorkPlanAdditionLink>();
+        public readonly MemorySet<OrderBudget> Budgets = new MemorySet<OrderBudget>();
+        public readonly MemorySet<OrderBudgetDetail> Details = new MemorySet<OrderBudgetDetail>();
+        public readonly MemorySet<OrderBudgetDetailAdjustment> Adjustments = new MemorySet<OrderBudgetDetailAdjustment>();
+        public readonly MemorySet<OrderBudgetTemplate> Templates = new MemorySet<OrderBudgetTemplate>();
+        public readonly MemorySet<OrderBudgetTemplateDetail> TemplateDetails = new MemorySet<OrderBudgetTemplateDetail>();
+
+        public MemoryDb()
+        {
+            // As EF fixes up the other end of a relation when a record is added.
+            Details.OnAdd = d => (d.Budget.Details ?? (d.Budget.Details = new List<OrderBudgetDetail>())).Add(d);
+            Adjustments.OnAdd = a => (a.Detail.Adjustments ?? (a.Detail.Adjustments = new List<OrderBudgetDetailAdjustment>())).Add(a);
+        }
 
         public ISettingsRepository GetSettings() => Settings;
         public System.Data.Common.DbConnection CreateConnection() => Commands.CreateConnection();
         public WorkPlanDB CreateWorkPlanDb() => new WorkPlanDB(Commands, null, this, new FakeLogin(), Settings, null);
         public UniTDbContext Create() => new Context(this);
+
+        private static void Number<T>(MemorySet<T> set, Func<T, int> getId, Action<T, int> setId) where T : class
+        {
+            foreach (var item in set.Items.Where(i => getId(i) == 0).ToList())
+                setId(item, set.Items.Max(getId) + 1);
+        }
 
         private class Context : UniTDbContext
         {
@@ -264,12 +284,24 @@ namespace Fennotor.WorkPlan.Tests
                 WorkPlanRules = db.Rules;
                 WorkPlanRuleLinks = db.RuleLinks;
                 WorkPlanAdditionLinks = db.AdditionLinks;
-                OrderBudgets = new MemorySet<Data.EFModels.WorkPlan.Budget.OrderBudget>();
+                OrderBudgets = db.Budgets;
+                OrderBudgetDetails = db.Details;
+                OrderBudgetDetailAdjustments = db.Adjustments;
+                OrderBudgetTemplates = db.Templates;
+                OrderBudgetTemplateDetails = db.TemplateDetails;
             }
 
+            /// <summary>
+            /// New records get the next Id and their keys; adjustments the time the database stamps.
+            /// </summary>
             public override int SaveChanges()
             {
-                db.Rows.Items.Where(row => row.Id == 0).ToList().ForEach(row => row.Id = db.Rows.Items.Max(r => r.Id) + 1);
+                Number(db.Rows, r => r.Id, (r, id) => r.Id = id);
+                Number(db.Budgets, b => b.Id, (b, id) => b.Id = id);
+                Number(db.Details, d => d.Id, (d, id) => d.Id = id);
+                Number(db.Adjustments, a => a.Id, (a, id) => { a.Id = id; a.Created = Stamp; });
+                db.Details.Items.ForEach(d => d.OrderBudgetId = d.Budget.Id);
+                db.Adjustments.Items.ForEach(a => a.OrderBudgetDetailId = a.Detail.Id);
                 return 0;
             }
         }
