@@ -227,8 +227,15 @@ namespace DalraLio
                     DateTo = DateTo.DateByDayOfWeek(DayOfWeek.Sunday);
 
                     System.Linq.Expressions.Expression<Func<WorkPlan, bool>> WPWhereAnd = null;
-                    // The department range applies to every week table in both group modes.
+                    // The department range and the user's locks apply to every week table in both
+                    // group modes.
                     WPWhereAnd = WhereExtensions.And(WPWhereAnd, WhereUtils.MakeBetween<WorkPlan, int>(z => z.Dim2, DepartmentFrom, DepartmentTo));
+                    if (UserLocks.Employee > 0) {
+                        WPWhereAnd = WPWhereAnd.And(WhereUtils.MakeBetween<WorkPlan, int>(x => x.EmployeeRef, UserLocks.Employee, UserLocks.Employee));
+                    }
+                    if (UserLocks.Dim2 > 0) {
+                        WPWhereAnd = WPWhereAnd.And(WhereUtils.MakeBetween<WorkPlan, int>(x => x.Dim2, UserLocks.Dim2, UserLocks.Dim2));
+                    }
 
                     if (GroupMode == GroupMode.Employee) {
                         using (var db = uniTDbContextFactory.Create()) {
@@ -274,8 +281,8 @@ namespace DalraLio
                             WPRWhereAnd = WPRWhereAnd.And(WhereUtils.MakeBetween<WorkPlanRow, int>(x => x.WorkPlan.EmployeeRef, EmployeeFrom, EmployeeTo));
                             WPRWhereAnd = WPRWhereAnd.And(WhereUtils.MakeBetween<WorkPlanRow, DateTime>(x => x.Date, DateFrom, DateTo));
 
-                            // In order mode only the department lock is applied, not the employee
-                            // lock.
+                            // The department lock narrows the orders listed here; the employee
+                            // lock narrows their week tables through WPWhereAnd.
                             if (UserLocks.Dim2 > 0) {
                                 WPRWhereAnd = WPRWhereAnd.And(WhereUtils.MakeBetween<WorkPlanRow, int>(x => x.WorkPlan.Dim2, UserLocks.Dim2, UserLocks.Dim2));
                             }
@@ -528,8 +535,9 @@ namespace DalraLio
             foreach (var kvp in DayCols) {
                 int xDay = 2 + kvp.Value;
                 // Each total sums its column from the first data row to the last one written, so
-                // rows skipped as zero are simply not part of the range.
-                WS.Cells[Row, xDay].Formula = "=SUM(" + WS.Cells[FirstDataRow, xDay].Address + ":" + WS.Cells[LastDataRow, xDay].Address + ")";
+                // rows skipped as zero are simply not part of the range. With every row skipped
+                // there is no range, and the total is 0.
+                WS.Cells[Row, xDay].Formula = LastDataRow < FirstDataRow ? "=0" : "=SUM(" + WS.Cells[FirstDataRow, xDay].Address + ":" + WS.Cells[LastDataRow, xDay].Address + ")";
                 WS.Cells[Row, xDay].HorizontalAlignment = Excel.XlHAlign.xlHAlignRight;
             }
             Excel.Range AboveTotalLine = WS.get_Range(WS.Cells[Row, 2], WS.Cells[Row, 2 + LastCol]);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -15,9 +16,10 @@ namespace Costura
     {
         /// <summary>
         /// Names that once failed to resolve. A repeat request returns null at once, which also
-        /// stops the Assembly.Load below from re-entering this handler without end.
+        /// stops the Assembly.Load below from re-entering this handler without end. The handler
+        /// may run on several threads at once.
         /// </summary>
-        private static readonly Dictionary<string, bool> nullCache = new Dictionary<string, bool>();
+        private static readonly ConcurrentDictionary<string, bool> nullCache = new ConcurrentDictionary<string, bool>();
         private static readonly Dictionary<string, string> assemblyNames;
         private static readonly Dictionary<string, string> symbolNames;
 
@@ -171,7 +173,7 @@ namespace Costura
 
             if (assembly == null)
             {
-                nullCache.Add(assemblyName, true);
+                nullCache.TryAdd(assemblyName, true);
 
                 // Only a name whose flags are exactly Retargetable falls back to the normal
                 // loader.

@@ -43,10 +43,12 @@ namespace UniReportInterop
         {
             // Reads the 32-bit registry view, so 32-bit and 64-bit hosts both look up the same
             // key.
-            var installationPath = Microsoft.Win32.RegistryKey
-                .OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32)
-                ?.OpenSubKey(@"SOFTWARE\Fennotor AS\UniReportInterop")
-                ?.GetValue("InstallPath") as string;
+            string installationPath;
+            using (var baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
+            using (var key = baseKey?.OpenSubKey(@"SOFTWARE\Fennotor AS\UniReportInterop"))
+            {
+                installationPath = key?.GetValue("InstallPath") as string;
+            }
 
             if (installationPath == null)
             {
@@ -72,8 +74,9 @@ namespace UniReportInterop
                 "--browse"
             };
             // Base64 text has no spaces or quotes, so the encrypted value stays a single argument.
+            // The runner is not waited for; only its process handle is released.
             var arg = string.Join(" ", arguments);
-            StartProcess(arg);
+            StartProcess(arg)?.Dispose();
         }
     }
 }

@@ -8,6 +8,7 @@ using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Data;
 using Fennotor.WorkPlan.Data.Main;
 using Fennotor.WorkPlan.Data.Main.Exceptions;
+using Fennotor.WorkPlan.Logging.Logging;
 using Fennotor.WorkPlan.Main.CoreServices;
 using Fennotor.WorkPlan.Startup;
 using Fennotor.WorkPlan.UI.Views;
@@ -21,6 +22,7 @@ namespace Fennotor.WorkPlan.Main
     /// </summary>
     public class Launcher
     {
+        private static readonly ILog Logger = LogProvider.For<Launcher>();
         private readonly WorkPlanStartupInfo startupInfo;
         readonly BackgroundWorker StartupChecks = new BackgroundWorker();
 
@@ -39,6 +41,7 @@ namespace Fennotor.WorkPlan.Main
             this.ShowSplash = true;
 
             this.StartupChecks.DoWork += StartupChecks_DoWork;
+            this.StartupChecks.RunWorkerCompleted += (s, e) => { if (e.Error != null) Logger.ErrorException("Startup housekeeping failed.", e.Error); };
             this.StartupChecks.WorkerSupportsCancellation = true;
         }
         
@@ -185,7 +188,7 @@ namespace Fennotor.WorkPlan.Main
 
         /// <summary>
         /// Uses a separate Bootstrapper because it runs on a worker thread. Any exception it throws
-        /// goes only into the RunWorkerCompleted result.
+        /// goes into the RunWorkerCompleted result, which logs it.
         /// </summary>
         void StartupChecks_DoWork(object sender, DoWorkEventArgs e)
         {
