@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using Fennotor.WorkPlan.Budget;
 using Fennotor.WorkPlan.Budget.Models;
@@ -7,6 +9,7 @@ using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Budget.Validation;
 using Fennotor.WorkPlan.Budget.Views;
 using Fennotor.WorkPlan.Common.Extensions;
+using Fennotor.Utils.Collections;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan.Budget;
 using Xunit;
 
@@ -216,6 +219,47 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(new DateTime(2026, 1, 1), renewed.StartDate);
             Assert.Equal(new DateTime(2026, 12, 31), renewed.EndDate);
             Assert.Equal(1000m, renewed.Details.Single().Amount);
+        }
+
+        private class Item : INotifyPropertyChanged
+        {
+            public event PropertyChangedEventHandler PropertyChanged;
+            public void Change() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Name"));
+        }
+
+        private class Shown : IDisposable
+        {
+            public bool Disposed;
+            public void Dispose() => Disposed = true;
+        }
+
+        [Fact]
+        public void MappingCollection_DisposesTheResultsOfRemovedAndReplacedItemsOnly()
+        {
+            var source = new ObservableCollection<Item> { new Item(), new Item(), new Item() };
+            var mapping = new MappingCollection<Item, Shown>(source, item => new Shown());
+            var removed = mapping[1];
+            var replaced = mapping[2];
+
+            source.RemoveAt(1);
+            source[1] = new Item();
+
+            Assert.Equal((true, true), (removed.Disposed, replaced.Disposed));
+            Assert.DoesNotContain(mapping, shown => shown.Disposed);
+        }
+
+        [Fact]
+        public void MappingCollection_AfterDisposeIgnoresChangesOfItemsRemovedFromTheSource()
+        {
+            var item = new Item();
+            var source = new ObservableCollection<Item> { item, new Item() };
+            var mapping = new MappingCollection<Item, Shown>(source, i => new Shown());
+
+            mapping.Dispose();
+            source.Remove(item);
+            item.Change();
+
+            Assert.Equal(2, mapping.Count);
         }
     }
 

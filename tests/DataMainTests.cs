@@ -46,6 +46,17 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
+        public void GetRows_WithoutAFilterGivesEveryRowOfThePeriod()
+        {
+            var db = new MemoryDb();
+            db.Rows.Items.AddRange(new[] { new WorkPlanRow { Id = 1, Date = new DateTime(2024, 5, 6) }, new WorkPlanRow { Id = 2, Date = new DateTime(2024, 5, 13) } });
+            var workPlanDb = db.CreateWorkPlanDb();
+            workPlanDb.Open();
+
+            Assert.Equal(new[] { 1 }, workPlanDb.GetRows(new DateTime(2024, 5, 6, 12, 0, 0), new DateTime(2024, 5, 12)).Select(row => row.Id));
+        }
+
+        [Fact]
         public void GenerateRuleRows_AddsARowOnEachDateOfThePatternThatHasNoLinkYet()
         {
             var db = new MemoryDb();

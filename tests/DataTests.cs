@@ -350,6 +350,19 @@ namespace Fennotor.WorkPlan.Tests
         }
 
         [Fact]
+        public void RegisterCollection_KeepsItsEntriesForTheCollectionAndNoneAsASingleService()
+        {
+            var first = new ServiceRegistrationInfo(typeof(IDisposable), typeof(MemoryStream));
+            var second = new ServiceRegistrationInfo(typeof(IDisposable), typeof(StringWriter));
+
+            ServiceImplementations.RegisterCollection(first);
+            ServiceImplementations.RegisterCollection(second);
+
+            Assert.DoesNotContain(ServiceImplementations.GetRegistrations(), r => r.Interface == typeof(IDisposable));
+            Assert.Equal(new[] { first, second }, ServiceImplementations.GetCollectionRegistrations().Where(r => r.Interface == typeof(IDisposable)));
+        }
+
+        [Fact]
         public void Registrator_MapsEachNameSourceInterfaceToItsClass_ButNotTheDimensionSource()
         {
             ServiceRegistrator.Initialize();

@@ -9,10 +9,16 @@ namespace Fennotor.WorkPlan.Injection
         /// Entries are kept in insertion order and duplicates are not rejected.
         /// </summary>
         private static List<ServiceRegistrationInfo> serviceRegistrations = new List<ServiceRegistrationInfo>();
+        private static List<ServiceRegistrationInfo> collectionRegistrations = new List<ServiceRegistrationInfo>();
         public static ServiceRegistrationInfo[] GetRegistrations()
         {
             // Returns a copy, so callers cannot alter the stored list.
             return serviceRegistrations.ToArray();
+        }
+
+        public static ServiceRegistrationInfo[] GetCollectionRegistrations()
+        {
+            return collectionRegistrations.ToArray();
         }
 
         public static void Register(ServiceRegistrationInfo registrationInfo)
@@ -21,11 +27,12 @@ namespace Fennotor.WorkPlan.Injection
         }
 
         /// <summary>
-        /// Stores the entry the same way as Register; nothing marks it as a collection entry.
+        /// Stores the entry apart from those of Register: all entries for one interface are
+        /// resolved together as a collection.
         /// </summary>
         public static void RegisterCollection(ServiceRegistrationInfo registrationInfo)
         {
-            serviceRegistrations.Add(registrationInfo);
+            collectionRegistrations.Add(registrationInfo);
         }
     }
 }

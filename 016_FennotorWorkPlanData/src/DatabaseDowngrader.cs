@@ -50,10 +50,10 @@ namespace Fennotor.WorkPlan.Data
             var migrator = CreateMigrator();
             // GetDatabaseMigrations lists applied migrations newest first, so the list runs from
             // the current state back toward the target.
-            var downgradeTo = migrator.GetDatabaseMigrations().Skip(1).ToArray(); // First one is the base update; also skipped when downgrading
+            var downgradeTo = migrator.GetDatabaseMigrations().Skip(1).ToArray(); // First one is the newest, the current state; updating to it changes nothing
             var actualDowngradeTo = new List<string>();
             // Collects every migration down to and including the target. If the target is not
-            // found, every migration except the base one is taken.
+            // found (it is the newest, or not applied), nothing is taken.
             foreach (var migration in downgradeTo)
             {
                 actualDowngradeTo.Add(migration);
@@ -62,6 +62,8 @@ namespace Fennotor.WorkPlan.Data
                     break;
                 }
             }
+            if (!actualDowngradeTo.Contains(targetMigration))
+                actualDowngradeTo.Clear();
 
             if (Started != null)
             {
@@ -81,7 +83,7 @@ namespace Fennotor.WorkPlan.Data
                 {
                     // Updating to a migration rolls back everything newer than it, so each step
                     // undoes one migration. Example: with C, B, A, Base applied and target A, the
-                    // steps are C, B, A, ending with B undone.
+                    // steps are B, A, ending with C and B undone.
                     migrator.Update(migration);
                 }
                 catch (Exception ex)

@@ -560,7 +560,7 @@ namespace Fennotor.WorkPlan.Data.Main
 
             return UniT.WorkPlanRows
                 .Where(wpr => wpr.Date >= startDate && wpr.Date <= endDate)
-                .Where(whereExpression)
+                .Where(whereExpression ?? (wpr => true))
                 .ToList();// actually fetch the data, because the caller cannot provide a data context
         }
 
@@ -590,7 +590,7 @@ namespace Fennotor.WorkPlan.Data.Main
 
             var result = new Dictionary<DateTime, decimal>();
             using (var connection = this.connectionFactory.OpenConnection())
-            using (var reader = connection.ExecuteReader(string.Format(selectCommand, string.Join(" AND ", where)), startDate, endDate))
+            using (var reader = connection.ExecuteReader(string.Format(selectCommand, string.Join(" AND ", where.DefaultIfEmpty("1 = 1"))), startDate, endDate))
             {
                 while (reader.Read())
                     result.Add(reader.GetDateTime(0), (decimal)reader.GetDouble(1));
@@ -631,6 +631,7 @@ namespace Fennotor.WorkPlan.Data.Main
             connectionFactory.ExecuteNonQuery("EXEC t.[WorkPlan].[usp_SetRuleStartEndDate] @WorkPlanId = @0, @StartDate = @1, @EndDate = @2;", workPlanRef, startDate, endDate);
 
             //refreshes the UniT object since the data has changed, as we are using the EntityFramework
+            UniT.Dispose();
             Open();
 
             //generate work plan rows

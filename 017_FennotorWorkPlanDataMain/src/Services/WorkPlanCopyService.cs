@@ -28,23 +28,32 @@ namespace Fennotor.WorkPlan.Data.Main.Services
         public IWorkPlanCopier GetCopier(int workPlanId)
         {
             var workPlanDb = workPlanDbSource.CreateWorkPlanDb();
-            workPlanDb.Open();
-            // Single throws when no work plan or more than one matches the ID.
-            var workPlan = workPlanDb.UniT.WorkPlans
-                .Where(wp => wp.Id == workPlanId)
-                .Single();
-
-            // Type is stored as an int, so each supported enum value is cast for comparison; any
-            // other type falls through to the exception.
-            switch (workPlan.Type)
+            try
             {
-                case (int)WorkPlanRegType.Rule:
-                    return new RuleWorkPlanCopier(workPlan, workPlanDb, settings);
-                case (int)WorkPlanRegType.Single:
-                    return new SingleWorkPlanCopier(workPlan, workPlanDb, settings);
-            }
+                workPlanDb.Open();
+                // Single throws when no work plan or more than one matches the ID.
+                var workPlan = workPlanDb.UniT.WorkPlans
+                    .Where(wp => wp.Id == workPlanId)
+                    .Single();
 
-            throw new Exception("Support for copying this WorkPlanType (" + workPlan.Type + ") is not implemented.");
+                // Type is stored as an int, so each supported enum value is cast for comparison;
+                // any other type falls through to the exception.
+                switch (workPlan.Type)
+                {
+                    case (int)WorkPlanRegType.Rule:
+                        return new RuleWorkPlanCopier(workPlan, workPlanDb, settings);
+                    case (int)WorkPlanRegType.Single:
+                        return new SingleWorkPlanCopier(workPlan, workPlanDb, settings);
+                }
+
+                throw new Exception("Support for copying this WorkPlanType (" + workPlan.Type + ") is not implemented.");
+            }
+            catch
+            {
+                // No copier took ownership of the database, so it is disposed here.
+                workPlanDb.Dispose();
+                throw;
+            }
         }
 
         /// <summary>

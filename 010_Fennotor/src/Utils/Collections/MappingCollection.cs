@@ -68,13 +68,14 @@ namespace Fennotor.Utils.Collections
 
         /// <summary>
         /// Any earlier result for this item that is IDisposable is disposed before being replaced,
-        /// so callers must not keep using it.
+        /// so callers must not keep using it; while the item is in the source more than once, the
+        /// earlier result is still shown for another copy and is kept.
         /// </summary>
         private TOut TransformItem(T item)
         {
             var transformedItem = transform(item);
 
-            if (mappedItems.TryGetValue(item, out var discardItem) && discardItem is IDisposable disposable)
+            if (mappedItems.TryGetValue(item, out var discardItem) && discardItem is IDisposable disposable && sourceCollection.Count(i => Equals(i, item)) < 2)
             {
                 disposable.Dispose();
             }
@@ -84,10 +85,14 @@ namespace Fennotor.Utils.Collections
             return transformedItem;
         }
 
+        /// <summary>
+        /// An item is watched once, however many times it is in the source.
+        /// </summary>
         private void WatchItem(T item)
         {
             if (item is INotifyPropertyChanged inotify)
             {
+                inotify.PropertyChanged -= InotifyPropertyChangedItem_PropertyChanged;
                 inotify.PropertyChanged += InotifyPropertyChangedItem_PropertyChanged;
             }
         }
@@ -98,6 +103,20 @@ namespace Fennotor.Utils.Collections
             {
                 inotify.PropertyChanged -= InotifyPropertyChangedItem_PropertyChanged;
             }
+        }
+
+        /// <summary>
+        /// Once no copy of the item is left in the source, it is unwatched and its result is
+        /// dropped and disposed.
+        /// </summary>
+        private void ForgetItem(T item)
+        {
+            if (sourceCollection.Contains(item) || !mappedItems.TryGetValue(item, out var result))
+                return;
+
+            UnwatchItem(item);
+            mappedItems.Remove(item);
+            (result as IDisposable)?.Dispose();
         }
 
         private void SourceCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -139,8 +158,8 @@ namespace Fennotor.Utils.Collections
                     {
                         // Only the first removed item is handled, which matches the single-item
                         // removals raised by ObservableCollection.
-                        UnwatchItem((T)e.OldItems[0]);
                         this.resultCollection.RemoveAt(e.OldStartingIndex);
+                        ForgetItem((T)e.OldItems[0]);
 
                         return;
                     }
@@ -149,15 +168,14 @@ namespace Fennotor.Utils.Collections
                         var oldItem = (T)e.OldItems[0];
                         var newItem = (T)e.NewItems[0];
 
-                        UnwatchItem(oldItem);
                         WatchItem(newItem);
 
                         this.resultCollection[e.OldStartingIndex] = TransformItem((T)e.NewItems[0]);
+                        ForgetItem(oldItem);
 
                         return;
                     }
-                // Items are unwatched and all results dropped, and the transformed results are not
-                // disposed here.
+                // Items are unwatched and all results dropped and disposed.
                 case NotifyCollectionChangedAction.Reset:
                     {
                         // The keys are copied to a list so the dictionary can be cleared
@@ -165,6 +183,7 @@ namespace Fennotor.Utils.Collections
                         foreach (T item in mappedItems.Keys.ToList())
                         {
                             UnwatchItem(item);
+                            (mappedItems[item] as IDisposable)?.Dispose();
                         }
 
                         this.resultCollection.Clear();
@@ -175,13 +194,14 @@ namespace Fennotor.Utils.Collections
         }
 
         /// <summary>
-        /// Only detaches the collection handlers; item PropertyChanged handlers and transformed
-        /// results are left in place.
+        /// Detaches the collection and item handlers; transformed results are left in place.
         /// </summary>
         public void Dispose()
         {
             sourceCollection.CollectionChanged -= SourceCollection_CollectionChanged;
             resultCollection.CollectionChanged -= ResultCollection_CollectionChanged;
+            foreach (T item in mappedItems.Keys)
+                UnwatchItem(item);
         }
 
         public IEnumerator<TOut> GetEnumerator() => this.resultCollection.GetEnumerator();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Fennotor.Connections;
 using Fennotor.Connections.Extensions;
 using Fennotor.Connections.Sql.Databases;
@@ -144,7 +145,11 @@ namespace Fennotor.WorkPlan.Bootstrapper
 
             var toRegister = ServiceImplementations.GetRegistrations();
             foreach (var serviceRegistrationInfo in toRegister)
-                container.Register(serviceRegistrationInfo.Interface, serviceRegistrationInfo.Implementation);
+                container.Register(serviceRegistrationInfo.Interface, serviceRegistrationInfo.Implementation, ToLifestyle(serviceRegistrationInfo.Lifetime));
+
+            // Entries registered as a collection are resolved together as IEnumerable<Interface>.
+            foreach (var collection in ServiceImplementations.GetCollectionRegistrations().GroupBy(r => r.Interface))
+                container.RegisterCollection(collection.Key, collection.Select(r => ToLifestyle(r.Lifetime).CreateRegistration(r.Implementation, container)));
 
             // The fallbacks apply only when no explicit registration handled the request. For
             // example, IFactory<UniCDbContext> resolves to UniCDbContextFactory, while any other
@@ -155,6 +160,11 @@ namespace Fennotor.WorkPlan.Bootstrapper
             Initialize(container);
 
             return container;
+        }
+
+        private static Lifestyle ToLifestyle(ServiceRegistrationLifetime lifetime)
+        {
+            return lifetime == ServiceRegistrationLifetime.Singleton ? Lifestyle.Singleton : Lifestyle.Transient;
         }
 
         protected virtual void Initialize(Container container)
@@ -176,8 +186,12 @@ namespace Fennotor.WorkPlan.Bootstrapper
             Injection.Injection.InstanceResolver = Container.GetInstance<IInstanceResolver>();
         }
 
+        /// <summary>
+        /// Disposes the container, if it was built, and with it the singletons it created.
+        /// </summary>
         public void Dispose()
         {
+            container?.Dispose();
         }
     }
 }

@@ -51,10 +51,9 @@ namespace Fennotor.WorkPlan.Main.CoreServices
             // Upsert: the update runs first, and a row is inserted only when no row matched.
             const string sql = @"UPDATE t.[WorkPlan].[Settings] SET [Value] = @1 WHERE Name = @0;
 IF @@ROWCOUNT < 1 INSERT INTO t.[WorkPlan].[Settings] ([Name], [Value]) VALUES (@0, @1);";
-            // The cache is updated before the write. If the SQL fails, the in-memory value already
-            // differs from the table.
-            settings[name] = value;
+            // The cache is updated after the write, so a failed write leaves it as the table is.
             connectionFactory.ExecuteNonQuery(sql, name, value);
+            settings[name] = value;
         }
     }
 }
