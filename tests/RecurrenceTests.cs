@@ -57,6 +57,31 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(dates.Last(), srp.CalculateEndDate());
         }
 
+        [Fact]
+        public void ExplicitDatesAreClippedToThePatternsBounds()
+        {
+            var rp = new RecurrencePattern { DateStart = DateTime.Parse("2024-01-01"), DateEnd = DateTime.Parse("2024-01-31"),
+                Range = RecurrenceRange.OccurrenceLimit, OccurrenceLimit = 2 };
+            rp.Dates.AddRange(new[] { "2023-12-31", "2024-01-10", "2024-03-05" }.Select(DateTime.Parse));
+
+            Assert.Equal(new[] { DateTime.Parse("2024-01-10") }, rp.GenerateOccurrences());
+            Assert.Equal(DateTime.Parse("2024-01-10"), rp.CalculateEndDate());
+        }
+
+        [Theory]
+        [InlineData(5, "2024-03-15")]
+        [InlineData(0, "2024-03-31")]
+        [InlineData(-1, "2024-03-31")]
+        public void EndDateWithTooFewOrNoOccurrencesIsFound(int limit, string expected)
+        {
+            var srp = Pattern(SimpleRecurrenceFrequency.MonthlyDay, 1, "2024-01-01", "2024-03-31");
+            srp.Day = 15;
+            srp.Range = RecurrenceRange.OccurrenceLimit;
+            srp.OccurrenceLimit = limit;
+
+            Assert.Equal(DateTime.Parse(expected), srp.CalculateEndDate());
+        }
+
         /// <summary>
         /// Shows the form with the pattern, clicks OK and returns the caption of the message box it
         /// showed (null if none), closing the box.
@@ -111,6 +136,26 @@ namespace Fennotor.WorkPlan.Tests
                 var back = form.GetSimpleRecurrencePattern();
                 Assert.Equal(new object[] { srp.Frequency, 2, 2, DayOfWeek.Sunday, 3, srp.DateStart, srp.DateEnd },
                     new object[] { back.Frequency, back.Interval, back.Number, back.WeekDay, back.Month, back.DateStart, back.DateEnd });
+            }
+        }
+
+        [Theory]
+        [InlineData("Weekly", "DailyInterval")]
+        [InlineData("Weekly", "DailyEveryWorkDay")]
+        [InlineData("MonthlyWeekDay", "MonthlyDay")]
+        public void PatternLoadedAfterAnotherKeepsItsFrequency(string first, string second)
+        {
+            using (var form = new RecurrenceForm(new KeyStrings()))
+            {
+                form.Show();
+                foreach (var frequency in new[] { first, second })
+                {
+                    var srp = Pattern((SimpleRecurrenceFrequency)Enum.Parse(typeof(SimpleRecurrenceFrequency), frequency), 2);
+                    srp.WeekDays.Add(DayOfWeek.Friday);
+                    srp.Day = srp.Number = 1;
+                    form.SetSimpleRecurrencePattern(srp);
+                }
+                Assert.Equal(second, form.GetSimpleRecurrencePattern().Frequency.ToString());
             }
         }
     }

@@ -10,7 +10,7 @@ namespace Fennotor.WorkPlan.Controls
     /// </summary>
     public abstract class CachingIntelliCompleteSource : IIntelliCompleteSource
     {
-        private Dictionary<string, CachedResult> cachedResults = new Dictionary<string, CachedResult>();
+        private Dictionary<Tuple<string, int>, CachedResult> cachedResults = new Dictionary<Tuple<string, int>, CachedResult>();
         private class CachedResult
         {
             public IntelliCompleteItem[] Items { get; private set; }
@@ -28,10 +28,11 @@ namespace Fennotor.WorkPlan.Controls
         public IEnumerable<IntelliCompleteItem> Query(string key, int maxResults, IntelliCompleteContext context)
         {
             // Only calls without a context use the cache, because the key alone does not describe
-            // context-bound results.
-            if (cachedResults.ContainsKey(key) && context == null)
+            // context-bound results. A result is kept per key and maxResults.
+            var cacheKey = Tuple.Create(key, maxResults);
+            if (cachedResults.ContainsKey(cacheKey) && context == null)
             {
-                CachedResult result = cachedResults[key];
+                CachedResult result = cachedResults[cacheKey];
                 if (result.ValidUntil > DateTime.Now)
                     return result.Items;
             }
@@ -39,7 +40,7 @@ namespace Fennotor.WorkPlan.Controls
             // is.
             IntelliCompleteItem[] results = DoQuery(key, maxResults, context).Take(maxResults).ToArray();
             if (context == null)
-                cachedResults[key] = new CachedResult(results, DateTime.Now.AddMinutes(5));
+                cachedResults[cacheKey] = new CachedResult(results, DateTime.Now.AddMinutes(5));
             return results;
         }
     }

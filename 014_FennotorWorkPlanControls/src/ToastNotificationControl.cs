@@ -22,7 +22,7 @@ namespace Fennotor.WorkPlan.Controls
 
         public static readonly DependencyProperty NotificationsSourceProperty
             = DependencyProperty.Register("NotificationsSource", typeof(INotificationsSource), typeof(ToastNotificationControl),
-                new FrameworkPropertyMetadata(null));
+                new FrameworkPropertyMetadata(null, (d, e) => ((ToastNotificationControl)d).NotificationsSource_Changed(e)));
         public INotificationsSource NotificationsSource
         {
             get { return (INotificationsSource)GetValue(NotificationsSourceProperty); }
@@ -43,15 +43,6 @@ namespace Fennotor.WorkPlan.Controls
         /// </summary>
         private ObservableCollection<object> visibleItems = new ObservableCollection<object>();
 
-        public ToastNotificationControl()
-        {
-            // A descriptor callback reacts when NotificationsSource is set and subscribes to the
-            // new source's event.
-            DependencyPropertyDescriptor notificationsSourcePropertyDescriptor
-                = DependencyPropertyDescriptor.FromProperty(NotificationsSourceProperty, typeof(ToastNotificationControl));
-            notificationsSourcePropertyDescriptor.AddValueChanged(this, NotificationsSource_Changed);
-        }
-
         public override void OnApplyTemplate()
         {
             ToastNotificationItemsControl itemsControl
@@ -66,9 +57,16 @@ namespace Fennotor.WorkPlan.Controls
             base.OnApplyTemplate();
         }
 
-        private void NotificationsSource_Changed(object sender, EventArgs eventArgs)
+        /// <summary>
+        /// Runs when NotificationsSource is set: leaves the old source's event and subscribes to the
+        /// new source's.
+        /// </summary>
+        private void NotificationsSource_Changed(DependencyPropertyChangedEventArgs e)
         {
-            this.NotificationsSource.NotificationReceived += this.NotificationsSource_NotificationReceived;
+            if (e.OldValue != null)
+                ((INotificationsSource)e.OldValue).NotificationReceived -= this.NotificationsSource_NotificationReceived;
+            if (e.NewValue != null)
+                ((INotificationsSource)e.NewValue).NotificationReceived += this.NotificationsSource_NotificationReceived;
         }
 
         private void NotificationsSource_NotificationReceived(object sender, NotificationEventArgs e)

@@ -74,7 +74,9 @@ namespace Fennotor.WorkPlan.Converters
 
         private static void InitializeConverters()
         {
-            converters = new Dictionary<string, IValueConverter>();
+            // Filled in a local and published only when complete, so a failed build is retried
+            // on the next lookup.
+            var result = new Dictionary<string, IValueConverter>();
 
             foreach (var converterType in ConverterTypes)
             {
@@ -84,7 +86,7 @@ namespace Fennotor.WorkPlan.Converters
                     string name = match.Groups[1].Value;
                     // Add throws on a duplicate name, so two types with the same name in different
                     // ".ValueConverters" namespaces would fail initialization.
-                    converters.Add(name, Injection.Injection.GetInstance(converterType) as IValueConverter);
+                    result.Add(name, Injection.Injection.GetInstance(converterType) as IValueConverter);
                 }
             }
 
@@ -95,8 +97,9 @@ namespace Fennotor.WorkPlan.Converters
             {
                 string name = string.Format("Dim{0}Name", i);
                 var converter = new DimensionNameConverter(dimensionNameSourceFactory, i);
-                converters.Add(name, converter);
+                result.Add(name, converter);
             }
+            converters = result;
         }
 
         public static IValueConverter GetConverter(string name)

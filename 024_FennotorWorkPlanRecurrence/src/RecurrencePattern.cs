@@ -97,7 +97,7 @@ namespace Fennotor.WorkPlan.Recurrence
             DateTime[] datesInRange = dtr_cal.GetSequence().ToArray();
 
             //get dates and exception dates, rules only within calculation range
-            IEnumerable<DateTime> dates = Dates.Union(Rules.GenerateOccurrences(DateStart, dtr_cal, datesInRange));
+            IEnumerable<DateTime> dates = Dates.Where(x => x >= dateStart && x <= dateEnd).Union(Rules.GenerateOccurrences(DateStart, dtr_cal, datesInRange));
             IEnumerable<DateTime> datesexcl = ExceptDates.Union(ExceptRules.GenerateOccurrences(DateStart, dtr_cal, datesInRange));
 
             //determine dates left after exceptions, order by date
@@ -123,13 +123,13 @@ namespace Fennotor.WorkPlan.Recurrence
         {
             switch (Range)
             {
-                // This relies on OccurrenceLimit being reached. If the rules never produce enough
-                // dates, the loop does not end on its own.
+                // The loop ends when OccurrenceLimit is reached or the windows pass DateEnd,
+                // whichever comes first.
                 case RecurrenceRange.OccurrenceLimit:
                     DateTime[] dt = new DateTime[0];
                     DateTime datestart = DateStart;
                     //the occurrences are limited within a month, so loop month by month until the limit is reached
-                    while (dt.Length < OccurrenceLimit)
+                    while (dt.Length < OccurrenceLimit && datestart <= DateEnd)
                     {
                         DateTime dateend = datestart.AddMonths(1);
 
@@ -143,9 +143,9 @@ namespace Fennotor.WorkPlan.Recurrence
                         // starts the day after that, the months do not overlap.
                         datestart = dateend.AddDays(1);
                     }
-                    // Max throws on an empty array. That happens when OccurrenceLimit is 0 or
-                    // less, because the loop then never runs.
-                    return dt.Max();
+                    // With no dates counted (OccurrenceLimit 0 or less, or none before DateEnd)
+                    // the pattern ends at DateEnd.
+                    return dt.DefaultIfEmpty(DateEnd).Max();
 
                 case RecurrenceRange.Date:
                     return DateEnd;

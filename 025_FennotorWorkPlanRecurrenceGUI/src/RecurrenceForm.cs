@@ -242,10 +242,12 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
             }
             switch(srp.Frequency) {
                 case SimpleRecurrenceFrequency.DailyInterval:
+                    rbDaily.Checked = true;
                     rbDailyInterval.Checked = true;
                     numDailyInterval.Value = srp.Interval;
                     break;
                 case SimpleRecurrenceFrequency.DailyEveryWorkDay:
+                    rbDaily.Checked = true;
                     rbDailyEveryWorkDay.Checked = true;
                     break;
                 case SimpleRecurrenceFrequency.Weekly:
@@ -261,6 +263,7 @@ namespace Fennotor.WorkPlan.RecurrenceGUI {
                     break;
                 case SimpleRecurrenceFrequency.MonthlyDay:
                     rbMonthly.Checked = true;
+                    rbMonthlyDay.Checked = true;
                     numMonthlyInterval.Value = srp.Interval;
                     cbMonthlyDay.SelectedValue = srp.Day;
                     break;
