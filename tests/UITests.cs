@@ -19,6 +19,7 @@ namespace Fennotor.WorkPlan.Tests
         {
             public string[] Pending = new string[0];
             public bool Fail;
+            public Exception CheckError;
             public event EventHandler Started;
             public event EventHandler Completed;
             public event EventHandler<DatabaseUpdateProgressEventArgs> Progress;
@@ -26,7 +27,7 @@ namespace Fennotor.WorkPlan.Tests
 
             public IDatabaseUpdater Create() => this;
 
-            public DatabaseUpdatesPending GetPendingUpdates() => new DatabaseUpdatesPending { StepsPending = Pending };
+            public DatabaseUpdatesPending GetPendingUpdates() => CheckError == null ? new DatabaseUpdatesPending { StepsPending = Pending } : throw CheckError;
 
             public void Update()
             {
@@ -76,6 +77,14 @@ namespace Fennotor.WorkPlan.Tests
             Assert.Equal(new[] { "workplan.database_update.messages.database_update_starting", "1/2 a", "2/2 b",
                 "workplan.database_update.messages.database_update_completed" }, texts);
             Assert.Equal(2, vm.CurrentStep);
+        }
+
+        [Fact]
+        public void FailedCheckShowsItsError()
+        {
+            var vm = Checked(new Updater { CheckError = new InvalidOperationException("no database") });
+            Assert.Equal("no database", vm.StatusText);
+            Assert.True(vm.RefreshCommand.CanExecute(null));
         }
 
         [Fact]

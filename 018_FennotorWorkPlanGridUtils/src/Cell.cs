@@ -36,12 +36,12 @@ namespace Fennotor.WorkPlan.GridUtils
         private static void OnTemplateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var target = d as Xceed.Wpf.DataGrid.Cell;
-            // An unknown template name makes GetColumnTemplate return null, so the next
-            // dereference throws.
             if(target == null) return;
 
             // Look up to see if we've registered this template name for a shared template
             var ct = SharedColumnTemplates.GetColumnTemplate(GetTemplate(d));
+            // An unknown or cleared template name gives no template, and the cell is left as it is.
+            if (ct == null) return;
 
             // Need to apply the cell content template here.
             target.ContentTemplate = ct.CellContentTemplate;

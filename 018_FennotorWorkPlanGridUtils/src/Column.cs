@@ -41,7 +41,8 @@ namespace Fennotor.WorkPlan.GridUtils
             // Look up to see if we've registered this template name for a shared template
             var ct = SharedColumnTemplates.GetColumnTemplate(GetTemplate(d));
 
-            // Unknown names give a null template here, which throws rather than being ignored.
+            // Unknown or cleared names give a null template here, which is ignored.
+            if (ct == null) return;
             ct.Apply(target);
         }
     }

@@ -75,8 +75,8 @@ namespace Fennotor.WorkPlan.GridUtils
         /// <returns>Instance of the named column template, or null if the name isn't found.</returns>
         public static ColumnTemplate GetColumnTemplate(string templateName)
         {
-            // A null name throws here instead of returning null.
-            if (!ColumnTemplates.ContainsKey(templateName)) return null;
+            // A null name, as when the template is cleared, finds no template.
+            if (templateName == null || !ColumnTemplates.ContainsKey(templateName)) return null;
 
             return ColumnTemplates[templateName];
         }

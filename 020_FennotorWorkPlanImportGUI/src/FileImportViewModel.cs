@@ -217,10 +217,12 @@ namespace Fennotor.WorkPlan.Import.GUI
                         ReportMessage(ParseMessageType.Info, string.Format("{0} planer og {1} rader ble funnet.", importObject.WorkPlans.Count, importObject.WorkPlans.Sum(wp => wp.Rows.Count)));
 
                         ReportStatus(ParseMessageType.Info, "Lagrer innleste data til database...");
-                        UniWorkPlanImportObjectInserter inserter = workPlanImportObjectInserterFactory.Create();
                         WorkPlanParseResult finalResult;
                         try
                         {
+                            // Created inside the try, so a connection that cannot be opened is
+                            // reported as a failed save.
+                            UniWorkPlanImportObjectInserter inserter = workPlanImportObjectInserterFactory.Create();
                             // The inserter's own result becomes the final status, so cancellation
                             // during saving is reported from here.
                             finalResult = inserter.Insert(importObject, token);

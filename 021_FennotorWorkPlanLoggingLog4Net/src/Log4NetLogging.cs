@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using log4net;
 using log4net.Appender;
@@ -66,8 +67,8 @@ namespace Fennotor.WorkPlan.Logging.Log4Net
             // nothing if the folder is already there.
             Directory.CreateDirectory(dir);
 
-            // If the debugger is attached, we add the log output to the standard Debug ouput
-            if (Debugger.IsAttached)
+            // If the debugger is attached, we add the log output to the standard Debug ouput, once
+            if (Debugger.IsAttached && !LogManager.GetRepository().GetAppenders().OfType<DebugAppender>().Any())
             {
                 var debugAppender = new DebugAppender();
                 debugAppender.Layout = new PatternLayout("[%thread] %level - %message%newline%exception");

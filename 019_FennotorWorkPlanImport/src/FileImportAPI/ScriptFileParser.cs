@@ -78,10 +78,6 @@ namespace Fennotor.WorkPlan.Import.FileImportAPI
             var script = ScriptSourceProvider.Get(engine);
 
             var scope = engine.CreateScope();
-            // The script runs before the host names are set, so code at the top level of the
-            // script cannot use msg, warn or check_cancellation. Only code inside parse can.
-            script.Execute(scope);
-
             scope.SetVariable("InvalidInputDataException", typeof(InvalidInputDataException));
             scope.SetVariable("msg", new Action<string>(Msg));
             scope.SetVariable("info", new Action<string>(Info));
@@ -90,6 +86,8 @@ namespace Fennotor.WorkPlan.Import.FileImportAPI
             // Lets the script stop a long parse, which surfaces to the caller as
             // OperationCanceledException.
             scope.SetVariable("check_cancellation", new Action(cancellationToken.ThrowIfCancellationRequested));
+            // The host names are set before the script runs, so code at its top level can use them.
+            script.Execute(scope);
             // A script without a parse function fails at this point.
             engine.Operations.Invoke(scope.GetVariable("parse"), importObject, inputFile);
         }

@@ -29,12 +29,14 @@ namespace Fennotor.WorkPlan.Import.Services
             // logged on to 2022 while a 2023 row exists.
             if (connection.ClientYear < connection.GetSQL<short>("SELECT MAX(Year) FROM uniadmin..adm_Client WHERE Number = @1", connection.ClientNo))
             {
+                using (new UniInterop.ScopedUniClientConnection(connection)) { } // Log off
                 throw new WorkPlanImportException("You logged on to a previous year. Log in to the latest client year and try again.");
             }
 
             // A null HasImportedData counts as zero, so an unset flag also blocks the import.
             if (connection.GetSQL<short>("SELECT TOP 1 ISNULL(HasImportedData,0) FROM ty..System", connection.ClientNo) == 0)
             {
+                using (new UniInterop.ScopedUniClientConnection(connection)) { } // Log off
                 throw new WorkPlanImportException("Starting ID has not been set. This most likely means that the client is in the process of transitioning to a new year. Try again later.");
             }
             

@@ -8,7 +8,7 @@ namespace Fennotor.WorkPlan.UI.Extensions
 		/// <summary>
 		/// Flag mask handed to SaveUserSettings and LoadUserSettings to select which grid settings are kept.
 		/// </summary>
-		private const UserSettings SettingsToSave = (UserSettings)0x111111;
+		private const UserSettings SettingsToSave = (UserSettings)0b111111;
 
 		public static SettingsRepository GetUserSettings(this DataGridControl dataGridControl)
 		{

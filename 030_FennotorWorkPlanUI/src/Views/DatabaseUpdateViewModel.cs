@@ -109,7 +109,17 @@ namespace Fennotor.WorkPlan.UI.Views
 				{
 					// The dialog stays busy for at least two seconds before the check itself runs.
 					Task.Delay(2000).Wait();
-					var pendingUpdates = databaseUpdater.GetPendingUpdates();
+					DatabaseUpdatesPending pendingUpdates;
+					try
+					{
+						pendingUpdates = databaseUpdater.GetPendingUpdates();
+					}
+					catch (Exception ex)
+					{
+						// A failed check, such as an unreachable database, shows its error.
+						StatusText = ex.Message;
+						return;
+					}
 
 					CurrentStep = 0;
 					// TotalSteps is the pending step count, e.g. 3 steps gives 0 of 3; zero means

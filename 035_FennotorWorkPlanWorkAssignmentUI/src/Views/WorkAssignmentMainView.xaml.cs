@@ -47,6 +47,7 @@ namespace Fennotor.WorkPlan.WorkAssignment.UI.Views
             WorkAssignmentsCollectionViewSource.DistinctValuesRefreshNeeded += WorkAssignmentsCollectionViewSource_OnDistinctValuesRefreshNeeded;
 
             refreshWorker.DoWork += RefreshWorker_DoWork;
+            refreshWorker.RunWorkerCompleted += RefreshWorker_RunWorkerCompleted;
 
             refreshTimer.Interval = TimeSpan.FromMilliseconds(250);
             refreshTimer.Tick += RefreshTimer_Tick;
@@ -118,6 +119,13 @@ namespace Fennotor.WorkPlan.WorkAssignment.UI.Views
         {
             // Runs on a background thread, not the dispatcher thread.
             viewModel.Refresh();
+        }
+
+        private void RefreshWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // Back on the dispatcher thread; a failed refresh keeps the rows shown and reports why.
+            if (e.Error != null)
+                MessageBox.Show(this, e.Error.Message, Title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
         
         private void Window_Loaded(object sender, RoutedEventArgs e)
