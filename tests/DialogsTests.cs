@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Fennotor.WorkPlan.Budget.Services;
 using Fennotor.WorkPlan.Data.EFModels.WorkPlan;
@@ -294,6 +296,28 @@ namespace Fennotor.WorkPlan.Tests
 
             vm.InvoiceRows.Add(new WorkPlanInvoiceRow { Price = 500m });
             Assert.False(vm.Validate());
+        }
+
+        [Fact]
+        public void Settings_ADecimalCommaIsSavedAsThatDecimal()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("nb-NO");
+            try
+            {
+                var settings = new FakeSettings();
+                var vm = new WorkPlanSettingsViewModel(settings, new KeyStrings());
+
+                vm.Settings.Single(s => s.Name == "workplan.month_factor").Value = "2,5";
+                vm.Settings.Single(s => s.Name == "workplan.hours_per_month").Value = "162.5";
+                vm.Save();
+
+                Assert.Equal(("2.5", "162.5"), (settings["workplan.month_factor"], settings["workplan.hours_per_month"]));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

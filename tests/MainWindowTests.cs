@@ -299,6 +299,9 @@ namespace Fennotor.WorkPlan.Tests
                 Assert.Equal("The 3. tuesday of February every 1 years", yearly.GetRecurrenceDescription());
                 Assert.Equal("Never", new SimpleRecurrencePattern().GetRecurrenceDescription());
                 Assert.Equal("Hver 2. uke", weekly.GetRecurrenceDescription(new Dictionary<SimpleRecurrenceFrequency, string> { { SimpleRecurrenceFrequency.Weekly, "Hver %INTERVAL%. uke" } }));
+                // A day the month lacks is described, not refused, whether the template uses it or not.
+                Assert.Equal("The 29 February of every 4 years", new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.YearlyDate, Interval = 4, Month = 2, Day = 29 }.GetRecurrenceDescription());
+                Assert.Equal("The 31. day of every 1 month", new SimpleRecurrencePattern { Frequency = SimpleRecurrenceFrequency.MonthlyDay, Interval = 1, Month = 4, Day = 31 }.GetRecurrenceDescription());
             }
             finally
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Fennotor.Common.Utils;
 using Fennotor.WorkPlan.Common.Extensions;
 using Fennotor.WorkPlan.Recurrence;
@@ -18,7 +19,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Extensions
         public static string GetRecurrenceDescription(this SimpleRecurrencePattern pattern, IDictionary<SimpleRecurrenceFrequency, string> templates = null)
         {
             // Every token is computed even if the chosen template doesn't use it, so every call
-            // needs valid Month and Day values.
+            // needs a Month from 0 to 12.
             var replacer = new Replacer();
             replacer.Expressions.Add(new ReplaceText("%INTERVAL%", Convert.ToString(pattern.Interval)));
             replacer.Expressions.Add(new ReplaceText("%DAY%",      Convert.ToString(pattern.Day)));
@@ -28,9 +29,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Extensions
             replacer.Expressions.Add(new ReplaceText("%WEEKDAY%",  pattern.WeekDay.GetName().ToLower()));
             replacer.Expressions.Add(new ReplaceText("%WEEKDAYS%", pattern.WeekDays.GetTextString().ToLower()));
             replacer.Expressions.Add(new ReplaceText("%NUMBER%",   Convert.ToString(pattern.Number)));
-            // Day 0 falls back to 24, which is valid in every month. A Day above the month's
-            // length, such as 31 with month 4, still makes DateTime throw.
-            replacer.Expressions.Add(new ReplaceText("%DATEOFYEAR%",    string.Format("{0:dd MMMM}", new DateTime(1993, pattern.Month == 0 ? 12 : pattern.Month, pattern.Day == 0 ? 24 : pattern.Day))));
+            // Day 0 falls back to 24. The day and the month name are written as "dd MMMM" writes
+            // them, without a DateTime, so a day the month lacks (29 February, 31 April) is
+            // described as given.
+            replacer.Expressions.Add(new ReplaceText("%DATEOFYEAR%",    string.Format("{0:00} {1}", pattern.Day == 0 ? 24 : pattern.Day, DateTimeFormatInfo.CurrentInfo.MonthGenitiveNames[(pattern.Month == 0 ? 12 : pattern.Month) - 1])));
 
             var template = "";
             if (templates != null && templates.ContainsKey(pattern.Frequency))

@@ -314,7 +314,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             }
 
             var recurrencePattern = newRuleParameters.RecurrencePattern;
-            var wpDB = workPlanDbSource.CreateWorkPlanDb();
+            using var wpDB = workPlanDbSource.CreateWorkPlanDb();
             wpDB.Open();
 
             var workPlan = wpDB.InsertWorkPlan(WorkPlanRegType.Rule, "Repeterende regel");

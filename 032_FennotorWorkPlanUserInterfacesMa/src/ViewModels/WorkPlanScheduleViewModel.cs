@@ -408,7 +408,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 where = wpr => true;
             }
 
-            var workPlanDb = this.workPlanDbSource.CreateWorkPlanDb();
+            // Disposed when Fetch ends, after the rows' work plans below have been read.
+            using var workPlanDb = this.workPlanDbSource.CreateWorkPlanDb();
             workPlanDb.Open();
             // The expression reads Groups when the query runs, not when the lambda is built.
             var dataList = workPlanDb.GetRows(startDate.Date, endDate.Date, where).ToList();
@@ -445,14 +446,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             mainGroupResourceGroupDescription.ResourceType = "Group";
             groupDescriptions.Add(mainGroupResourceGroupDescription);
 
-            foreach (var group in mainGroupList)
+            // Distinct, so a GroupsText such as "3,3" gives group 3 once.
+            foreach (var group in mainGroupList.Distinct())
             {
                 // The resource name is the ref followed by its name, e.g. group 12 gives "12 "
                 // plus the name for 12.
                 var resource = new Resource(group.ToString() + " " + this.getGroupName(group));
                 mainGroupResourceType.Resources.Add(resource);
-                // Add throws on a repeated key, so a GroupsText such as "3,3" makes Fetch fail
-                // here.
                 mainGroupResourceBy.Add(group, resource);
             }
             resourceTypes.Add(mainGroupResourceType);
@@ -480,9 +480,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                     if (!this.StyleByAppRef.ContainsKey(appref))
                     {
                         // Runs at most once per appref. StyleByAppRef is never cleared, so a
-                        // colour read once is reused by every later Fetch. The appref is matched
-                        // against EmployeeRef.
-                        var empClr = uniTContext.WorkPlanEmployeeColors.Where(ec => ec.EmployeeRef == appref).FirstOrDefault();
+                        // colour read once is reused by every later Fetch. The colours belong to
+                        // employees, so only in Order mode, where the appref is an employee, is
+                        // one looked up.
+                        var empClr = this.selection.GroupMode == GroupMode.Order ? uniTContext.WorkPlanEmployeeColors.Where(ec => ec.EmployeeRef == appref).FirstOrDefault() : null;
                         Color clr;
                         if (empClr != null)
                         {

@@ -417,8 +417,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 
 			/// <summary>
 			/// Parses with the invariant culture first and the current culture second, and always
-			/// writes invariant: "2.50" is stored as "2.50". Null or unparseable values yield an
-			/// empty string.
+			/// writes invariant: "2.50" is stored as "2.50". The invariant parse takes no group
+			/// separator, so a decimal comma ("2,5") is read by the current culture. Null or
+			/// unparseable values yield an empty string.
 			/// </summary>
 			public override string DbValue
 			{
@@ -431,7 +432,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
 					{
 						value = (decimal) Value;
 					}
-					else if (!decimal.TryParse(Value.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out value)
+					else if (!decimal.TryParse(Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out value)
 						&& !decimal.TryParse(Value.ToString(), out value))
 					{
 						return string.Empty;
