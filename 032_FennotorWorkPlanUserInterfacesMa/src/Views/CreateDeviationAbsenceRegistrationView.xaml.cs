@@ -617,13 +617,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             CreateDeviationList();
         }
 
-        private void CreateAbsenceRows()
+        private bool CreateAbsenceRows()
         {
             Logger.Info("Creating absence.");
             if (!GridUtil.EnsureEndEdit())
             {
                 Logger.Info("Couldn't force grid out of edit mode.");
-                return;
+                return false;
             }
 
             ForceUpdateSource();
@@ -680,6 +680,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                     _userActionLogger.UserAction(new CreateAbsenceUserAction(af.Id));
                 }
             }
+
+            return true;
         }
         
         private IEnumerable<CreateDeviationAbsenceViewRow> GetCheckedRows()
@@ -914,7 +916,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             try
             {
                 Mouse.OverrideCursor = Cursors.Wait;
-                CreateAbsenceRows();
+                if (!CreateAbsenceRows())
+                {
+                    return;
+                }
             }
             catch (InvalidFieldException ex)
             {
@@ -926,8 +931,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 Mouse.OverrideCursor = null;
             }
 
-            // Reached only when absence creation finished. On invalid values the early return
-            // keeps Step at 1 so the user can correct the absence columns and try again.
+            // Reached only when absence creation finished. On invalid values, or an edit the grid
+            // cannot end, the early return keeps Step at 1 so the user can correct the absence
+            // columns and try again.
             Reset();
         }
 

@@ -57,6 +57,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             // The pattern is read back even when the dialog is cancelled, so callers must check
             // the returned flag before using it.
             RecurrencePattern = frm.GetSimpleRecurrencePattern();
+            frm.Dispose();
 
             return result == DialogResult.OK;
         }

@@ -48,6 +48,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             this.InitializeComponent();
             this.DataContext = this.viewModel;
             DataWorker.DoWork += DataWorker_DoWork;
+            DataWorker.RunWorkerCompleted += DataWorker_RunWorkerCompleted;
         }
 
         private void FetchData()
@@ -68,6 +69,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 return;
             }
             viewModel.Refresh();
+        }
+
+        private void DataWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, strings.Get("workplan.common.captions.error"), MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void DeleteCommand_Executed(object sender, ExecutedRoutedEventArgs e)

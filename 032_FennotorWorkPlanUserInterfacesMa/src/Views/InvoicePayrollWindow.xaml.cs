@@ -56,9 +56,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 return;
             }
 
-            // Closing without setting DialogResult makes ShowView return false even after a
-            // successful save.
+            // DialogResult true makes ShowView report the save.
             viewModel.Save();
+            DialogResult = true;
             Close();
         }
 

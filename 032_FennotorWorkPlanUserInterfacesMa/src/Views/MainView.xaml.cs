@@ -14,6 +14,7 @@ using Fennotor.WorkPlan.Data.Main.Exceptions;
 using Fennotor.WorkPlan.GridUtils;
 using Fennotor.WorkPlan.Logging.Logging;
 using Fennotor.WorkPlan.Security.Exceptions;
+using Fennotor.WorkPlan.Strings;
 using Fennotor.WorkPlan.UI.Interfaces;
 using Fennotor.WorkPlan.UserInterfaces.Main.Helpers;
 using Fennotor.WorkPlan.UserInterfaces.Main.Interfaces;
@@ -144,6 +145,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             refreshTimer.Tick += refreshTimer_Tick;
 
             refreshWorker.DoWork += refreshWorker_DoWork;
+            refreshWorker.RunWorkerCompleted += refreshWorker_RunWorkerCompleted;
 
             // These subscriptions are never removed, so the selection and requester keep this
             // window reachable after it closes.
@@ -178,9 +180,16 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         private void refreshWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             // This runs on a thread-pool thread, so viewModel.Refresh executes off the UI thread.
-            // RunWorkerCompleted is not handled, so an exception thrown here is not reported by
-            // this view.
+            // An exception thrown here is reported by refreshWorker_RunWorkerCompleted.
             viewModel.Refresh();
+        }
+
+        private void refreshWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, SharedStrings.GetString("workplan.common.captions.error"), MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
 
@@ -576,7 +585,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             {
                 case UnsavedChangesResponse.Save:
                     // A refused save has shown why and keeps the edits; the caller does not
-                    // proceed.
+                    // proceed. As with the save command, nothing is saved while a background
+                    // refresh reloads the view model.
+                    if (IsRefreshing)
+                        return false;
                     try
                     {
                         viewModel.Save();

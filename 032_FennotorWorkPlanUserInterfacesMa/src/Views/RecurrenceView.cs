@@ -42,7 +42,9 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
       // The pattern is read back whatever the dialog result, so RecurrencePattern holds the form's
       // state even after Cancel.
       RecurrencePattern = frm.GetSimpleRecurrencePattern();
-
+      // The caller's panel is taken out before the form is disposed, so it can be shown again.
+      panel.Parent = null;
+      frm.Dispose();
 
       return result == DialogResult.OK;
     }

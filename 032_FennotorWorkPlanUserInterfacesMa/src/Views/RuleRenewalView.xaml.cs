@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -168,7 +169,15 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 }
             };
 
-            exporter.Export(saveFileDialog.FileName);
+            // A file that is locked or read-only is reported, and the window stays open.
+            try
+            {
+                exporter.Export(saveFileDialog.FileName);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(ex.Message, _strings.Get("workplan.common.captions.error"), MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 }

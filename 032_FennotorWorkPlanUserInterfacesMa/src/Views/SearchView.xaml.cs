@@ -110,13 +110,16 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
         /// <summary>
         /// Enter in the criteria grid commits the pending edit before searching so the typed value
-        /// is included.
+        /// is included; as with the search command, a value the grid refuses skips the search.
         /// </summary>
         private void DataGridControl_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
-                (sender as DataGridControl).EndEdit();
+                if (!GridUtil.EnsureEndEdit(sender as DataGridControl))
+                {
+                    return;
+                }
                 this.viewModel.Search();
             }
 

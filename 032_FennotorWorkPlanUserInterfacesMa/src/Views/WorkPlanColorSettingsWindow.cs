@@ -21,13 +21,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         private void Confirm(object o)
         {
             this.viewModel.Save();
-            // Saves first, then closes without setting DialogResult.
+            // Saves first, then closes with DialogResult true.
+            DialogResult = true;
             this.Close();
         }
 
         public bool ShowView()
         {
-            // A close without a DialogResult makes this return false, even after OK has saved.
+            // True after OK has saved; a close without a DialogResult returns false.
             return ShowDialog() ?? false;
         }
     }

@@ -92,13 +92,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
         private void WorkPlanSettingsView_OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Closing from Loaded does not stop this method; LoadPreferences still runs, and
-            // Closed then saves preferences for the non-admin session too.
+            // The stored preferences are loaded before a non-admin session closes, so Closed saves
+            // them back unchanged instead of the default layout.
+            LoadPreferences();
             if (!uniAccessInfo.IsAdmin)
             {
                 Close();
             }
-            LoadPreferences();
         }
 
         private void WorkPlanSettingsView_OnClosed(object sender, EventArgs e)

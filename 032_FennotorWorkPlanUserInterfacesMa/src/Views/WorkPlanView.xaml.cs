@@ -315,7 +315,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             var uniT = workPlanDbSource.CreateWorkPlanDb();
             // A fresh connection is opened per edit because one change may run several SaveChanges
             // and writes that hold the connection for a long time; the shared workPlanDb is left
-            // free for the rest of the view.
+            // free for the rest of the view. It is released when the edit has been handled.
             uniT.Open();
             try
             {
@@ -394,9 +394,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                                     var budgetCheck = uniT.CheckBudget(rules);
                                     if (!budgetCheck.IsValid)
                                     {
-                                        MessageBox.Show(string.Format("Raden med beskrivelse '" + weekViewRow.Description +
-                                            "' er ikke i tråd med budsjett!\n{0}",
-                                            budgetCheck.Description));
+                                        MessageBox.Show(string.Format("Raden med beskrivelse '{0}' er ikke i tråd med budsjett!\n{1}",
+                                            weekViewRow.Description, budgetCheck.Description));
 
                                         // When the budget is exceeded, the change is still saved
                                         // if workplan.budget.allow_exceed is set. Otherwise the
@@ -438,9 +437,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                                     var budgetCheck = uniT.CheckBudget(new[] { wpr1 });
                                     if (!budgetCheck.IsValid)
                                     {
-                                        MessageBox.Show(string.Format("Raden med beskrivelse '" + weekViewRow.Description +
-                                            "' er ikke i tråd med budsjett!\n{0}",
-                                            budgetCheck.Description));
+                                        MessageBox.Show(string.Format("Raden med beskrivelse '{0}' er ikke i tråd med budsjett!\n{1}",
+                                            weekViewRow.Description, budgetCheck.Description));
 
                                         if (!settings.GetBool("workplan.budget.allow_exceed"))
                                         {
@@ -520,6 +518,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             {
                 OnUserError(strings.Get("workplan.workplan.messages.invalid_value"), ex);
                 dataCell.CancelEdit();
+            }
+            finally
+            {
+                uniT.Dispose();
             }
         }
         
