@@ -698,16 +698,15 @@ namespace DalraLio
                 position = "2";
 
                 // The bound reaches one row past the last filled one. DataArray must therefore
-                // have at least currRow + 2 rows, and that extra row must have an empty Ordre to
-                // end the loop.
+                // have at least currRow + 2 rows.
                 for (int i = 1; i <= currRow + 1; i++)
                 {
                     position = "3; i=" + i.ToString().Trim();
-                    // The first row with a null or blank Ordre stops the scan, and any later rows
-                    // are not copied.
-                    if (DataArray[i, 0] == null) { break; }
+                    // A row with a null or blank Ordre is skipped; the rows after it are still
+                    // copied.
+                    if (DataArray[i, 0] == null) { continue; }
                     position = "4; i=" + i.ToString().Trim();
-                    if (DataArray[i, 0].ToString().Trim() == "") { break; }
+                    if (DataArray[i, 0].ToString().Trim() == "") { continue; }
 
                     position = "5; i=" + i.ToString().Trim();
                     // Column 2 holds the Dato text.

@@ -89,27 +89,25 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 return;
             }
 
-            using (var dbLayer = workPlanDbSource.CreateWorkPlanDb())
+            using var dbLayer = workPlanDbSource.CreateWorkPlanDb();
+            dbLayer.Open();
+
+            var row = dbLayer.GetRow(current.RowId);
+            var orderRef = row.WorkPlan.OrderRef;
+            var employeeRef = row.WorkPlan.EmployeeRef;
+
+            // The query is not run here. It is evaluated inside the Where below, against the list
+            // as it stands before the loop adds rows.
+            var existingEmployees = current.ToEmployees.Select(x => x.EmployeeRef);
+            var candidates = dbLayer.UniT.WorkPlanSubstituteCandidateLinks
+                                    .Where(x => x.OrderRef == orderRef
+                                                && x.EmployeeRef != employeeRef
+                                                && !existingEmployees.Contains(x.EmployeeRef)).ToList();
+
+            foreach (var candidate in candidates)
             {
-                dbLayer.Open();
-
-                var row = dbLayer.GetRow(current.RowId);
-                var orderRef = row.WorkPlan.OrderRef;
-                var employeeRef = row.WorkPlan.EmployeeRef;
-
-                // The query is not run here. It is evaluated inside the Where below, against the
-                // list as it stands before the loop adds rows.
-                var existingEmployees = current.ToEmployees.Select(x => x.EmployeeRef);
-                var candidates = dbLayer.UniT.WorkPlanSubstituteCandidateLinks
-                                        .Where(x => x.OrderRef == orderRef
-                                                    && x.EmployeeRef != employeeRef
-                                                    && !existingEmployees.Contains(x.EmployeeRef)).ToList();
-
-                foreach (var candidate in candidates)
-                {
-                    var toemp = new ToEmployeeViewRow { EmployeeRef = candidate.EmployeeRef, IsNew = true };
-                    current.ToEmployees.Add(toemp);
-                }
+                var toemp = new ToEmployeeViewRow { EmployeeRef = candidate.EmployeeRef, IsNew = true };
+                current.ToEmployees.Add(toemp);
             }
         }
 
@@ -170,25 +168,23 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             var current = viewModel.CurrentRow;
             if (current == null) return;
 
-            using (var dbLayer = workPlanDbSource.CreateWorkPlanDb())
-            {
-                dbLayer.Open();
+            using var dbLayer = workPlanDbSource.CreateWorkPlanDb();
+            dbLayer.Open();
 
-                var rowId = current.RowId;
+            var rowId = current.RowId;
 
-                var rulerow = dbLayer.GetRow(rowId);
-                var sourcerule = dbLayer.GetSourceRule(rowId);
+            var rulerow = dbLayer.GetRow(rowId);
+            var sourcerule = dbLayer.GetSourceRule(rowId);
 
-                var amount = sourcerule.Amount - rulerow.Amount;
+            var amount = sourcerule.Amount - rulerow.Amount;
 
-                var employees = current.ToEmployees.Count > 0 ? current.ToEmployees.Select(x => x.Amount).Sum() : 0;
+            var employees = current.ToEmployees.Count > 0 ? current.ToEmployees.Select(x => x.Amount).Sum() : 0;
 
 
-                // Assumes the grid only creates ToEmployeeViewRow items.
-                var item = e.Item as ToEmployeeViewRow;
-                item.IsNew = true;
-                item.Amount = Math.Max(amount - employees, 0.00m);
-            }
+            // Assumes the grid only creates ToEmployeeViewRow items.
+            var item = e.Item as ToEmployeeViewRow;
+            item.IsNew = true;
+            item.Amount = Math.Max(amount - employees, 0.00m);
         }
 
         private void DetailGrid_PreviewKeyDown(object sender, KeyEventArgs e)
