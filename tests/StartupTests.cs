@@ -16,7 +16,7 @@ namespace Fennotor.WorkPlan.Tests
     }
 
     /// <summary>
-    /// The ERP host's start of the main window (004), as far as it runs without WPF and SQL Server.
+    /// The ERP host's start of the main window (CTimWorkPlanLib), as far as it runs without WPF and SQL Server.
     /// </summary>
     [Collection("Message boxes")]
     public class StartupTests

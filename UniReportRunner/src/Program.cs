@@ -1,7 +1,7 @@
 using System;
 
-// The report browser's runner: ReportInterop.Browse (006) starts it from the install folder with
-// "--connection <arg> --browse", and the command line goes to UniReportRunner.Run (007).
+// The report browser's runner: ReportInterop.Browse (UniReportInterop) starts it from the install folder with
+// "--connection <arg> --browse", and the command line goes to UniReportRunner.Run (UniReportRunnerLib).
 namespace UniReportRunner
 {
     static class Program
