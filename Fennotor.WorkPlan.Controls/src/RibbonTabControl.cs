@@ -19,7 +19,7 @@ namespace Fennotor.WorkPlan.Controls
                 new FrameworkPropertyMetadata(null));
         public object SelectedRibbonContent
         {
-            get { return (object) this.GetValue(SelectedRibbonContentProperty); }
+            get { return this.GetValue(SelectedRibbonContentProperty); }
             set { this.SetValue(SelectedRibbonContentProperty, value); }
         }
 

@@ -13,7 +13,7 @@ namespace Fennotor.WorkPlan.Controls
                 new FrameworkPropertyMetadata(null));
         public object RibbonContent
         {
-            get { return (object)this.GetValue(RibbonContentProperty); }
+            get { return this.GetValue(RibbonContentProperty); }
             set { this.SetValue(RibbonContentProperty, value); }
         }
     }

@@ -26,7 +26,7 @@ namespace Fennotor.WorkPlan.Controls
                 new FrameworkPropertyMetadata(null));
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
 
