@@ -137,11 +137,8 @@ namespace Fennotor.WorkPlan.Validation
 
             // Only the dictionary key is matched; the result keeps dictionary order.
             var result = validationRules
-                .Select(kvp => new { kvp, name = kvp.Key })
-                .Select(e => new { e, instance = e.kvp.Value })
-                .Select(e => new { e, match = Regex.Match(e.e.name, spec) })
-                .Where(e => e.match.Success)
-                .Select(e => e.e.instance)
+                .Where(kvp => Regex.Match(kvp.Key, spec).Success)
+                .Select(kvp => kvp.Value)
                 .ToArray();
 
             //Cache method result for spec
