@@ -57,13 +57,11 @@ namespace Fennotor.WorkPlan.Validation.ValidationRules
                 // different messages.
                 if(connection.ExecuteScalar("SELECT 1 WHERE EXISTS(SELECT * FROM y..Dimensjon WHERE DimType = @0 AND DimTall = @1);", dimType, dimRef) == null)
                 {
-                    var dimName = DimName;
-                    return new ValidationResult(false, string.Format("{0} eksisterer ikke.", dimName));
+                    return new ValidationResult(false, string.Format("{0} eksisterer ikke.", DimName));
                 }
                 else if (connection.ExecuteScalar("SELECT 1 WHERE EXISTS(SELECT * FROM y..Dimensjon WHERE DimType = @0 AND DimTall = @1 AND ISNULL(Ended,0) = 0);", dimType, dimRef) == null)
                 {
-                    var dimName = DimName;
-                    return new ValidationResult(false, string.Format("{0} er avsluttet.", dimName));
+                    return new ValidationResult(false, string.Format("{0} er avsluttet.", DimName));
                 }
                 return ValidationResult.ValidResult;
             }
@@ -80,9 +78,8 @@ namespace Fennotor.WorkPlan.Validation.ValidationRules
             {
                 if (!int.TryParse(value.ToString(), out dimRef))
                 {
-                    var dimName = DimName;
                     // Lower-cased to fit the middle of the sentence, e.g. "Dim3" becomes "dim3nr".
-                    return new ValidationResult(false, string.Format("Verdien er ikke et gyldig {0}nr.", dimName.ToLower()));
+                    return new ValidationResult(false, string.Format("Verdien er ikke et gyldig {0}nr.", DimName.ToLower()));
                 }
             }
 
