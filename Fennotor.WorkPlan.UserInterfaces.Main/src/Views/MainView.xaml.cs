@@ -49,7 +49,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         private readonly IViewFactory<IUnsavedChangesPromptView> unsavedChangesPromptViewFactory;
         private readonly IViewFactory<IGroupModeSelectView> groupModeSelectViewFactory;
         private readonly IViewFactory<IHourImportView> hourImportViewFactory;
-        private readonly IViewFactory<IUsersView> usersView;
+        private readonly IViewFactory<IUsersView> usersViewFactory;
         private readonly IViewFactory<IWorkPlanImportView> workPlanImportViewFactory;
         private readonly IViewFactory<IUniReportsView> uniReportsViewFactory;
         private readonly IViewFactory<IInvoiceTransactionsView> invoiceTransactionsViewFactory;
@@ -86,7 +86,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             IViewFactory<IUnsavedChangesPromptView> unsavedChangesPromptViewFactory,
             IViewFactory<IGroupModeSelectView> groupModeSelectViewFactory,
             IViewFactory<IHourImportView> hourImportViewFactory,
-            IViewFactory<IUsersView> usersView,
+            IViewFactory<IUsersView> usersViewFactory,
             IViewFactory<IWorkPlanImportView> workPlanImportViewFactory,
             IViewFactory<IUniReportsView> uniReportsViewFactory,
             IViewFactory<IInvoiceTransactionsView> invoiceTransactionsViewFactory,
@@ -118,7 +118,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
             this.unsavedChangesPromptViewFactory = unsavedChangesPromptViewFactory;
             this.groupModeSelectViewFactory = groupModeSelectViewFactory;
             this.hourImportViewFactory = hourImportViewFactory;
-            this.usersView = usersView;
+            this.usersViewFactory = usersViewFactory;
             this.workPlanImportViewFactory = workPlanImportViewFactory;
             this.uniReportsViewFactory = uniReportsViewFactory;
             this.invoiceTransactionsViewFactory = invoiceTransactionsViewFactory;
@@ -490,7 +490,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
         private void OpenUsersView()
         {
-            usersView.CreateView().ShowView();
+            usersViewFactory.CreateView().ShowView();
         }
 
         private void SavePreferences()

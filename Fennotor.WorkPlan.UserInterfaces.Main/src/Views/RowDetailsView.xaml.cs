@@ -178,13 +178,13 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
             var amount = sourcerule.Amount - rulerow.Amount;
 
-            var employees = current.ToEmployees.Count > 0 ? current.ToEmployees.Select(x => x.Amount).Sum() : 0;
+            var assignedAmount = current.ToEmployees.Count > 0 ? current.ToEmployees.Select(x => x.Amount).Sum() : 0;
 
 
             // Assumes the grid only creates ToEmployeeViewRow items.
             var item = e.Item as ToEmployeeViewRow;
             item.IsNew = true;
-            item.Amount = Math.Max(amount - employees, 0.00m);
+            item.Amount = Math.Max(amount - assignedAmount, 0.00m);
         }
 
         private void DetailGrid_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -81,8 +81,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
     {
       string preferences = this.gsettings.Get("WorkPlan_UsersView", "WindowPreferences");
       // If no usable preferences come back, the window keeps its default layout.
-      WindowPreferences obPerr = SerializeUtils.FromXmlString<WindowPreferences>(preferences);
-      obPerr?.Apply(this);
+      WindowPreferences windowPreferences = SerializeUtils.FromXmlString<WindowPreferences>(preferences);
+      windowPreferences?.Apply(this);
     }
 
     private void UsersView_OnClosing(object sender, CancelEventArgs e)
