@@ -65,11 +65,10 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
 
                     string result = smartSearch.Show("c..c_name.name=" + search, Cursor.Position);
 
-                    int dimensionNumber = 0;
-                    // The parsed value is the employee number.
-                    if (int.TryParse(result, out dimensionNumber))
+                    int employeeNumber = 0;
+                    if (int.TryParse(result, out employeeNumber))
                     {
-                        this.Result = dimensionNumber;
+                        this.Result = employeeNumber;
                         return true;
                     }
                 }

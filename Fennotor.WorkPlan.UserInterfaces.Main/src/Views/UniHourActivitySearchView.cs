@@ -47,14 +47,14 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
                 // Keeps the client connection scoped to the search dialog's lifetime.
                 using (new ScopedUniClientConnection(uniClient))
                 {
-                    UniSmartSearch search1 = new UniSmartSearch(uniClient, "TimAutoRegActivitySearch", filter);
+                    UniSmartSearch smartSearch = new UniSmartSearch(uniClient, "TimAutoRegActivitySearch", filter);
                     // The search text is appended unquoted as an ActivityID condition.
-                    var filter1 = "ActivityID=" + search;
+                    var initialFilter = "ActivityID=" + search;
 
                     // The search dialog opens at the current mouse cursor position.
-                    var result = search1.Show(filter1, Cursor.Position);
+                    var result = smartSearch.Show(initialFilter, Cursor.Position);
                     int res;
-                    if (Int32.TryParse((string)result, out res))
+                    if (Int32.TryParse(result, out res))
                     {
                         this.Result = res;
                         return true;
