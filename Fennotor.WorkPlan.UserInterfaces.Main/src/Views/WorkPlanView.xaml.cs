@@ -605,7 +605,6 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.Views
         {
             Logger.Debug("ShowEditAbsenceView()");
             var row = viewModel.CurrentWeekRow;
-            var employeeRef = row.EmployeeRef;
             // WeekDates[0] to WeekDates[6] are the first and last day of the week shown, so the
             // dialog works on exactly that week.
             var fromDate = viewModel.WeekDates[0];
