@@ -358,17 +358,16 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
                 // Employee mode: resources are employees and appointments are labelled by order.
                 // Order mode swaps the two.
                 this.getGroupRef = wpr => wpr.WorkPlan.EmployeeRef;
-                // The lambda parameter is the int reference, not a row.
-                this.getGroupName = wpr => this.employeeNameSource.GetName(wpr);
+                this.getGroupName = employeeRef => this.employeeNameSource.GetName(employeeRef);
                 this.GetAppRef = wpr => wpr.WorkPlan.OrderRef;
-                this.getAppName = wpr => this.orderNameSource.GetName(wpr);
+                this.getAppName = orderRef => this.orderNameSource.GetName(orderRef);
             }
             else if (this.selection.GroupMode == GroupMode.Order)
             {
                 this.getGroupRef = wpr => wpr.WorkPlan.OrderRef;
-                this.getGroupName = wpr => this.orderNameSource.GetName(wpr);
+                this.getGroupName = orderRef => this.orderNameSource.GetName(orderRef);
                 this.GetAppRef = wpr => wpr.WorkPlan.EmployeeRef;
-                this.getAppName = wpr => this.employeeNameSource.GetName(wpr);
+                this.getAppName = employeeRef => this.employeeNameSource.GetName(employeeRef);
             }
             else
             {
