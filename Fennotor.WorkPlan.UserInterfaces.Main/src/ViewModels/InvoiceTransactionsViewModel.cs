@@ -610,11 +610,11 @@ SELECT 1 WHERE EXISTS(
                         wpr.Amount = InvoiceAmount;
                         // The invoice row is linked to the work plan through the navigation
                         // property, so the single Save below stores both.
-                        var wpir = ((WorkPlanContext)WorkPlanDB.UniT).WorkPlanInvoiceRows.Create();
+                        var wpir = WorkPlanDB.UniT.WorkPlanInvoiceRows.Create();
                         wpir.WorkPlan = wp;
                         wpir.Amount = InvoiceAmount;
                         wpir.Price = InvoicePrice;
-                        ((WorkPlanContext)WorkPlanDB.UniT).WorkPlanInvoiceRows.Add(wpir);
+                        WorkPlanDB.UniT.WorkPlanInvoiceRows.Add(wpir);
                         if (InvoiceHourActivityHasBudget)
                         {
                             // The throw happens before Save, so a rejected budget skips the save.
