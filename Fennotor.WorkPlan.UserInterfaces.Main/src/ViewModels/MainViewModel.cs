@@ -289,7 +289,7 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
             // constructor's own SetSelection calls are not routed back through it.
             this.selection.SelectionChanged += selection_SelectionChanged;
 
-            Logger.InfoFormat("WorkPlan V2 started. Version: {Version}", "2.13.5");
+            Logger.InfoFormat("WorkPlan V2 started. Version: {Version}", ProjectVersion.FullVersion);
         }
 
         void selection_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -9,9 +9,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
     {
 	    public string VersionString
 	    {
-		    // This is a fixed literal, not read from the assembly, so it must be edited here to
-		    // show a new version.
-		    get { return $"Version 2.13.5"; }
+		    // This is the ProjectVersion constant, not read from the assembly.
+		    get { return $"Version {ProjectVersion.FullVersion}"; }
 	    }
 
 	    [field: NonSerialized]
