@@ -48,8 +48,8 @@ namespace Fennotor.WorkPlan.UserInterfaces.Main.ViewModels
         public void Refresh()
         {
             // The same defaults as the week view's factors.
-            var monthFactor = settings.Get("workplan.month_factor").TryTo(43333m / 10000);
-            var hoursPerMonth = settings.Get("workplan.hours_per_month").TryTo(1625m / 10);
+            var monthFactor = settings.Get("workplan.month_factor").TryTo(4.3333m);
+            var hoursPerMonth = settings.Get("workplan.hours_per_month").TryTo(162.5m);
             var weekStart = selection.WeekStart();
             var weekEnd = weekStart.AddDays(6);
 
