@@ -382,7 +382,6 @@ namespace Fennotor.WorkPlan.Data.Main
                                    .Include(x => x.AdditionRow)
                                    .Where(al => detailViewRowIds.Contains((int)al.DeviationRowRef))
                                    .GroupBy(al => al.DeviationRowRef)
-                                   .Select(byParentRow => byParentRow)
                                    .ToDictionary(x => x.Key, x => x.Select(y => y.AdditionRow));
 
             foreach (var row in rows)
