@@ -778,16 +778,16 @@ namespace Fennotor.WorkPlan.Data.Main
                                     .Select(row => row.Id)
                                     .ToList();
 
-                                var rowDates = group
+                                var rowAmounts = group
                                     .Rows
                                     .Where(row => row.Date >= budgetStartDate && row.Date <= budgetEndDate)
                                     .Select(row => row.Amount)
                                     .ToList();
 
-                                if (rowDates.Count != 0)
+                                if (rowAmounts.Count != 0)
                                 {
                                     //---> Sum the hours => compare with budget:
-                                    var hoursInThePeriod = rowDates.DefaultIfEmpty(0).Sum(); //sum hours in period (to be checked)
+                                    var hoursInThePeriod = rowAmounts.DefaultIfEmpty(0).Sum(); //sum hours in period (to be checked)
 
                                     // get the rest via the procedure:
                                     // exclude all those hours that are represented _as_ work plan rows (some of them are gone, maybe some of them have moved to outside the interval).
