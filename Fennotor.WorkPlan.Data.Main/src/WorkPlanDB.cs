@@ -256,12 +256,10 @@ namespace Fennotor.WorkPlan.Data.Main
 
         public WorkPlanRule GetSourceRule(int rowId)
         {
-            var rule = UniT.WorkPlanRuleLinks //Join to each rule that generates the _mentioned_ row
+            return UniT.WorkPlanRuleLinks //Join to each rule that generates the _mentioned_ row
                         .Where(rl => rl.RowRef == rowId)
                         .Select(rl => rl.Rule)
                         .FirstOrDefault();
-
-            return rule;
         }
 
         public void UpdateRuleRows(int ruleId)
