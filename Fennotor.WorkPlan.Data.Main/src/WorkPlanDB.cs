@@ -451,8 +451,8 @@ namespace Fennotor.WorkPlan.Data.Main
 
             //FACTORS
 
-            var monthFactor = this.settings.Get("workplan.month_factor").TryTo(43333m / 10000);
-            var hoursPerMonth = this.settings.Get("workplan.hours_per_month").TryTo(1625m / 10);
+            var monthFactor = this.settings.Get("workplan.month_factor").TryTo(4.3333m);
+            var hoursPerMonth = this.settings.Get("workplan.hours_per_month").TryTo(162.5m);
             
             //fetch all work plans that satisfy _the week_ and whereExpression
 
