@@ -109,7 +109,7 @@ namespace Fennotor.WorkPlan.Data.Main
             // link.
             var row = UniT.WorkPlanRows.Create();
             row.WorkPlan = workPlan;
-            row.Status = 0;
+            row.Status = (int)WorkPlanStatus.Normal;
             row.LastEdit = DateTime.Now;
 
             return row;
@@ -123,8 +123,8 @@ namespace Fennotor.WorkPlan.Data.Main
         public void RevertDeviation(int rowId)
         {
             // Single throws unless the id belongs to a deviation row of a type-1 work plan.
-            var row = UniT.WorkPlanRows.Where(wpr => wpr.WorkPlan.Type == 1)
-                                       .Where(wpr => wpr.Status == 1 /*avvik*/)
+            var row = UniT.WorkPlanRows.Where(wpr => wpr.WorkPlan.Type == (int)WorkPlanRegType.Rule)
+                                       .Where(wpr => wpr.Status == (int)WorkPlanStatus.Deviation)
                                        .Where(wpr => wpr.Id == rowId)
                                        .Single();
 
@@ -145,7 +145,7 @@ namespace Fennotor.WorkPlan.Data.Main
             
             //update
             row.Amount = rule.Amount;
-            row.Status = 0;
+            row.Status = (int)WorkPlanStatus.Normal;
 
             // Changes are saved before recalculation because the procedure reads the database, not
             // this context.
@@ -173,7 +173,7 @@ namespace Fennotor.WorkPlan.Data.Main
             var workPlan = deviationRow.WorkPlan;
 
             // Additions are made only from deviation rows (status 1) of type-1 work plans.
-            if (workPlan.Type != 1 || deviationRow.Status != 1 /*avvik*/)
+            if (workPlan.Type != (int)WorkPlanRegType.Rule || deviationRow.Status != (int)WorkPlanStatus.Deviation)
                 throw new WorkPlanChildTypeNotSupportedOnRowException();
 
             if (deviationRow.IsFinalized != 0)
@@ -367,7 +367,7 @@ namespace Fennotor.WorkPlan.Data.Main
                           .ToList();
 
             //get the rule amounts for each 'avvik'-type row
-            var detailViewRowIds = rows.Where(vr => vr.WorkPlanType == 1 && vr.Status == 1).Select(vr => vr.RowId).ToList();
+            var detailViewRowIds = rows.Where(vr => vr.WorkPlanType == (int)WorkPlanRegType.Rule && vr.Status == (int)WorkPlanStatus.Deviation).Select(vr => vr.RowId).ToList();
             // ToDictionary throws if one row has more than one rule link, so each deviation row is
             // expected to come from exactly one rule.
             var ruleAmounts = UniT.WorkPlanRuleLinks
@@ -387,7 +387,7 @@ namespace Fennotor.WorkPlan.Data.Main
                 var type = row.WorkPlanType;
                 var rowId = row.RowId;
 
-                if (type == 1 && row.Status == 1)
+                if (type == (int)WorkPlanRegType.Rule && row.Status == (int)WorkPlanStatus.Deviation)
                 {
                     // Every type-1 deviation row is expected to have a rule link; the indexer
                     // throws KeyNotFoundException when the row has none.
@@ -447,7 +447,7 @@ namespace Fennotor.WorkPlan.Data.Main
             var workPlanQuery =
                     UniT.WorkPlans
                         .Where(whereExpression)
-                        .Where(wp => wp.Type == 1 || wp.Type == 3 || wp.Type == 4 || wp.Type == 10);
+                        .Where(wp => wp.Type == (int)WorkPlanRegType.Rule || wp.Type == (int)WorkPlanRegType.Addition || wp.Type == (int)WorkPlanRegType.Single || wp.Type == (int)WorkPlanRegType.Absence);
 
             //FACTORS
 
@@ -905,7 +905,7 @@ WHERE EXISTS(SELECT * FROM t.[WorkPlan].[Rows] WHERE [WorkPlanRef] = wp.Id AND I
             if (deviationRow == null)
                 throw new WorkPlanException($"An attempt was made to create an absence row for a nonexistent deviation row. (Deviation row ID = {deviationRowId})");
 
-            if (deviationRow.WorkPlan.Type != 1 || deviationRow.Status != 1)
+            if (deviationRow.WorkPlan.Type != (int)WorkPlanRegType.Rule || deviationRow.Status != (int)WorkPlanStatus.Deviation)
                 throw new WorkPlanException($"An attempt was made to create an absence row for a non-deviation row with ID = {deviationRowId}.");
 
 
@@ -915,7 +915,7 @@ WHERE EXISTS(SELECT * FROM t.[WorkPlan].[Rows] WHERE [WorkPlanRef] = wp.Id AND I
             // Get compatible row or create new absence workplan with compatible row
             var absenceRow =
                 this.UniT.WorkPlanRows.Select(row => new { row, wp = row.WorkPlan })
-                                        .Where(x => x.wp.Type == 10 /*fravær*/)
+                                        .Where(x => x.wp.Type == (int)WorkPlanRegType.Absence)
                                         .Where(x => x.wp.EmployeeRef == employeeRef)
                                         .Where(x => x.wp.OrderRef == orderRef)
                                         .Where(x => x.wp.HourActivityRef == hourActivityRef)
@@ -939,7 +939,7 @@ WHERE EXISTS(SELECT * FROM t.[WorkPlan].[Rows] WHERE [WorkPlanRef] = wp.Id AND I
                 // Fetch an already existing absence workplan for this given employee and order
                 var absenceWp =
                     this.UniT.WorkPlans
-                            .Where(wp => wp.Type == 10 /*fravær*/)
+                            .Where(wp => wp.Type == (int)WorkPlanRegType.Absence)
                             .Where(wp => wp.EmployeeRef == employeeRef)
                             .Where(wp => wp.OrderRef == orderRef)
                             .Where(wp => wp.HourActivityRef == hourActivityRef)
@@ -1057,7 +1057,7 @@ WHERE EXISTS(SELECT * FROM t.[WorkPlan].[Rows] WHERE [WorkPlanRef] = wp.Id AND I
         {
             using (var db = uniTDbContextFactory.Create())
             {
-                var row = db.WorkPlanRows.Where(wpr => wpr.WorkPlan.Type == 1)
+                var row = db.WorkPlanRows.Where(wpr => wpr.WorkPlan.Type == (int)WorkPlanRegType.Rule)
                                          .Where(wpr => wpr.Id == rowId)
                                          .Single();
 
@@ -1074,9 +1074,9 @@ WHERE EXISTS(SELECT * FROM t.[WorkPlan].[Rows] WHERE [WorkPlanRef] = wp.Id AND I
                 row.Amount = amount;
                 // Status 1 marks a deviation; it drops back to 0 only when the new amount equals
                 // the rule's amount again.
-                row.Status = 1; //del-avvik
+                row.Status = (int)WorkPlanStatus.Deviation; //del-avvik
                 if (amount == rule.Amount)
-                    row.Status = 0; //See if we can update it to match.
+                    row.Status = (int)WorkPlanStatus.Normal; //See if we can update it to match.
 
                 db.SaveChanges();
             }
