@@ -170,7 +170,7 @@ namespace Fennotor.Utils.Collections
 
                         WatchItem(newItem);
 
-                        this.resultCollection[e.OldStartingIndex] = TransformItem((T)e.NewItems[0]);
+                        this.resultCollection[e.OldStartingIndex] = TransformItem(newItem);
                         ForgetItem(oldItem);
 
                         return;
