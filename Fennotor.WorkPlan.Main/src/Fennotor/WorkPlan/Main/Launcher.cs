@@ -59,8 +59,7 @@ namespace Fennotor.WorkPlan.Main
             // are never shared between windows.
             var rootManager = new RootViewManager(() =>
                     {
-                        var bootstrapper = new Bootstrapper(startupInfo) { ErrorLogger = this.ErrorLogger, UserActionLogger = this.UserActionLogger };
-                        return bootstrapper;
+                        return new Bootstrapper(startupInfo) { ErrorLogger = this.ErrorLogger, UserActionLogger = this.UserActionLogger };
                     });
 
             

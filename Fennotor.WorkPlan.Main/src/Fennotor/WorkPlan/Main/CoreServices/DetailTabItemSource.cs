@@ -41,8 +41,7 @@ namespace Fennotor.WorkPlan.Main.CoreServices
                     var viewType = this.viewMap[vmType];
                     var view = this.container.GetInstance(viewType) as IDetailTabView;
                     view.ViewModel = viewModel;
-                    var header = new TabItem { Header = viewModel.HeaderText, Content = view };
-                    yield return header;
+                    yield return new TabItem { Header = viewModel.HeaderText, Content = view };
                 }
             }
         }
