@@ -40,7 +40,7 @@ namespace Fennotor.WorkPlan.Import.FileImportAPI
 
                     // The check runs before anything is written for this plan, but earlier plans
                     // are already saved.
-                    if (workPlan.Type != 4) //  Singleregistration
+                    if (workPlan.Type != (int)WorkPlanRegType.Single)
                         throw new Exception("The script attempted to create a non-singleregistration WorkPlan. This is currently not supported.");
 
                     using (var context = uniTDbContextFactory.Create())

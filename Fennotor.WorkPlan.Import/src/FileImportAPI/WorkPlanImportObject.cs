@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using Fennotor.WorkPlan.Data;
+
 namespace Fennotor.WorkPlan.Import.FileImportAPI
 {
     /// <summary>
@@ -99,7 +101,7 @@ namespace Fennotor.WorkPlan.Import.FileImportAPI
                 this.importer = importer;
 
                 // The inserter accepts only Type 4 and throws on any other value.
-                Type = 4; // default - singleregistration
+                Type = (int)WorkPlanRegType.Single; // default
                 Reference = String.Empty;
                 Rows = new List<WorkPlanRow>();
             }
