@@ -120,8 +120,8 @@ namespace Fennotor.WorkPlan.Import.GUI
         public FileImportViewModel(IFactory<UniWorkPlanImportObjectInserter> workPlanImportObjectInserterFactory)
         {
             this.workPlanImportObjectInserterFactory = workPlanImportObjectInserterFactory;
-            ScriptLocator activities = new ScriptLocator();
-            Scripts = new ObservableCollection<ScriptInfo>(activities.FindScripts());
+            ScriptLocator scriptLocator = new ScriptLocator();
+            Scripts = new ObservableCollection<ScriptInfo>(scriptLocator.FindScripts());
             Messages = new ObservableCollection<ParseMessage>();
             // Captured at construction, so the view model must be created on the UI thread for
             // Invoke to marshal onto it.
