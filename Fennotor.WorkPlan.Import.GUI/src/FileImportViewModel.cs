@@ -134,10 +134,10 @@ namespace Fennotor.WorkPlan.Import.GUI
         /// </summary>
         private void ReportMessage(ParseMessage message)
         {
-            this.dispatcher.Invoke((Action)(() =>
+            this.dispatcher.Invoke(() =>
             {
                 Messages.Add(message);
-            }));
+            });
         }
 
         private void ReportMessage(ParseMessageType type, string text)
@@ -147,11 +147,11 @@ namespace Fennotor.WorkPlan.Import.GUI
 
         private void ReportStatus(ParseMessageType type, string text)
         {
-            dispatcher.Invoke((Action)(() =>
+            dispatcher.Invoke(() =>
             {
                 ProgressText = text;
                 Messages.Add(new ParseMessage(type, text));
-            }));
+            });
         }
 
         private void parser_Message(object sender, ScriptFileParser.ScriptFileImporterMessageEventArgs e)
