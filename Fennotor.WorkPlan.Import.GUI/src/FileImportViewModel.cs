@@ -120,8 +120,8 @@ namespace Fennotor.WorkPlan.Import.GUI
         public FileImportViewModel(IFactory<UniWorkPlanImportObjectInserter> workPlanImportObjectInserterFactory)
         {
             this.workPlanImportObjectInserterFactory = workPlanImportObjectInserterFactory;
-            ScriptLocator activities = new ScriptLocator();
-            Scripts = new ObservableCollection<ScriptInfo>(activities.FindScripts());
+            ScriptLocator scriptLocator = new ScriptLocator();
+            Scripts = new ObservableCollection<ScriptInfo>(scriptLocator.FindScripts());
             Messages = new ObservableCollection<ParseMessage>();
             // Captured at construction, so the view model must be created on the UI thread for
             // Invoke to marshal onto it.
@@ -134,10 +134,10 @@ namespace Fennotor.WorkPlan.Import.GUI
         /// </summary>
         private void ReportMessage(ParseMessage message)
         {
-            this.dispatcher.Invoke((Action)(() =>
+            this.dispatcher.Invoke(() =>
             {
                 Messages.Add(message);
-            }));
+            });
         }
 
         private void ReportMessage(ParseMessageType type, string text)
@@ -147,11 +147,11 @@ namespace Fennotor.WorkPlan.Import.GUI
 
         private void ReportStatus(ParseMessageType type, string text)
         {
-            dispatcher.Invoke((Action)(() =>
+            dispatcher.Invoke(() =>
             {
                 ProgressText = text;
                 Messages.Add(new ParseMessage(type, text));
-            }));
+            });
         }
 
         private void parser_Message(object sender, ScriptFileParser.ScriptFileImporterMessageEventArgs e)
