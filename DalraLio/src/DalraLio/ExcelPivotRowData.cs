@@ -296,13 +296,11 @@ namespace DalraLio
 
                             if (dr["Dim8"].ToString().Trim() != "0")
                             {
-                                // conf_WorkBudgetDataArrCol is 14, so this writes column 14
-                                // (Dim8), matching the "Dim8" header.
-                                DataArray[currRow, conf_WorkBudgetDataArrCol] = dr["Dim8"].ToString().Trim() + " " + dr["Dim8Name"].ToString().Trim();
+                                DataArray[currRow, 14] = dr["Dim8"].ToString().Trim() + " " + dr["Dim8Name"].ToString().Trim();
                             }
                             else
                             {
-                                DataArray[currRow, conf_WorkBudgetDataArrCol] = "";
+                                DataArray[currRow, 14] = "";
                             }
 
                             if (dr["Dim9"].ToString().Trim() != "0")
@@ -324,9 +322,9 @@ namespace DalraLio
                             }
 
                             DataArray[currRow, 17] = dr["Ukedag"].ToString().Trim();
-                            // conf_WorkBudget2DataArrCol is 18, the Antall column. A comma is
+                            // Column 18 is Antall. A comma is
                             // turned into a dot, so "7,5" becomes "7.5".
-                            DataArray[currRow, conf_WorkBudget2DataArrCol] = dr["Antall"].ToString().Trim().Replace(",", ".");
+                            DataArray[currRow, 18] = dr["Antall"].ToString().Trim().Replace(",", ".");
                             DataArray[currRow, 19] = dr["Fra"].ToString().Trim();
                             DataArray[currRow, 20] = dr["Til"].ToString().Trim();
                             DataArray[currRow, 21] = dr["Ar"].ToString().Trim();

@@ -173,7 +173,7 @@ namespace DalraLio
                     UniUserId = USUniConnectionInfo.UniUserId,
                     ModuleId = USUniConnectionInfo.ModuleId,
                 },
-                GroupMode = default(Fennotor.WorkPlan.GroupMode),
+                GroupMode = Fennotor.WorkPlan.GroupMode.None,
             })) {
                 settings = bootstrapper.Get<ISettingsRepository>();
                 connectionFactory = bootstrapper.Get<IConnectionFactory>();
@@ -256,7 +256,7 @@ namespace DalraLio
                             // Only refs that have plan rows inside the filtered date range and
                             // ranges, plus any user locks, get tables. Each ref is listed once,
                             // thanks to Distinct.
-                            foreach (var empref in db.WorkPlanRows.Select(wpr => wpr).Where(WPRWhereAnd).Select(wpr => wpr.WorkPlan.EmployeeRef).Distinct().ToList()) {
+                            foreach (var empref in db.WorkPlanRows.Where(WPRWhereAnd).Select(wpr => wpr.WorkPlan.EmployeeRef).Distinct().ToList()) {
                                 for (DateTime d = DateFrom; d <= DateTo; d += TimeSpan.FromDays(7)) {
                                     System.Linq.Expressions.Expression<Func<WorkPlan, bool>> WPWhereAnd2;
                                     // The per-week filter is rebuilt from WPWhereAnd for every ref
@@ -287,7 +287,7 @@ namespace DalraLio
                                 WPRWhereAnd = WPRWhereAnd.And(WhereUtils.MakeBetween<WorkPlanRow, int>(x => x.WorkPlan.Dim2, UserLocks.Dim2, UserLocks.Dim2));
                             }
 
-                            foreach (var orderref in db.WorkPlanRows.Select(wpr => wpr).Where(WPRWhereAnd).Select(wpr => wpr.WorkPlan.OrderRef).Distinct().ToList()) {
+                            foreach (var orderref in db.WorkPlanRows.Where(WPRWhereAnd).Select(wpr => wpr.WorkPlan.OrderRef).Distinct().ToList()) {
                                 for (DateTime d = DateFrom; d <= DateTo; d += TimeSpan.FromDays(7)) {
                                     System.Linq.Expressions.Expression<Func<WorkPlan, bool>> WPWhereAnd2;
                                     // Here the order is fixed and the employee range is added,
