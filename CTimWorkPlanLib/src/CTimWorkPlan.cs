@@ -101,7 +101,7 @@ namespace CTimWorkPlanLib
         private object CreateUS()
         {
             ConnectionInfo info = startupInfo.Connection;
-            IUniConnectionInfo info2 = new UniConnectionInfo
+            IUniConnectionInfo uniConnectionInfo = new UniConnectionInfo
             {
                 DataSource = info.DataSource,
                 UserId = info.UserId,
@@ -112,7 +112,7 @@ namespace CTimWorkPlanLib
                 ModuleId = info.ModuleId
             };
 
-            return info2.CreateUS();
+            return uniConnectionInfo.CreateUS();
         }
 
         public bool Setup(string arg)
