@@ -36,7 +36,7 @@ namespace DatabaseUpdater
 						ClientNo = connectionInfo.ClientNo,
 						ClientYear = connectionInfo.ClientYear
 					},
-					GroupMode = Fennotor.WorkPlan.GroupMode.Group0
+					GroupMode = Fennotor.WorkPlan.GroupMode.None
 				};
 				using (var bootstrapper = new Bootstrapper(startupInfo))
 				{
