@@ -16,16 +16,16 @@ namespace UniReportInterop.Utils
             using (var memoryStream = new MemoryStream())
             {
                 // Create a random salt with same size as key
-                var randomKey = new byte[bitSize / 8];
+                var salt = new byte[bitSize / 8];
                 // A fresh salt and IV on each call make equal inputs encrypt to different bytes.
-                rng.GetBytes(randomKey);
+                rng.GetBytes(salt);
 
-                var key = CreateKey(password, bitSize, randomKey);
+                var key = CreateKey(password, bitSize, salt);
 
                 aesManaged.GenerateIV();
 
                 // Write out salt then IV to stream
-                memoryStream.Write(randomKey, 0, randomKey.Length);
+                memoryStream.Write(salt, 0, salt.Length);
                 memoryStream.Write(aesManaged.IV, 0, aesManaged.IV.Length);
 
                 // Encrypt stream and write to memory stream
@@ -49,11 +49,11 @@ namespace UniReportInterop.Utils
             using (var outputStream = new MemoryStream())
             {
                 // Read salt from memory stream
-                var randomKey = new byte[bitSize / 8];
+                var salt = new byte[bitSize / 8];
                 // Reads back in the order EncryptAES wrote: salt first, then IV.
-                memoryStream.Read(randomKey, 0, randomKey.Length);
+                memoryStream.Read(salt, 0, salt.Length);
 
-                var key = CreateKey(password, bitSize, randomKey);
+                var key = CreateKey(password, bitSize, salt);
 
                 // Read IV from memory stream
                 var iv = new byte[aesManaged.BlockSize / 8];
