@@ -4,8 +4,8 @@ using System.Windows.Media.Imaging;
 namespace Fennotor.WorkPlan.Resources
 {
     /// <summary>
-    /// The product's shared images by path, e.g. "Languages/english". The image files are not had:
-    /// every path gives a blank 16x16 placeholder.
+    /// The product's shared images by path, e.g. "Languages/english". Every path gives a blank
+    /// 16x16 image.
     /// </summary>
     public static class SharedImages
     {
