@@ -1,13 +1,12 @@
 namespace Fennotor.WorkPlan
 {
     /// <summary>
-    /// How the work plan is grouped. None (also called Group0, User and Bruker by the hosts) leaves
+    /// How the work plan is grouped. None (also called User and Bruker by the hosts) leaves
     /// the choice to the user at startup. The integer value is what settings store.
     /// </summary>
     public enum GroupMode
     {
         None = 0,
-        Group0 = None,
         User = None,
         Bruker = None,
         Order = 1,
